@@ -1,0 +1,11 @@
+namespace valroVex
+{
+	public class BbFunc
+	{
+		public BbFunc()
+		{
+		}
+
+		public byte[] ms;
+	}
+}

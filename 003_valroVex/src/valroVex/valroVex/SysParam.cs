@@ -1,0 +1,11 @@
+namespace valroVex
+{
+    public class SysParam
+    {
+        public SysParam()
+        {
+        }
+        static public int ZBase = 22900;
+
+    }
+}

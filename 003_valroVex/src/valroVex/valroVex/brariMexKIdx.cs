@@ -1,0 +1,13 @@
+using quaneTro;
+
+namespace valroVex
+{
+    public class brariMexKIdx
+    {
+        public brariMexKIdx()
+        {
+        }
+
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace valroVex
+{
+    public class brariMexZIdx
+    {
+        public brariMexZIdx()
+        {
+        }
+
+    }
+}
