@@ -2421,14 +2421,14 @@ namespace quaneTro
 									if(bf.bmh_qus(obj2.dat,i*obj2.xy[0]+cx)==1){
 										float aa = obj2.xy[2] + cx * obj2.xy[4] / obj2.xy[0];
 										aa = aa * A4w / m_npw;
-										float bb = hh - obj2.xy[3] - i * obj2.xy[5] / obj2.xy[1] - 5;
-										bb = bb * A4w / m_npw;
-										gra = ByteFunc.addByte(gra, "" + aa.ToString(".000") + " " + bb.ToString(".000") + " m\n");
+										float by = hh - obj2.xy[3] - i * obj2.xy[5] / obj2.xy[1] - 5;
+										by = by * A4w / m_npw;
+										gra = ByteFunc.addByte(gra, "" + aa.ToString(".000") + " " + by.ToString(".000") + " m\n");
 										aa = obj2.xy[2] + cx * obj2.xy[4] / obj2.xy[0] + 1;
 										aa = aa * A4w / m_npw;
-										bb = hh - obj2.xy[3] - i * obj2.xy[5] / obj2.xy[1] - 5;
-										bb = bb * A4w / m_npw;
-										gra = ByteFunc.addByte(gra, "" + aa.ToString(".000") + " " + bb.ToString(".000") + " l\n");
+										by = hh - obj2.xy[3] - i * obj2.xy[5] / obj2.xy[1] - 5;
+										by = by * A4w / m_npw;
+										gra = ByteFunc.addByte(gra, "" + aa.ToString(".000") + " " + by.ToString(".000") + " l\n");
 									}
 								}
 							}

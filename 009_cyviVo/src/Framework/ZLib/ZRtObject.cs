@@ -1202,7 +1202,7 @@ namespace cyviVo
 					}
 					try
 					{
-						string[][] sdotxts = docs.GetText(kstype, 0, out ks);
+						string[][] sdotxts = docs.GetText(kstype, 0, ref ks);
 						if(sdotxts != null)
 						{
 							string all = GetZSdoText(sdotxts);
@@ -1362,7 +1362,7 @@ namespace cyviVo
 										if(docs.GetPosInfo() == true)
 										{
 											string ks = "";
-											string[][] sdotxts = docs.GetText(-1, 0, out ks);
+											string[][] sdotxts = docs.GetText(-1, 0, ref ks);
 											if (sdotxts != null)
 											{
 												string all = GetZSdoText(sdotxts);
@@ -1551,7 +1551,7 @@ namespace cyviVo
 			{
 				docs.SetSgml(-1, null, null, null, null, -1);
 				string eban = "";
-				retv = docs.GetZubanInfo(out eban);
+				retv = docs.GetZubanInfo(ref eban);
 				docs.Close();
 			}
 			return retv;
@@ -1566,7 +1566,7 @@ namespace cyviVo
 			{
 				docs.SetSgml(-1, null, null, null, null, -1);
 				string ks1 = "";
-				retv = docs.GetSdoText(sdo, -1, -1, out ks1);
+				retv = docs.GetSdoText(sdo, -1, -1, ref ks1);
 				docs.Close();
 			}
 			return retv;
@@ -1581,7 +1581,7 @@ namespace cyviVo
 			{
 				docs.SetSgml(-1, null, null, null, null, -1);
 				string ks1 = "";
-				retv = docs.GetText(sdo, -1, -1, out ks1);
+				retv = docs.GetText(sdo, -1, -1, ref ks1);
 				docs.Close();
 			}
 			return retv;
@@ -1730,7 +1730,7 @@ namespace cyviVo
 			{
 				docs.SetSgml(key, null, null, null, null, -1);
 				string ks1 = "";
-				retv = docs.GetPdf(sdo, "", -1, -1, maxpage, "", 0, out ks1);
+				retv = docs.GetPdf(sdo, "", -1, -1, maxpage, "", 0, ref ks1);
 				docs.Close();
 			}
 			return retv;

@@ -35,7 +35,7 @@ namespace cyviVo
 					properties.Add("secure",true);
 					BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
 					TcpChannel channel = new TcpChannel(properties, null,serverProvider );
-					ChannelServices.RegisterChannel( channel,true );	
+					ChannelServices.RegisterChannel( channel,false );	
 					string fn=dn+"\\"+xfilename;
 					if(System.IO.File.Exists(fn)){
 						System.Xml.XmlDocument doc=new System.Xml.XmlDocument();

@@ -1,0 +1,68 @@
+using System;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+	public class LibraryTests
+	{
+		[Fact]
+		public void QuaneTroMakePdfWritesTextObjects()
+		{
+			quaneTro.MakePdf mp = new quaneTro.MakePdf();
+			Assert.True(mp.Open("ＭＳ ゴシック"));
+			mp.StartPage();
+			mp.pdf.ShowPdfDrawText("ABC123", 100, 100, 1, mp.font, 12);
+			mp.pdf.ShowPdfDrawBox(50, 50, 300, 200, 2);
+			mp.EndPage();
+			string pdf = Encoding.ASCII.GetString(mp.Close());
+			Assert.StartsWith("%PDF", pdf);
+			Assert.Contains("GothicBBB-Medium", pdf);
+			Assert.Contains("ABC123", pdf);
+			Assert.Contains("%%EOF", pdf);
+		}
+
+		[Fact]
+		public void SyriRelLayouterCopiesAndPastesItems()
+		{
+			SyriRel.myLayouter lay = new SyriRel.myLayouter();
+			SyriRel.myLayouter.myLayoutItem item = new SyriRel.myLayouter.myLayoutItem();
+			item.type = "TXT"; item.title = "【要約】"; item.x = 10; item.y = 20; item.w = 300; item.h = 40;
+			lay.AddLayoutItem(item);
+			string xml = lay.Copy();
+			Assert.Contains("【要約】", xml);
+			lay.Past(xml);
+			Assert.Equal(2, lay.Items.Count);
+			Assert.Equal("【要約】", lay.Items[1].title);
+			Assert.Equal(60, lay.Items[1].x);
+			Assert.Equal(300, lay.Items[1].w);
+		}
+
+		[Fact]
+		public void SyriRelListViewShowsRows()
+		{
+			using (Form f = new Form())
+			{
+				SyriRel.myListView lv = new SyriRel.myListView();
+				lv.Dock = DockStyle.Fill;
+				f.Controls.Add(lv);
+				SyriRel.myColumnHeader ch = new SyriRel.myColumnHeader();
+				ch.Text = "番号"; ch.Width = 100;
+				lv.Columns.Add(ch);
+				for (int i = 0; i < 3; i++)
+				{
+					lv.Items.Add(new SyriRel.myListViewItem("特開2004-00000" + i));
+				}
+				f.Show();
+				lv.SetScrollBar();
+				lv.SetSelect(1);
+				Application.DoEvents();
+				Assert.Equal(3, lv.Items.Count);
+				Assert.Single(lv.SelectedItems);
+				Assert.Equal("特開2004-000001", lv.SelectedItems[0].SubItems[0].Text);
+			}
+		}
+	}
+}
