@@ -17,7 +17,7 @@ namespace valroVex
 		public int sblk2;
 		public int nblk2;
 	    
-		public quaneTro.HTable ht;
+		public global::quaneTro.HTable ht;
 
 		public CdKeyListInfo()
 		{

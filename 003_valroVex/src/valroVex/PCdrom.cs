@@ -238,7 +238,7 @@ namespace valroVex
 		m_pd.m_Sample = Sample;
 		m_pd.SetSgml(mi.kstype, null, null, null, sdo, -1);
 		string fnamex = "";
-		retbuf = m_pd.GetPdf(sdo, "", -1, -1, pages, pfont, m_orgpver,  out fnamex);
+		retbuf = m_pd.GetPdf(sdo, "", -1, -1, pages, pfont, m_orgpver,  ref fnamex);
 		m_pd.Close();
 	    }
 	    return retbuf;
@@ -2734,6 +2734,12 @@ namespace valroVex
 			retpos++;
 		    }
 		}
+	    }
+	}
+	public void SetDatasByMainInfo(string [] row, MainInfo mi, string [][] paths)
+	{
+	    for (int i=0;i<paths.Length && i<row.Length;i++) {
+		row[i] = mi.GetItemData(new string [] {paths[i][0]});
 	    }
 	}
 	public string [][] GetDatasByMap(string [][] paths, ArrayList ksar)

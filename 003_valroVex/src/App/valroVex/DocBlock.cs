@@ -1,10 +1,10 @@
 using System;
 using quaneTro;
-using CalcUtil;
+using static valroVex.CalcUtil;
 using System.Text;
 using System.IO;
 using System.Collections;
-using KeyDoc;
+using static valroVex.KeyDoc;
 
 namespace valroVex
 {

@@ -97,7 +97,7 @@ namespace valroVex {
 				int len = ByteFunc.SubShort(rbuf,pos);
 				pos += 2;
 				//flg
-				byte flg = ByteFunc.SubByte(rbuf,pos);
+				byte flg = (byte)ByteFunc.SubByte(rbuf,pos);
 				pos++;
 				for (int i = 0;i < len;i++) {
 					int no = ByteFunc.SubShort(rbuf,pos);
@@ -1945,7 +1945,7 @@ namespace valroVex {
 		public static string m_ptitle = "";
 		public static string m_ptype = "";
 		public static int DivDataCount = 100000;
-		public static myuAppInfo m_ai = null;
+		public static zenvatroAppInfo m_ai = null;
 		public static string CanUpdUser = "";
 
 		public string[][] UpdatePaths;
@@ -2075,7 +2075,7 @@ namespace valroVex {
 		public void InitDir(string hdir,int port,string appcode) {
 			m_dir = hdir;
 			m_port = port;
-			m_ai = new myuAppInfo(appcode,m_dir,1);
+			m_ai = new zenvatroAppInfo(appcode,m_dir,1);
 			if (File.Exists(m_dir + "\\serviceenv.xml") == true) {
 				XmlDocument xdoc = new XmlDocument();
 				xdoc.XmlResolver = null;

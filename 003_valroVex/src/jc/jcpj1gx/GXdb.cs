@@ -136,7 +136,7 @@ namespace valroVex
 				if(File.Exists(fname))
 				{
 					LineFile lf = new LineFile();
-					quaneTro.WsString ws = new WsString();
+					global::quaneTro.WsString ws = new WsString();
 
 					if(lf.Open(fname,this.enc))
 					{

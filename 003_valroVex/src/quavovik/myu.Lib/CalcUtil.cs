@@ -79,7 +79,7 @@ namespace valroVex
 				// 「(」があったとき
 				if (offset > -1)
 				{
-					cmp = quaneTro.StringUtil.GetTojiKakko(siki, offset + 1);
+					cmp = global::quaneTro.StringUtil.GetTojiKakko(siki, offset + 1);
 					item = siki.Substring(offset + 1, cmp - offset - 1);
 					sItem = mCalc(item); // 括弧内をさらに再帰呼び出し 
 					siki = siki.Replace("(" + item + ")", sItem);

@@ -114,6 +114,42 @@ namespace valroVex
             }
             return null;
         }
+        /// <summary>
+        /// キー dat[0] のレコードを dat[cid] に取得する
+        /// </summary>
+        public void ReadKeyData(GXdb gdb, ByteFunc bf, int flg, string[] dat, System.Text.Encoding enc, Regcmp reg, ref int lastno, int cid)
+        {
+            if( kar.Count == 0 )
+            {
+                return;
+            }
+            BufData bd = GetBdKeyNo(GetBytes(enc,dat[0]),enc,reg);
+            if( bd == null )
+            {
+                return;
+            }
+            ArrayList mposs = new ArrayList();
+            if( bd.type == 0 )
+            {
+                mposs.Add(bd.cnt);
+            }
+            else if( bd.type == 1 )
+            {
+                for(int j = 0;j < bd.cnt;j++)
+                {
+                    mposs.Add(ByteFunc.SubInt(bd.mbuf,j*4));
+                }
+            }
+            for(int j = 0;j < mposs.Count;j++)
+            {
+                int mpos = (int)mposs[j];
+                int xpos = -1;
+                MemInfo mi = (MemInfo)gdb.GetDataToArray(0,mpos);
+                string s = gdb.GetOuterXml(mi,mpos,ref xpos);
+                dat[cid] += gdb.GetRXmlNode(s,gdb.m_baseNode.InnerXml) + "\r\n";
+                lastno = mpos;
+            }
+        }
         public void ReadKeyMPos(ByteFunc bf, MemoryStream map, int flg, string dat, System.Text.Encoding enc, Regcmp reg)
         {
             BufData bd;

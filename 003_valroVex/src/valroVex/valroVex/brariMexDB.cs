@@ -392,7 +392,7 @@ namespace valroVex
             PatDoc pd = new PatDoc();
             if (pd.Open(pr, fname))
             {
-                MemoryStream ms = pd.GetMemoryStream("txt,pos");
+                pd.GetMemoryStream("txt,pos");
                 if (pi.GetPosInfo(pd))
                 {
                     int mtype = PatUtil.GetKsType(lks, 0);
