@@ -2,9 +2,9 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace calriRio
+namespace quaneTro
 {
-    class JcPasswd
+    public class JcPasswd
     {
         private void GenerateKeyFromPassword(string password, int keySize, out byte[] key, int blockSize, out byte[] iv,string ss)
         {
