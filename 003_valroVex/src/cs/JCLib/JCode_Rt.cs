@@ -1948,7 +1948,7 @@ namespace valroVex {
 		public static zenvatroAppInfo m_ai = null;
 		public static string CanUpdUser = "";
 
-		public string[][] UpdatePaths;
+		public static string[][] UpdatePaths;
 		public Mutex RecMailLogMutec = new Mutex(false,"SendMailLog");
 		public string m_eco = "";
 		public string m_etable = "";
@@ -3686,7 +3686,9 @@ namespace valroVex {
 				XmlTableInfo xti = GetXmlTableInfo(co,table);
 				if (xti != null) {
 					xti.m_updlst.Clear();
+					xti.m_addlst.Clear();
 				}
+				UpdatePaths = null;
 			}
 		}
 
@@ -4376,7 +4378,7 @@ namespace valroVex {
 		}
 
 		public ArrayList GetKeyDatas(string title,byte[] rb) {
-			PatReki pr = new PatReki("G:\\LANTEVIO_app\\solviVex\\solviVex\\bin\\Debug\\PatDocReki.xml");
+			PatReki pr = new PatReki(m_dir + "\\PatDocReki.xml");
 			Encoding enc = Encoding.GetEncoding("SHIFT-JIS");
 			MemoryStream ms = new MemoryStream(rb);
 			StreamReader sr = new StreamReader(ms,enc);
@@ -4598,6 +4600,7 @@ namespace valroVex {
 		}
 
 		public void WriteUserProfileInt(string login,string sec,string param,int val) {
+			Directory.CreateDirectory(m_dir + "\\Users\\" + login);
 			Profile pf = new Profile(m_dir + "\\Users\\" + login,"UserProfile");
 			pf.WriteProfileInt(sec,param,val);
 			pf.SaveProfile();
@@ -4664,6 +4667,7 @@ namespace valroVex {
 				for (int i = 0;i < users.Count;i++) {
 					SaveRecMailLogByUser((string)users[i],subject,body,to,from,cc,tfname,docs);
 				}
+				ret = true;
 			} catch {
 			}
 			RecMailLogMutec.ReleaseMutex();
