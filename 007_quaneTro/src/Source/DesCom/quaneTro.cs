@@ -1691,7 +1691,7 @@ namespace quaneTro
 					txtpos.ms = ws.GetStream();
 					ret.Add(txtpos);
 				}
-				string fid = ftitle;
+				string fid = m_ftitle;
 				if (fid.Length > 8)
 				{
 					fid = fid.Substring(2);
@@ -4443,11 +4443,11 @@ namespace quaneTro
 						string emi = m_su.GetTagValue(sgml, "ID");
 						if (m_flow != "")
 						{
-							ws.Write("<img src=\"ShowImage.aspx?dat=" + ftitle + ".img&amp;id=" + emi + "\" id=\"" + emi + "\"/>");
+							ws.Write("<img src=\"ShowImage.aspx?dat=" + m_ftitle + ".img&amp;id=" + emi + "\" id=\"" + emi + "\"/>");
 						}
 						else
 						{
-							ws.Write("<img src=\"ShowImage.aspx?dat=" + ftitle + ".img&amp;id=" + emi + "\" id=\"" + emi + "\"/>");
+							ws.Write("<img src=\"ShowImage.aspx?dat=" + m_ftitle + ".img&amp;id=" + emi + "\" id=\"" + emi + "\"/>");
 						}
 					}
 					else if (conar[0] == "GAI")
