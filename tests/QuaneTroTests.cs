@@ -21,6 +21,178 @@ namespace Tests
 			return new PatReki(AppDomain.CurrentDomain.BaseDirectory + "\\PatDocReki.xml");
 		}
 
+		// 1 ビット BMP (白 = 1, 黒 = 0): 左上に黒い四角
+		static byte[] MakeBmp(int w, int h)
+		{
+			int stride = ((w + 31) / 32) * 4;
+			byte[] bmp = new byte[62 + stride * h];
+			ByteFunc.SetString("BM", bmp, 0, 2);
+			ByteFunc.SetInt(bmp.Length, bmp, 2);
+			ByteFunc.SetInt(62, bmp, 10);
+			ByteFunc.SetInt(40, bmp, 14);
+			ByteFunc.SetInt(w, bmp, 18);
+			ByteFunc.SetInt(h, bmp, 22);
+			ByteFunc.SetShort(1, bmp, 26);
+			ByteFunc.SetShort(1, bmp, 28);
+			ByteFunc.SetInt(stride * h, bmp, 34);
+			bmp[58] = 255; bmp[59] = 255; bmp[60] = 255;
+			for (int i = 62; i < bmp.Length; i++) bmp[i] = 255;
+			for (int y = 2; y < 10; y++)
+			{
+				int row = 62 + (h - 1 - y) * stride;
+				bmp[row + 1] = 0; bmp[row + 2] = 0x0F;
+			}
+			return bmp;
+		}
+
+		// ガゼット TIFF の IFD (MMR 1 枚)
+		static TiffItem NewTiffItem()
+		{
+			TiffItem ti = new TiffItem();
+			int[][] tags = { new int[] { 254, 4, 0 }, new int[] { 256, 4, 0 }, new int[] { 257, 4, 0 }, new int[] { 258, 3, 1 }, new int[] { 259, 3, 4 }, new int[] { 262, 3, 0 },
+				new int[] { 266, 3, 1 }, new int[] { 273, 4, 0 }, new int[] { 278, 4, 0 }, new int[] { 279, 4, 0 }, new int[] { 282, 5, 0 }, new int[] { 283, 5, 0 } };
+			foreach (int[] t in tags)
+			{
+				TiffId tid = new TiffId();
+				tid.id = t[0]; tid.type = t[1]; tid.attr = 1; tid.val = t[2];
+				ti.idar.Add(tid);
+			}
+			return ti;
+		}
+
+		static byte[] MakeTiff(byte[] mmr, int w, int h)
+		{
+			ImgFile img = new ImgFile();
+			img.AddTiffItem(NewTiffItem(), mmr, 4, w, h, 0);
+			return img.SaveMemory().ToArray();
+		}
+
+		[Fact]
+		public void ImagesBmpMmrTiffGifRoundTrip()
+		{
+			ImgUtil iu = new ImgUtil();
+			byte[] bmp = MakeBmp(64, 16);
+			int[] wh = new int[2];
+			byte[] mmr = iu.ConvImage(bmp, iu.BM, iu.MR, wh, 1);
+			Assert.Equal("MR", Encoding.ASCII.GetString(mmr, 0, 2));
+			Assert.Equal(64, wh[0]);
+			Assert.Equal(16, wh[1]);
+
+			byte[] tif = MakeTiff(mmr, 64, 16);
+			Assert.Equal("II", Encoding.ASCII.GetString(tif, 0, 2));
+			MemoryStream ms = new MemoryStream(tif);
+			ImgFile img = new ImgFile();
+			img.m_datalen = tif.Length;
+			Assert.True(img.Open(ms, img.TIFF));
+			TiffItem ti = img.GetTiffItem(0);
+			Assert.NotNull(ti);
+			Assert.Equal(64, ti.GetValue(TiffItem.Pw));
+			Assert.Equal(4, ti.GetValue(TiffItem.Pcompress));
+			byte[] mr2 = img.GetTiffData(ms, ti);
+
+			int[] wh2 = new int[2];
+			byte[] back = iu.ConvImage(mr2, iu.MR, iu.BM, wh2, 1);
+			Assert.Equal("BM", Encoding.ASCII.GetString(back, 0, 2));
+			Assert.Equal(64, wh2[0]);
+			for (int i = 62; i < bmp.Length; i++)
+			{
+				Assert.Equal(bmp[i], back[i]);
+			}
+
+			byte[] gif = iu.ConvImage(bmp, iu.BM, iu.GIF, wh2, 1);
+			Assert.Equal("GIF8", Encoding.ASCII.GetString(gif, 0, 4));
+			using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(new MemoryStream(gif)))
+			{
+				Assert.Equal(64, b.Width);
+				Assert.Equal(16, b.Height);
+				Assert.Equal(0, b.GetPixel(10, 5).R);
+				Assert.Equal(255, b.GetPixel(40, 5).R);
+			}
+		}
+
+		// 公報 1 件を DVD の形 (DOCUMENT\A\04123456.doc: ヘッダ 12 バイト + TXT + IMG + POS) で作る
+		static string MakeGazetteDoc(string dn)
+		{
+			Encoding euc = Encoding.GetEncoding("EUC-JP");
+			string[][] sdos = {
+				new string[] { "BIJ", "<SDO BIJ>【公開番号】特開2004-123456\r\n【発明の名称】印刷装置\r\n" },
+				new string[] { "ABJ", "<SDO ABJ><TXF>【要約】\r\n【課題】紙送りを速くする<SB>2</SB>。</TXF><EMI ID=1 WI=16.0 HE=4.0>" },
+				new string[] { "CLJ", "<SDO CLJ>【請求項1】紙を送る装置。\r\n" } };
+			MemoryStream txt = new MemoryStream();
+			MemoryStream pos = new MemoryStream();
+			byte[] rec = new byte[14];
+			foreach (string[] sd in sdos)
+			{
+				ByteFunc.SetString("SDO", rec, 0, 4, 0x20);
+				ByteFunc.SetString(sd[0], rec, 4, 6, 0x20);
+				ByteFunc.SetInt((int)txt.Length, rec, 10);
+				pos.Write(rec, 0, 14);
+				byte[] b = euc.GetBytes(sd[1]);
+				txt.Write(b, 0, b.Length);
+			}
+			ImgUtil iu = new ImgUtil();
+			byte[] mmr = iu.ConvImage(MakeBmp(64, 16), iu.BM, iu.MR, new int[2], 1);
+			byte[] tif = MakeTiff(mmr, 64, 16);
+			byte[] head = new byte[12];
+			ByteFunc.SetInt((int)txt.Length, head, 0);
+			ByteFunc.SetInt(tif.Length, head, 4);
+			ByteFunc.SetInt((int)pos.Length, head, 8);
+			Directory.CreateDirectory(dn + "/DOCUMENT/A");
+			using (FileStream fs = new FileStream(dn + "/DOCUMENT/A/04123456.doc", FileMode.Create))
+			{
+				fs.Write(head, 0, 12);
+				txt.WriteTo(fs);
+				fs.Write(tif, 0, tif.Length);
+				pos.WriteTo(fs);
+			}
+			return dn + "\\DOCUMENT\\A\\04123456";
+		}
+
+		[Fact]
+		public void GazetteDocumentReadsTextImagesAndAbstractLayout()
+		{
+			string dn = NewDir();
+			string path = MakeGazetteDoc(dn);
+			PatReki pr = LoadReki();
+			ixriTecDoc docs = new ixriTecDoc();
+			Assert.True(docs.Open(pr, path));
+			Assert.Equal("a", docs.m_ks);
+			Assert.Equal("特開2004-123456", docs.m_pndocnumber);
+			docs.SetSgml(-1, null, null, null, null, -1);
+
+			string err = "";
+			string[] txts = docs.GetText(new string[] { "BIJ", "CLJ" }, -1, -1, ref err);
+			Assert.StartsWith("【公開番号】特開2004-123456", txts[0]);
+			Assert.Equal("【請求項1】紙を送る装置。\r\n", txts[1]);
+			string abj = docs.GetSdoText(new string[] { "ABJ" }, -1, -1, ref err);
+			Assert.Contains("【課題】紙送りを速くする<sub>2</sub>。", abj);
+			Assert.Contains("ShowImage.aspx?dat=04123456.img&amp;id=1\"", abj);
+
+			ixriTecDoc.DocSdoInfo dsi = docs.GetDocSdoInfo(new string[] { "ABJ" });
+			ixriTecDoc.DocSdoRec dsr = (ixriTecDoc.DocSdoRec)dsi.Sdos[0];
+			ixriTecDoc.DocSdoItem emi = (ixriTecDoc.DocSdoItem)dsr.Items[1];
+			Assert.Equal("EMI", emi.Type);
+			Assert.Equal(64, emi.Pw);
+			Assert.Equal(4, emi.Pcompress);
+
+			TiffItem ti = docs.GetTiffItem(1);
+			ImgUtil iu = new ImgUtil();
+			byte[] bmp = iu.ConvImage(docs.GetTiffData(ti), iu.MR, iu.BM, new int[2], 1);
+			Assert.Equal(MakeBmp(64, 16), bmp);
+
+			// 抄録レイアウト (velviLix が書く形)
+			File.WriteAllText(dn + "/layout.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><top><Layout><Div>3</Div><Items>"
+				+ "<Item><Type>BIJ</Type><Title>【公開番号】</Title><DelTitle>true</DelTitle><X>10</X><Y>10</Y></Item>"
+				+ "<Item><Type>Image</Type><X>10</X><Y>300</Y></Item></Items></Layout></top>");
+			SyourokuInfo si = new SyourokuInfo(dn + "\\layout.xml");
+			Assert.Equal((2970 - 150 - 120) / 3, si.m_LayHeight);
+			string[] bij = docs.GetText(new string[] { "BIJ" }, -1, -1, ref err);
+			ArrayList lay = si.GetLayoutData(docs, si.GetKsItems("A"), bij[0], "", "", "", "", 0, 0);
+			Assert.Equal("特開2004-123456", ((SyourokuInfo.SyourokuItem)lay[0]).Text);
+			Assert.Equal(64, ((SyourokuInfo.SyourokuItem)lay[1]).Pw);
+			docs.Close();
+		}
+
 		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
