@@ -193,6 +193,62 @@ namespace Tests
 			docs.Close();
 		}
 
+		static ArrayList Bits(byte[] map)
+		{
+			ArrayList ar = new ArrayList();
+			ByteFunc bf = new ByteFunc();
+			for (int i = 0; i < map.Length * 8; i++)
+			{
+				if (bf.bm_qus(map, i) == 1) ar.Add(i);
+			}
+			return ar;
+		}
+
+		[Fact]
+		public void SearchKeyTableWildcardsAndLogic()
+		{
+			// キー → 文書番号 (連続番号は範囲にまとまる)
+			HTable ht = new HTable();
+			ht.HTableAddMPosArray("特許", 3);
+			ht.HTableAddMPosArray("特許", 4);
+			ht.HTableAddMPosArray("特許", 5);
+			ht.HTableAddMPosArray("特開", 9);
+			ht.HTableAddMPosArray("実用", 2);
+			ht.HTableAddMPosArray("実用", 9);
+			ArrayList pos = ht.GetHsKeyObject("特許");
+			Assert.Single(pos);
+			Assert.Equal(new int[] { 3, 5 }, (int[])pos[0]);
+			Assert.Equal("特許", ht.GetKeyValue(HTable.MAX));
+
+			// ワイルドカード
+			Regcmp reg = new Regcmp();
+			Assert.Equal(0, reg.miRegcmp("特?", "特開"));
+			Assert.NotEqual(0, reg.miRegcmp("特?", "実用"));
+			Assert.Equal(0, reg.miRegcmp("*用", "実用"));
+			Assert.Equal(new ArrayList { 3, 4, 5, 9 }, Bits(ht.Kensaku("特*", 16)));
+			Assert.Equal(new ArrayList { 2, 9 }, Bits(ht.Kensaku("実用", 16)));
+
+			// 論理式 "0*(1+2)" を GXdb と同じく ByteFunc のビット演算で
+			ByteFunc bf = new ByteFunc();
+			myCalcRonri cr = new myCalcRonri("0*(1+2)");
+			cr.CalcAnd += delegate (object o1, object o2) { bf.bm_and((byte[])o1, (byte[])o2, 0); };
+			cr.CalcOr += delegate (object o1, object o2) { bf.bm_or((byte[])o1, (byte[])o2, 0); };
+			cr.SetObject(0, ht.Kensaku("実用", 16));
+			cr.SetObject(1, ht.Kensaku("特開", 16));
+			cr.SetObject(2, ht.Kensaku("特許", 16));
+			byte[] map = (byte[])cr.GoCalc();
+			Assert.Equal(new ArrayList { 9 }, Bits(map));
+
+			// BmFunc (キー文書のビットマップ)
+			BmFunc b1 = new BmFunc();
+			b1.Set(1); b1.Set(10); b1.Set(17);
+			BmFunc b2 = new BmFunc();
+			b2.Set(10); b2.Set(17); b2.Set(40);
+			b1.And(b2);
+			Assert.Equal(new ArrayList { 10, 17 }, b1.GetIntArray());
+			Assert.Equal(2, b1.Count());
+		}
+
 		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
