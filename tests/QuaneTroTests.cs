@@ -250,6 +250,65 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ProfileSavesValuesAndWindowLayoutsAndReadsThemBack()
+		{
+			string dn = NewDir();
+			File.WriteAllText(dn + "/PatlWindowInfo.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><top><Windows>"
+				+ "<Window><Name>Lay3Form</Name><Title>抄録レイアウト</Title><MaximizeBox>true</MaximizeBox></Window></Windows></top>");
+			Profile pf = new Profile(dn, "velviLix", "PatlWindowInfo");
+			pf.WriteProfileString("Print", "Printer", "プリンタ1");
+			pf.WriteProfileInt("Print", "Copies", 3);
+			pf.WriteProfileBool("Print", "Color", true);
+			pf.WriteProfileStrings("History", "Files", new string[] { "a.xml", "b.xml" });
+			using (System.Windows.Forms.Form f = new System.Windows.Forms.Form())
+			{
+				f.Name = "Lay3Form";
+				f.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+				f.SetBounds(40, 30, 500, 400);
+				System.Windows.Forms.ListView lv = new System.Windows.Forms.ListView();
+				lv.Columns.Add("番号", 120);
+				lv.Columns.Add("名称", 200);
+				System.Windows.Forms.SplitContainer sc = new System.Windows.Forms.SplitContainer();
+				sc.SetBounds(0, 0, 400, 300);
+				sc.SplitterDistance = 150;
+				f.Controls.Add(lv);
+				f.Controls.Add(sc);
+				pf.SaveWindowRec(f, "Lay3Form");
+				pf.SaveListViewColumn(lv, "List1");
+				pf.SaveSplitContainer(sc, "Lay3Form");
+			}
+			pf.SaveProfile();
+			Assert.True(File.Exists(dn + "/velviLix.xml"));
+
+			Profile pf2 = new Profile(dn, "velviLix", "PatlWindowInfo");
+			Assert.Equal("プリンタ1", pf2.GetProfileString("Print", "Printer", ""));
+			Assert.Equal(3, pf2.GetProfileInt("Print", "Copies", 0));
+			Assert.True(pf2.GetProfileBool("Print", "Color", false));
+			Assert.Equal(7, pf2.GetProfileInt("Print", "None", 7));
+			Assert.Equal(new string[] { "a.xml", "b.xml" }, pf2.GetProfileStrings("History", "Files"));
+			using (System.Windows.Forms.Form f = new System.Windows.Forms.Form())
+			{
+				f.Name = "Lay3Form";
+				System.Windows.Forms.ListView lv = new System.Windows.Forms.ListView();
+				lv.Columns.Add("番号", 50);
+				lv.Columns.Add("名称", 50);
+				System.Windows.Forms.SplitContainer sc = new System.Windows.Forms.SplitContainer();
+				f.Controls.Add(lv);
+				f.Controls.Add(sc);
+				pf2.OpenWindowRec(f, "Lay3Form");
+				pf2.OpenListViewColumn(lv, "List1");
+				pf2.OpenSplitContainer(sc, "Lay3Form");
+				Assert.Equal(new System.Drawing.Rectangle(40, 30, 500, 400), f.Bounds);
+				Assert.Equal("抄録レイアウト", f.Text);
+				Assert.True(f.MaximizeBox);
+				Assert.False(f.MinimizeBox);
+				Assert.Equal(120, lv.Columns[0].Width);
+				Assert.Equal(200, lv.Columns[1].Width);
+				Assert.Equal(150, sc.SplitterDistance);
+			}
+		}
+
+		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
 			PatReki pr = LoadReki();
