@@ -308,6 +308,103 @@ namespace Tests
 			}
 		}
 
+		// テスト用の小さな SMTP/POP3 相手 (127.0.0.1, 1 接続ずつ)
+		class MailPeer
+		{
+			public string Stored = "";
+			public ArrayList Log = new ArrayList();
+
+			public System.Threading.Thread Serve(int port, bool pop)
+			{
+				System.Net.Sockets.TcpListener ls = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+				ls.Start();
+				System.Threading.Thread th = new System.Threading.Thread(delegate ()
+				{
+					using (System.Net.Sockets.TcpClient c = ls.AcceptTcpClient())
+					{
+						ls.Stop();
+						StreamReader r = new StreamReader(c.GetStream(), Encoding.ASCII);
+						StreamWriter w = new StreamWriter(c.GetStream(), Encoding.ASCII);
+						w.AutoFlush = true;
+						w.Write(pop ? "+OK POP3 ready <1896.697170952@localhost>\r\n" : "220 localhost ESMTP\r\n");
+						string line;
+						while ((line = r.ReadLine()) != null)
+						{
+							Log.Add(line);
+							string cmd = line.Split(' ')[0].ToUpper();
+							if (cmd == "QUIT") { w.Write(pop ? "+OK\r\n" : "221 bye\r\n"); break; }
+							if (pop)
+							{
+								if (cmd == "APOP") w.Write("+OK\r\n");
+								else if (cmd == "UIDL") w.Write("+OK\r\n1 uid0001\r\n.\r\n");
+								else if (cmd == "LIST") w.Write("+OK\r\n1 " + Stored.Length + "\r\n.\r\n");
+								else if (cmd == "RETR") w.Write("+OK\r\n" + Stored + ".\r\n");
+								else if (cmd == "DELE") w.Write("+OK\r\n");
+								else w.Write("-ERR\r\n");
+							}
+							else
+							{
+								if (cmd == "EHLO") w.Write("250-localhost\r\n250 AUTH PLAIN\r\n");
+								else if (cmd == "AUTH") w.Write("235 ok\r\n");
+								else if (cmd == "DATA")
+								{
+									w.Write("354 go\r\n");
+									StringBuilder sb = new StringBuilder();
+									while ((line = r.ReadLine()) != null && line != ".") sb.Append(line + "\r\n");
+									Stored = sb.ToString();
+									w.Write("250 queued\r\n");
+								}
+								else w.Write("250 ok\r\n");
+							}
+						}
+					}
+				});
+				th.Start();
+				return th;
+			}
+		}
+
+		[Fact]
+		public void MailSendsBySmtpAndReceivesByPop3()
+		{
+			MailPeer peer = new MailPeer();
+			System.Threading.Thread th = peer.Serve(29650, false);
+			MailFile mf = new MailFile();
+			ArrayList afiles = new ArrayList();
+			MailFile.TempFileRec tf = new MailFile.TempFileRec();
+			tf.fname = "list.csv";
+			tf.tdat = Encoding.ASCII.GetBytes("1,2,3");
+			afiles.Add(tf);
+			string sdata = mf.MakeSendMailData("to@example.jp", "from@example.jp", "特許の通知", "", "",
+				"公報が届きました。", afiles, "", "1", 0, "quaneTro");
+			Assert.Equal(0, mf.SendMail("127.0.0.1", 29650, "user", "pass", 0, "to@example.jp", "from@example.jp", sdata));
+			th.Join(10000);
+			Assert.Contains("AUTH PLAIN " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user\0user\0pass")), peer.Log.ToArray());
+			Assert.Contains("RCPT TO: <to@example.jp>", peer.Log.ToArray());
+			Assert.Contains("Content-Type: multipart/mixed;", peer.Stored);
+
+			peer.Log.Clear();
+			th = peer.Serve(29651, true);
+			MailFile pop = new MailFile();
+			Assert.Equal(0, pop.Open("127.0.0.1", 29651, "user", "pass", MailFile.POP, 0));
+			ArrayList infos = pop.GetMailInfo();
+			MailFile.MailInfo mi = (MailFile.MailInfo)infos[0];
+			Assert.Equal("uid0001", mi.m_messageid);
+			Assert.Equal(peer.Stored.Length, mi.m_size);
+			Assert.Equal(0, pop.ReadAllMail(mi));
+			Assert.True(pop.DeleteMail(mi));
+			pop.Close();
+			th.Join(10000);
+			Assert.Equal("APOP user " + pop.ConvertMD5("<1896.697170952@localhost>pass"), peer.Log[0]);
+
+			MailFile.RecMail rm = new MailFile.RecMail(pop.ConvertMailMessage(mi.m_buf));
+			Assert.Equal("特許の通知", rm.subject);
+			Assert.Contains("公報が届きました。", rm.body);
+			Assert.Single(rm.tar);
+			Assert.Equal("list.csv", ((MailFile.TempFileRec)rm.tar[0]).fname);
+			Assert.Equal("1,2,3", Encoding.ASCII.GetString(((MailFile.TempFileRec)rm.tar[0]).tdat));
+		}
+
 		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
