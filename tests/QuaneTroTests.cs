@@ -405,6 +405,51 @@ namespace Tests
 			Assert.Equal("1,2,3", Encoding.ASCII.GetString(((MailFile.TempFileRec)rm.tar[0]).tdat));
 		}
 
+		static CalendarUtil.CalendarDayInfo FindDay(CalendarUtil.CalendarMonthInfo cm, int day)
+		{
+			foreach (CalendarUtil.CalendarWeekInfo w in cm.Weeks)
+			{
+				foreach (CalendarUtil.CalendarDayInfo d in w.Days)
+				{
+					if (d.Day == day) return d;
+				}
+			}
+			return null;
+		}
+
+		[Fact]
+		public void CalendarMonthsWeeksAndHolidaysFromXml()
+		{
+			string dn = NewDir();
+			File.WriteAllText(dn + "/national.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><top><years><year><from>2007</from><to>2099</to>"
+				+ "<laws><law>2</law><law>3</law></laws><nationals>"
+				+ "<national><month>1</month><type>0</type><date>01</date><title>元日</title></national>"
+				+ "<national><month>1</month><type>1</type><week>2</week><day>1</day><title>成人の日</title></national>"
+				+ "<national><month>3</month><type>2</type><calc>(20.8431+0.242194*(#year#-1980)-(#year#-1980)%4)%1</calc><title>春分の日</title></national>"
+				+ "<national><month>5</month><type>0</type><date>03</date><title>憲法記念日</title></national>"
+				+ "<national><month>5</month><type>0</type><date>05</date><title>こどもの日</title></national>"
+				+ "</nationals></year></years></top>");
+			CalendarUtil cu = new CalendarUtil(dn + "\\national.xml");
+
+			CalendarUtil.CalendarMonthInfo may = cu.GetMonthInfo("20240501");
+			Assert.Equal(5, may.Weeks.Count);
+			Assert.Equal(1, may.Weeks[0].Days[3].Day);	// 2024/5/1 は水曜
+			Assert.Equal(-1, may.Weeks[0].Days[2].Day);
+			Assert.Equal("憲法記念日", FindDay(may, 3).Title);
+			Assert.Equal(2, FindDay(may, 3).DayType);
+			Assert.Equal("国民の休日", FindDay(may, 4).Title);	// 祝日に挟まれた土曜
+			Assert.Equal(1, FindDay(may, 11).DayType);	// 土曜
+			Assert.Equal(2, FindDay(may, 5).DayType);	// 日曜の祝日
+			Assert.Equal("振替え休日", FindDay(may, 6).Title);
+			Assert.Equal(4, FindDay(may, 6).DayType);
+			Assert.Equal(0, FindDay(may, 12).DayType);	// 日曜
+			Assert.Equal(-1, FindDay(may, 7).DayType);
+
+			Assert.Equal("成人の日", FindDay(cu.GetMonthInfo("20240115"), 8).Title);
+			Assert.Equal("春分の日", FindDay(cu.GetMonthInfo("20240301"), 20).Title);
+			Assert.Equal("20240301", cu.AddDayDate("20240228", 2));
+		}
+
 		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
