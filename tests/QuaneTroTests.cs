@@ -451,6 +451,83 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ProcessRunsProgramsAndReadsTheirOutput()
+		{
+			ProcUtil pu = new ProcUtil();
+			// コマンド行は空白で区切り、"..." は一つの引数
+			Assert.Equal(0, pu.ExeProcess("/bin/echo \"JP 2004\" 123456", pu.PWAIT | pu.PSOUT));
+			Assert.Equal("JP 2004 123456\n", pu.m_stdout);
+			string dn = NewDir();
+			Assert.Equal(0, pu.ExeProcess("/bin/pwd", "", dn, pu.PWAIT | pu.PSOUT));
+			Assert.Equal(new DirectoryInfo(dn).FullName + "\n", pu.m_stdout);
+			// 標準エラーは区切り線の後に
+			Assert.Equal(0, pu.ExeProcess("/bin/ls", dn + "/none", "", pu.PWAIT | pu.PSOUT));
+			Assert.Contains("------------\r\n", pu.m_stdout);
+			Assert.Equal(-1, pu.ExeProcess(dn + "/none.exe", pu.PWAIT));
+		}
+
+		[Fact]
+		public void BytesStringsXmlShiftJisRoundTrips()
+		{
+			Encoding sjis = Encoding.GetEncoding(932);
+			Encoding euc = Encoding.GetEncoding("EUC-JP");
+			// 固定長レコード (Shift-JIS, 空白詰め)
+			byte[] rec = new byte[20];
+			ByteFunc.SetString("特許公報", rec, 0, 10, 0x20);
+			ByteFunc.SetInt(123456, rec, 10);
+			Assert.Equal("特許公報  ", ByteFunc.SubString(rec, 0, 10));
+			Assert.Equal(123456, ByteFunc.SubInt(rec, 10));
+			Assert.Equal(0, ByteFunc.Strcmp(ByteFunc.SubByte(rec, 0, 8), "特許公報"));
+			Assert.True(ByteFunc.Strcmp(ByteFunc.SubByte(rec, 0, 8), "特開") > 0);
+			ByteFunc bf = new ByteFunc();
+			byte[] org = sjis.GetBytes("公開特許公報公開特許公報公開特許公報");
+			Assert.Equal(org, bf.DeCompress(bf.Compress(org), org.Length));
+
+			// SJIS <-> EUC
+			StringUtil su = new StringUtil();
+			byte[] e = su.ConvJab("平成16年　特開<B>", su.CJ_SJIS_EUC);
+			Assert.Equal(euc.GetBytes("平成16年　特開<B>"), e);
+			Assert.Equal("平成16年　特開<B>", su.ConvJa(e, su.CJ_EUC_SJIS));
+			Assert.Equal("平成16年", su.ToHankaku("平成１６年", 0));
+			Assert.Equal("１６", su.ToBaikaku("16", 0));
+			Assert.Equal("2004", su.GetTagValue("<DOC no=\"2004\" ks=A>", "no"));
+			Assert.Equal("A>", su.GetTagValue("<DOC no=\"2004\" ks=A>", "ks"));
+			string mime = su.ToMimeString("特許の通知", "iso-2022-jp");
+			Assert.StartsWith("=?iso-2022-jp?b?", mime.ToLower());
+			Assert.Equal("特許の通知", su.FromMimeString(mime, ""));
+
+			// WsString はバイト数を数える
+			WsString ws = new WsString(WsString.WS_EUC);
+			ws.Write("特許");
+			ws.Write('A');
+			Assert.Equal(5, ws.curPos);
+			Assert.Equal(euc.GetBytes("特許A"), ws.GetBuffer());
+
+			// XmlUtil
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.LoadXml("<top/>");
+			System.Xml.XmlNode top = doc.DocumentElement;
+			XmlUtil.SetInnerText(top, "Doc/Title", "印刷装置");
+			XmlUtil.SetInnerInt(top, "Doc/Page", 12);
+			XmlUtil.SetInnerBool(top, "Doc/Color", true);
+			Assert.Equal("印刷装置", XmlUtil.GetInnerText(top, "Doc/Title", ""));
+			Assert.Equal(12, XmlUtil.GetInnerInt(top, "Doc/Page", -1));
+			Assert.True(XmlUtil.GetInnerBool(top, "Doc/Color", false));
+			Assert.Equal(-1, XmlUtil.GetInnerInt(top, "Doc/None", -1));
+			string dn = NewDir();
+			File.WriteAllText(dn + "/t.xsl", "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:output method=\"text\"/>"
+				+ "<xsl:template match=\"/\">[<xsl:value-of select=\"top/Doc/Title\"/>]</xsl:template></xsl:stylesheet>");
+			Assert.Contains("[印刷装置]", XmlUtil.TransForm(doc.OuterXml, dn + "\\t.xsl"));
+
+			// ByteFile, CalcUtil
+			File.WriteAllBytes(dn + "/b.dat", org);
+			Assert.Equal(org, new ByteFile().ReadFile(dn + "\\b.dat"));
+			Assert.Null(new ByteFile().ReadFile(dn + "\\none.dat"));
+			Assert.Equal("14", new CalcUtil().mCalc("2+3*4"));
+			Assert.Equal("7", new CalcUtil().mCalc("(20-5)%2"));
+		}
+
+		[Fact]
 		public void PatRekiConvertsEraDatesNumbersAndKinds()
 		{
 			PatReki pr = LoadReki();
