@@ -9,7 +9,7 @@ namespace valroVex
         public ArrayList rpar = new ArrayList();
         private string kss = "";
 		public int m_error;
-        public int kno = 1;
+        public int kno = 0;
         public void AddKenDat(char ss)
         {
             if (kss != "")
@@ -62,7 +62,7 @@ namespace valroVex
 
             ronri = "";
             kss = "";
-            kno = 1;
+            kno = 0;
 
             for (int i = 0; i < cs.Length; i++)
             {

@@ -2739,7 +2739,7 @@ namespace valroVex
 	public void SetDatasByMainInfo(string [] row, MainInfo mi, string [][] paths)
 	{
 	    for (int i=0;i<paths.Length && i<row.Length;i++) {
-		row[i] = mi.GetItemData(new string [] {paths[i][0]});
+		row[i] = mi.GetItemData(new string [] {paths[i][0].Substring(paths[i][0].LastIndexOf('.')+1)});
 	    }
 	}
 	public string [][] GetDatasByMap(string [][] paths, ArrayList ksar)
