@@ -50,6 +50,8 @@ namespace Tests
 			valroVex.OpenDbInfo odi2 = gt2.GetDbInfoByTable(dblst2, "C1", "t1");
 			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "鈴木", sht)[4]);
 			Assert.Equal(0, odi2.m_xdb.GetId("k1", "山田"));
+			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 鈴木", sht, null);
+			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
 		}
 
 		static valroVex.MainInfo CdDoc(string pn, string an, string title, string pa)
