@@ -1,7 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Xml;
 using Xunit;
 
 namespace Tests
@@ -150,6 +154,336 @@ namespace Tests
 
 			string[][] rows = pc.GetDatasByMap(pc.GetPathInfo("cd", new string[] { "AN", "Title" }, 0), pc.Kensaku("AN", "2003-012345"));
 			Assert.Equal(new string[] { "2003-012345", "検索装置" }, rows[0]);
+		}
+
+		[Fact]
+		public void BrariMexDBReadsMapFoldersAndRanksCodes()
+		{
+			string dn = NewDir("mex");
+			Directory.CreateDirectory(Path.Combine(dn, "idx"));
+			Directory.CreateDirectory(Path.Combine(dn, "zindex"));
+			File.WriteAllBytes(Path.Combine(dn, "idx", "cd-0.map"), new byte[1]);
+			File.WriteAllBytes(Path.Combine(dn, "idx", "cd-1.map"), new byte[1]);
+			valroVex.brariMexDB gdb = new valroVex.brariMexDB(dn, "idx");
+			Assert.Equal(new int[] { 0, 1 }, gdb.m_cdno);
+			File.WriteAllBytes(Path.Combine(dn, "zindex", "cd-0-0.idx"), new byte[1]);
+			File.WriteAllBytes(Path.Combine(dn, "zindex", "cd-0-1.idx"), new byte[1]);
+			Assert.Equal(1, new valroVex.brariMexDB(dn, "zindex").m_lvl);
+			Assert.Equal(0, gdb.CheckPressType(Path.Combine(dn, "zindex", "cd-0-0"), -1));
+			Assert.Equal(-1, gdb.CheckPressType(Path.Combine(dn, "zindex", "cd-0-9"), -1));
+
+			gdb.Initdsys(Path.Combine(dn, "idx"), 17);
+			Assert.Equal(3, new FileInfo(Path.Combine(dn, "idx", "dsys.idx")).Length);
+			Assert.Equal(new int[] { 4, 9 }, gdb.MakeMapPos(new string[][] { new string[] { "10", "", "1" }, new string[] { "5", "", "0" } }));
+
+			// a two-letter word gives its letters and, between them, the pair code
+			valroVex.PpCode pc = new valroVex.PpCode("AB");
+			int mp = -1, mpos = 0;
+			ArrayList codes = new ArrayList();
+			while (pc.pos != -1)
+			{
+				codes.Add(gdb.GetTPCode(pc, ref mp, ref mpos));
+			}
+			Assert.Equal(3, codes.Count);
+			Assert.Equal(33, (int)codes[0]);
+			Assert.True((int)codes[1] >= 8200);
+			Assert.Equal(34, (int)codes[2]);
+
+			// the most frequent codes first, then the ranking of key counts
+			quaneTro.HTable ht = new quaneTro.HTable();
+			ht.HTableAddNumObject(3, "100");
+			ht.HTableAddNumObject(9, "200");
+			ht.HTableAddNumObject(5, "300");
+			ArrayList top = gdb.GetTopPcode(ht, 2);
+			Assert.Equal(new object[] { "200", "300" }, top.ToArray());
+			ArrayList ranks = new ArrayList();
+			foreach (string key in new string[] { "特許", "実用", "意匠" })
+			{
+				valroVex.brariMexDB.RKeyValue rk = new valroVex.brariMexDB.RKeyValue();
+				rk.key = key;
+				rk.cnt = key == "実用" ? 7 : 2;
+				ranks.Add(rk);
+			}
+			ranks.Sort(new valroVex.brariMexDB.RKeyValueComparer());
+			Assert.Equal(new string[] { "実用", "意匠" }, gdb.GetTitle(ranks, 2));
+			Assert.Equal(new int[] { 7, 2, 2 }, gdb.GetData(ranks, 5));
+			Assert.Equal(7, gdb.GetRKeyValue(ranks, "実用").cnt);
+		}
+
+		[Fact]
+		public void HZenIndexWritesMapsThatHzFileAndHZenFileSearch()
+		{
+			string dn = NewDir("hz");
+			string[] texts = { "ソフトウエア", "ココアハウス" };
+			valroVex.HZenIndex hi = new valroVex.HZenIndex();
+			hi.m_dn = dn;
+			hi.m_cdno = 0;
+			for (int i = 0; i < texts.Length; i++)
+			{
+				hi.HAddFile(i, texts[i]);
+			}
+			hi.WriteCdJMap();
+
+			// HzFile: the positions of ア in each text
+			valroVex.HzFile hf = new valroVex.HzFile();
+			Assert.True(hf.Open(dn, 0));
+			Assert.Equal(2, hf.m_count);
+			int a = new valroVex.PpCode("ア").ToPCode();
+			valroVex.HzFile.KensakuCodeInfo kci = new valroVex.HzFile.KensakuCodeInfo();
+			kci.m_jbuf = new byte[hf.m_hp[a].m_len];
+			hf.m_fs.Seek(hf.m_hp[a].m_pos, SeekOrigin.Begin);
+			hf.m_fs.Read(kci.m_jbuf, 0, kci.m_jbuf.Length);
+			hf.Close();
+			int max = 0;
+			kci.GetNextPoss(ref max);
+			Assert.Equal(new object[] { 5 }, kci.m_par.ToArray());
+			kci.GetNextPoss(ref max);
+			Assert.Equal(new object[] { 2 }, kci.m_par.ToArray());
+
+			// HZenFile: the maps of both texts written, then words found by their letters in a row
+			valroVex.HZenFile hw = new valroVex.HZenFile();
+			hw.InitHZen(dn);
+			hw.Open(dn, 1);
+			for (int i = 0; i < hi.m_files.Count; i++)
+			{
+				hw.TohMap(i, ((valroVex.HZenIndex.HZenIndexRec)hi.m_files[i]).jmap);
+			}
+			hw.Close();
+			valroVex.HZenFile hr = new valroVex.HZenFile();
+			hr.Open(dn, 0);
+			quaneTro.ByteFunc bf = new quaneTro.ByteFunc();
+			Assert.Equal(new byte[] { 0x01 }, hr.Kensaku(bf, "ウエア", 0, 2));
+			Assert.Equal(new byte[] { 0x02 }, hr.Kensaku(bf, "コア", 0, 2));
+			Assert.Equal(new byte[] { 0x03 }, hr.Kensaku(bf, "ウエア ハウス", 0, 2));
+			Assert.Equal(new byte[] { 0x00 }, hr.Kensaku(bf, "ウエア ハウス", 1, 2));
+			hr.Close();
+		}
+
+		[Fact]
+		public void GMailBuildsSendsAndParsesMail()
+		{
+			valroVex.gMail gm = new valroVex.gMail();
+			valroVex.gMail.TempFileRec tf = new valroVex.gMail.TempFileRec();
+			tf.fname = "memo.txt";
+			tf.tdat = Encoding.ASCII.GetBytes("attached data");
+			ArrayList afiles = new ArrayList();
+			afiles.Add(tf);
+			string sdata = gm.MakeSendMailData("to@example.com", "from@example.com", "特許の件", "", "", "本文です。", afiles, "", "SN1", 0, "valroVex");
+
+			// a small SMTP peer on 127.0.0.1 takes the mail
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 29670);
+			listener.Start();
+			StringBuilder dialog = new StringBuilder();
+			string received = null;
+			Thread peer = new Thread(delegate ()
+			{
+				using (TcpClient c = listener.AcceptTcpClient())
+				{
+					NetworkStream ns = c.GetStream();
+					StreamReader sr = new StreamReader(ns, Encoding.ASCII);
+					StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
+					sw.NewLine = "\r\n";
+					sw.AutoFlush = true;
+					sw.WriteLine("220 peer");
+					string line;
+					while ((line = sr.ReadLine()) != null)
+					{
+						dialog.Append(line).Append('\n');
+						if (line == "DATA")
+						{
+							sw.WriteLine("354 go");
+							StringBuilder body = new StringBuilder();
+							while ((line = sr.ReadLine()) != null && line != ".")
+							{
+								body.Append(line).Append("\r\n");
+							}
+							received = body.Append(".\r\n").ToString();
+							sw.WriteLine("250 queued");
+						}
+						else if (line == "QUIT")
+						{
+							sw.WriteLine("221 bye");
+							break;
+						}
+						else
+						{
+							sw.WriteLine("250 ok");
+						}
+					}
+				}
+			});
+			peer.Start();
+			int rc = gm.SendMail("127.0.0.1", 29670, "", "", "to@example.com", "from@example.com", sdata);
+			peer.Join(10000);
+			listener.Stop();
+			Assert.Equal(0, rc);
+			Assert.Contains("MAIL FROM:from@example.com", dialog.ToString());
+			Assert.Contains("RCPT TO:to@example.com", dialog.ToString());
+
+			// what the peer got parses back: headers, the ISO-2022-JP body and the attachment
+			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
+			Assert.Equal("特許の件", rm.subject);
+			Assert.Equal("from@example.com", rm.from);
+			Assert.Equal("valroVex", rm.mailer);
+			Assert.StartsWith("本文です。", rm.body);
+			Assert.Single(rm.tar);
+			Assert.Equal("memo.txt", ((valroVex.gMail.TempFileRec)rm.tar[0]).fname);
+			Assert.Equal("attached data", Encoding.ASCII.GetString(((valroVex.gMail.TempFileRec)rm.tar[0]).tdat));
+
+			// a Shift_JIS mail in 8 bit
+			byte[] sjis = Encoding.GetEncoding("shift_jis").GetBytes("Subject: plain\r\nContent-Type: text/plain; charset=Shift_JIS\r\nContent-Transfer-Encoding: 8bit\r\n\r\n明細書の本文\r\n.\r\n");
+			valroVex.gMail.RecMail rs = new valroVex.gMail.RecMail(gm.ConvertMailMessage(sjis));
+			Assert.Equal("plain", rs.subject);
+			Assert.Equal("明細書の本文\r\n", rs.body);
+		}
+
+		[Fact]
+		public void GraphUtilReadsGraphItemsAndWritesPdf()
+		{
+			XmlDocument g = new XmlDocument();
+			g.LoadXml("<Graph><Name>出願件数</Name><Type>BarGraph</Type><Style>Horizontal</Style>"
+				+ "<Location><X>100</X><Y>200</Y></Location><Size><Width>800</Width></Size>"
+				+ "<ClassSeriess><ClassSeries><Title>情報</Title><Siki>G06F</Siki></ClassSeries></ClassSeriess>"
+				+ "<Datas><Data><Title>2003</Title><Value>5</Value><Color>Red</Color></Data><Data><Title>2004</Title><Value>8</Value></Data></Datas></Graph>");
+			valroVex.GraphUtil.GraphTagData gt = new valroVex.GraphUtil.GraphTagData(g.DocumentElement);
+			Assert.True(gt.Style);
+			valroVex.GraphUtil.GraphTagData.LocationSize ls = gt.GetXYRWHT();
+			Assert.Equal(100, ls.X);
+			Assert.Equal(200, ls.Y);
+			Assert.Equal(800, ls.Width);
+			Assert.Equal(1600, ls.Height);
+			Assert.Equal(1000, gt.GetXYRWHT("ArcGraph").X);
+			Assert.Equal("G06F", ((valroVex.GraphUtil.ClassSerieInfo)gt.ClassSeries[0]).Siki);
+			Assert.Equal("8", ((valroVex.GraphUtil.GraphItemData)gt.Datas[1]).Value);
+
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<top><Pages><Page><Items>"
+				+ "<Item><Type>Text</Type><Text>GraphTitle</Text><Position><X>100</X><Y>100</Y></Position></Item>"
+				+ "<Item><Type>BarGraph</Type><Style>Vertical</Style><Position><X>200</X><Y>1500</Y></Position><Size><Width>1000</Width><Height>800</Height></Size>"
+				+ "<Datas><Data><Title>2003</Title><Value>5</Value></Data><Data><Title>2004</Title><Value>8</Value></Data></Datas></Item>"
+				+ "</Items></Page></Pages></top>");
+			byte[] pdf = new valroVex.GraphUtil().CreatePdfFileData(doc);
+			string s = Encoding.ASCII.GetString(pdf);
+			Assert.StartsWith("%PDF", s);
+			Assert.Contains("GraphTitle", s);
+			Assert.Contains("%%EOF", s);
+			doc.LoadXml("<top><Environment><FontName>Arial</FontName></Environment><Pages/></top>");
+			Assert.Null(new valroVex.GraphUtil().CreatePdfFileData(doc));
+		}
+
+		[Fact]
+		public void LineFileReadsLinesFromFileBytesAndStream()
+		{
+			string dn = NewDir("lf");
+			string fn = Path.Combine(dn, "a.txt");
+			Encoding sjis = Encoding.GetEncoding("SHIFT-JIS");
+			string text = "一行目\r\n" + new string('x', 3000) + "\r\n\r\n最後";
+			File.WriteAllBytes(fn, sjis.GetBytes(text));
+			string[] want = { "一行目", new string('x', 3000), "", "最後" };
+			valroVex.LineFile lf = new valroVex.LineFile();
+			Assert.True(lf.Open(fn, null));
+			foreach (string w in want)
+			{
+				Assert.Equal(w, lf.ReadLine());
+			}
+			Assert.Null(lf.ReadLine());
+			lf.Close();
+			Assert.False(new valroVex.LineFile().Open(Path.Combine(dn, "none.txt"), null));
+
+			valroVex.LineFile lb = new valroVex.LineFile();
+			lb.Open(sjis.GetBytes("a\nb"), sjis);
+			Assert.Equal("a", lb.ReadLine());
+			Assert.Equal("b", lb.ReadLine());
+			Assert.Null(lb.ReadLine());
+
+			valroVex.LineFile lm = new valroVex.LineFile();
+			lm.Open(new MemoryStream(sjis.GetBytes("p\r\nq\r\n")), sjis);
+			lm.Seek(3, SeekOrigin.Begin);
+			Assert.Equal("q", lm.ReadLine());
+		}
+
+		[Fact]
+		public void ArraysKeepSortedOrderAndMaps()
+		{
+			// MyArray: a sorted string list past its 20-item linear range, inserts and removes
+			valroVex.MyArray ma = new valroVex.MyArray();
+			ma.SetInc(0);
+			string[] keys = new string[30];
+			for (int i = 0; i < keys.Length; i++)
+			{
+				keys[i] = "K" + ((i * 7) % 30).ToString("00");
+				ma.IncAdd(keys[i]);
+			}
+			ma.IncAdd("K05");
+			Assert.Equal(30, ma.GetCount());
+			ArrayList got = new ArrayList();
+			for (object o = ma.GetFirst(); o != null; o = ma.GetNext())
+			{
+				got.Add(o);
+			}
+			Array.Sort(keys, StringComparer.Ordinal);
+			Assert.Equal(keys, (string[])got.ToArray(typeof(string)));
+			ma.RemoveAt(0);
+			Assert.Equal("K01", ma.Get(0));
+			MyArrayInt();
+
+			// SimpleArray: sorted by the Shift_JIS bytes
+			valroVex.SimpleArray sa = new valroVex.SimpleArray();
+			sa.SetInc(0);
+			foreach (string k in new string[] { "特許", "実用", "意匠", "実用" })
+			{
+				sa.IncAdd(k);
+			}
+			Assert.Equal(3, sa.GetCount());
+			Encoding sjis = Encoding.GetEncoding("SHIFT-JIS");
+			for (int i = 1; i < sa.GetCount(); i++)
+			{
+				Assert.True(quaneTro.ByteFunc.Compare(sjis.GetBytes((string)sa.Get(i - 1)), sjis.GetBytes((string)sa.Get(i))) < 0);
+			}
+
+			// ArFunc: sorted ints as bytes
+			valroVex.ArFunc af = new valroVex.ArFunc();
+			Assert.Null(af.GetIntBytes());
+			af.m_ar.Add(300);
+			af.m_ar.Add(2);
+			byte[] ib = af.GetIntBytes();
+			Assert.Equal(2, quaneTro.ByteFunc.SubInt(ib, 0));
+			Assert.Equal(300, quaneTro.ByteFunc.SubInt(ib, 4));
+
+			// JyunMap: positions as steps of 255/254/253 and a rest, read back by HZenFile
+			valroVex.JyunMap jm = new valroVex.JyunMap();
+			jm.Add(3);
+			jm.Add(30000);
+			byte[] map = jm.GetJMap();
+			Assert.Equal(new byte[] { 3, 255, 254, 253, 253, 253, 253, 253, 253, 253, 253, 143 }, map);
+			Assert.Equal(new object[] { 3, 30000 }, new valroVex.HZenFile().GetPosInt(map).ToArray());
+		}
+
+		static void MyArrayInt()
+		{
+			valroVex.MyArray mi = new valroVex.MyArray();
+			mi.SetInc(10);
+			foreach (int n in new int[] { 5, 1, 3 })
+			{
+				mi.IncAdd(n);
+			}
+			Assert.Equal(new object[] { 1, 3, 5 }, new object[] { mi.Get(0), mi.Get(1), mi.Get(2) });
+		}
+
+		[Fact]
+		public void DatRonriParsesSearchExpressions()
+		{
+			valroVex.DatRonri dr = new valroVex.DatRonri("特許  and (装置 or 方法)");
+			Assert.Equal("0*(1+2)", dr.ronri);
+			Assert.Equal(new object[] { "特許", "装置", "方法" }, dr.rpar.ToArray());
+			valroVex.DatRonri sp = new valroVex.DatRonri("特許 装置");
+			Assert.Equal("0+1", sp.ronri);
+		}
+
+		[Fact]
+		public void PcCtrlGetHostName()
+		{
+			Assert.Equal(Dns.GetHostName(), valroVex.PcCtrl.GetHostName());
 		}
 	}
 }

@@ -430,6 +430,7 @@ namespace valroVex
    {
      int yes = 0;
      int eof = 0;
+     int hitcheck = -1;
      while (eof == 0)
      {
        int hitcount = -1;
@@ -438,7 +439,7 @@ namespace valroVex
        for (int i = 0; i < cbar.Count; i++)
        {
          CodeBuf cb = (CodeBuf)cbar[i];
-         if (hitcount != i)
+         if (hitcheck == -1 || hitcheck == i)
          {
            int l = ReadCodeBuf(cb);
            if (l == -1)
@@ -446,21 +447,21 @@ namespace valroVex
              return 0;
            }
            cb.pos += l;
-           if ((cb.pos - i) < hirapos)
+         }
+         if ((cb.pos - i) < hirapos)
+         {
+           hitcount = i;
+           hirapos = cb.pos - i;
+         }
+         if (hitchpos == -1)
+         {
+           hitchpos = cb.pos;
+         }
+         else if (hitchpos != -2)
+         {
+           if (hitchpos != cb.pos - i)
            {
-             hitcount = i;
-             hirapos = cb.pos - i;
-           }
-           if (hitchpos == -1)
-           {
-             hitchpos = cb.pos;
-           }
-           else if (hitchpos != -2)
-           {
-             if (hitchpos != cb.pos - i)
-             {
-               hitchpos = -2;
-             }
+             hitchpos = -2;
            }
          }
        }
@@ -468,6 +469,7 @@ namespace valroVex
        {
          return 1;
        }
+       hitcheck = hitcount;
      }
      return yes;
    }
