@@ -157,6 +157,69 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PCdromWritesDesignCdCsvAndReadsItBack()
+		{
+			string dn = NewDir("dg");
+			string preki = Path.Combine(dn, "PatDocReki.xml");
+			File.WriteAllText(preki, "<top><wrekis><wreki><key>H</key><sname>平</sname><name>平成</name><no>4</no><range>19890108</range></wreki></wrekis></top>");
+
+			valroVex.PCdrom pw = new valroVex.PCdrom(preki);
+			pw.m_pver = 2;
+			pw.hdate = "20030604";
+			pw.cdtype = "D";
+			pw.nban = "001";
+			pw.ban = "000001";
+			valroVex.CdKsInfo cki = new valroVex.CdKsInfo();
+			cki.name = "意匠公報";
+			cki.ename = "Design";
+			cki.ks = "DG";
+			cki.brange = "1234567-1234568";
+			cki.Count = 2;
+			string[] nums = { "1234567", "1234568/1" };
+			for (int i = 0; i < nums.Length; i++)
+			{
+				valroVex.MainInfo mi = CdDoc(nums[i], "2002-00012" + i, i == 0 ? "椅子" : "机", "意匠株式会社");
+				mi.ipc[0] = "C1-11";
+				mi.pd = "2003.06.04";
+				mi.ad = "2002.01.10";
+				mi.file = "123456" + (7 + i);
+				mi.eban = i == 0 ? "" : "_001";
+				cki.contentsar.Add(mi);
+			}
+			valroVex.CdKeyListInfo rn = new valroVex.CdKeyListInfo();
+			rn.name = "登録番号";
+			rn.ename = "Registration Number";
+			rn.lkey = "RN";
+			rn.kid = "RN.IDX";
+			rn.keynum = 2;
+			rn.ht = new quaneTro.HTable();
+			rn.ht.HTableAddObject("1234567", Ptrs(0));
+			rn.ht.HTableAddObject("1234568", Ptrs(1));
+			cki.keyar.Add(rn);
+			pw.ksar.Add(cki);
+			pw.MakeAbstruct(dn, "DVD1", "");
+
+			valroVex.PCdrom pc = new valroVex.PCdrom(preki);
+			Assert.Equal(0, pc.Open(Path.Combine(dn, "DVD1")));
+			Assert.Equal(2, pc.m_pver);
+			Assert.Equal("20030604", pc.hdate);
+			Assert.Equal("D", pc.cdtype);
+			Assert.Equal("001", pc.nban);
+			pc.ReadContents();
+			pc.ReadKeyList();
+			pc.ReadKeyData();
+			ArrayList kms = pc.Kensaku("RN", "1234568", "");
+			Assert.Equal(1, pc.GetCountByKsMapArray(kms));
+			string[][] rows = pc.GetDatasByMap(pc.GetPathInfo("cd", new string[] { "PN", "Title", "PA" }, 0), kms);
+			Assert.Equal(new string[] { "1234568/1", "机", "意匠株式会社" }, rows[0]);
+			valroVex.MainInfo back = (valroVex.MainInfo)((valroVex.CdKsInfo)pc.ksar[0]).contentsar[1];
+			Assert.Equal("1234568", back.file);
+			Assert.Equal("_001", back.eban);
+			Assert.Equal("C1-11", (string)back.ipc[0]);
+			Assert.Equal("2003.06.04", back.pd);
+		}
+
+		[Fact]
 		public void BrariMexDBReadsMapFoldersAndRanksCodes()
 		{
 			string dn = NewDir("mex");

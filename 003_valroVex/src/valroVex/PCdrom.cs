@@ -1325,7 +1325,7 @@ namespace valroVex
 	{
 	    int rcode = 0;
 	    m_dn = dn;
-	    string fname = dn+"\\ABSTRACT.csv";
+	    string fname = dn+"\\ABSTRACT.CSV";
 	    if (File.Exists(fname)) {
 		m_pver = 1;
 		try {
@@ -1674,9 +1674,9 @@ namespace valroVex
 	public MainInfo GetMainInfo(string ks, int mpos)
 	{
 	    MainInfo ret = null;
-	    string fname = m_dn+"\\DOCUMENT\\"+ks+"\\CONTENTS1.csv";
+	    string fname = m_dn+"\\DOCUMENT\\"+ks+"\\CONTENTS1.CSV";
 	    if (!File.Exists(fname)) {
-		fname = m_dn+"\\DOCUMENT\\"+ks+"\\CONTENTS.csv";
+		fname = m_dn+"\\DOCUMENT\\"+ks+"\\CONTENTS.CSV";
 		if (!File.Exists(fname)) {
 		    fname = m_dn+"\\DOCUMENT\\"+ks+"\\CONTENTS"+m_extendkey;
 		    if (File.Exists(fname)) {
@@ -1783,7 +1783,7 @@ namespace valroVex
 	}
 	public void ReadKsContents(CdKsInfo cki)
 	{
-	    string fname = m_dn+"\\DOCUMENT\\"+cki.ks+"\\CONTENTS1.csv";
+	    string fname = m_dn+"\\DOCUMENT\\"+cki.ks+"\\CONTENTS1.CSV";
 	    if (File.Exists(fname)) {
 		PatReki.KsInfo ksi = m_pr.GetKsInfo("key", cki.ks.ToUpper());
 		LineFile lf = new LineFile();
@@ -1842,7 +1842,7 @@ namespace valroVex
 		    lf.Close();
 		}
 	    } else {
-		fname = m_dn+"\\DOCUMENT\\"+cki.ks+"\\CONTENTS.csv";
+		fname = m_dn+"\\DOCUMENT\\"+cki.ks+"\\CONTENTS.CSV";
 		if (File.Exists(fname)) {
 		    LineFile lf = new LineFile();
 		    if (lf.Open(fname, enc)) {
