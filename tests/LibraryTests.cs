@@ -16,11 +16,23 @@ namespace Tests
 			mp.StartPage();
 			mp.pdf.ShowPdfDrawText("ABC123", 100, 100, 1, mp.font, 12);
 			mp.pdf.ShowPdfDrawBox(50, 50, 300, 200, 2);
+			// 抄録レイアウト (calriRio OutPdfForm と同じく SetPdfLayout): 文字と MMR の代表図
+			quaneTro.SyourokuInfo si = new quaneTro.SyourokuInfo("<top><Header><Div>1</Div><DrawBox>true</DrawBox><LayHeight>1000</LayHeight></Header><Docs/><Items/></top>");
+			quaneTro.SyourokuInfo.SyourokuItem txt = new quaneTro.SyourokuInfo.SyourokuItem();
+			txt.type = "BIJ"; txt.Text = "XYZ789"; txt.x = 120; txt.y = 200; txt.w = 1000; txt.h = 40;
+			quaneTro.SyourokuInfo.SyourokuItem img = new quaneTro.SyourokuInfo.SyourokuItem();
+			quaneTro.ImgUtil iu = new quaneTro.ImgUtil();
+			img.type = "Image"; img.x = 120; img.y = 300; img.w = 640; img.h = 160; img.Pw = 64; img.Ph = 16;
+			img.Image = iu.ConvImage(QuaneTroTests.MakeBmp(64, 16), iu.BM, iu.MR, new int[2], 1);
+			mp.SetPdfLayout(si, new System.Collections.ArrayList { txt, img }, 0, null, null);
 			mp.EndPage();
 			string pdf = Encoding.ASCII.GetString(mp.Close());
 			Assert.StartsWith("%PDF", pdf);
 			Assert.Contains("GothicBBB-Medium", pdf);
 			Assert.Contains("ABC123", pdf);
+			Assert.Contains("XYZ789", pdf);
+			Assert.Contains("/Filter[/CCITTFaxDecode]", pdf);
+			Assert.Contains("/Columns 64/Rows 16/K -1", pdf);
 			Assert.Contains("%%EOF", pdf);
 		}
 

@@ -22,7 +22,7 @@ namespace Tests
 		}
 
 		// 1 ビット BMP (白 = 1, 黒 = 0): 左上に黒い四角
-		static byte[] MakeBmp(int w, int h)
+		internal static byte[] MakeBmp(int w, int h)
 		{
 			int stride = ((w + 31) / 32) * 4;
 			byte[] bmp = new byte[62 + stride * h];
