@@ -359,6 +359,7 @@ namespace Tests
 						}
 					}
 				});
+				th.IsBackground = true;
 				th.Start();
 				return th;
 			}
