@@ -191,6 +191,21 @@ namespace Tests
 			Assert.Equal("特開2004-123456", ((SyourokuInfo.SyourokuItem)lay[0]).Text);
 			Assert.Equal(64, ((SyourokuInfo.SyourokuItem)lay[1]).Pw);
 			docs.Close();
+
+			// 旧い読み手 PatDoc (valroVex の PosInfo/PCdrom が使う)
+			PatDoc pd = new PatDoc();
+			Assert.True(pd.Open(pr, path, "txt,pos"));
+			Assert.Equal("特開2004-123456", pd.m_pndocnumber);
+			Assert.StartsWith("<SDO BIJ>", Encoding.GetEncoding("EUC-JP").GetString(pd.m_tms.ToArray()));
+			Assert.Equal(42, pd.m_pms.Length);
+			pd.Close();
+
+			// 壊れた文書: 見出しの長さがファイルに合わない .doc, "<SDO " で始まらない .txt
+			byte[] doc = File.ReadAllBytes(dn + "/DOCUMENT/A/04123456.doc");
+			File.WriteAllBytes(dn + "/DOCUMENT/A/04123457.doc", ByteFunc.SubByte(doc, 0, doc.Length - 10));
+			Assert.Throws<InvalidDataException>(() => new PatDoc().Open(pr, dn + "\\DOCUMENT\\A\\04123457"));
+			File.WriteAllText(dn + "/DOCUMENT/A/04123458.txt", "<XML>");
+			Assert.False(new ixriTecDoc().Open(pr, dn + "\\DOCUMENT\\A\\04123458"));
 		}
 
 		static ArrayList Bits(byte[] map)
@@ -314,6 +329,12 @@ namespace Tests
 			public string Stored = "";
 			public ArrayList Log = new ArrayList();
 
+			static string Md5(string s)
+			{
+				byte[] h = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.ASCII.GetBytes(s));
+				return BitConverter.ToString(h).Replace("-", "").ToLower();
+			}
+
 			public System.Threading.Thread Serve(int port, bool pop)
 			{
 				System.Net.Sockets.TcpListener ls = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
@@ -335,7 +356,7 @@ namespace Tests
 							if (cmd == "QUIT") { w.Write(pop ? "+OK\r\n" : "221 bye\r\n"); break; }
 							if (pop)
 							{
-								if (cmd == "APOP") w.Write("+OK\r\n");
+								if (cmd == "APOP") w.Write(line == "APOP user " + Md5("<1896.697170952@localhost>pass") ? "+OK\r\n" : "-ERR\r\n");
 								else if (cmd == "UIDL") w.Write("+OK\r\n1 uid0001\r\n.\r\n");
 								else if (cmd == "LIST") w.Write("+OK\r\n1 " + Stored.Length + "\r\n.\r\n");
 								else if (cmd == "RETR") w.Write("+OK\r\n" + Stored + ".\r\n");
@@ -396,7 +417,9 @@ namespace Tests
 			Assert.True(pop.DeleteMail(mi));
 			pop.Close();
 			th.Join(10000);
-			Assert.Equal("APOP user " + pop.ConvertMD5("<1896.697170952@localhost>pass"), peer.Log[0]);
+			th = peer.Serve(29652, true);
+			Assert.Equal(-1003, new MailFile().Open("127.0.0.1", 29652, "user", "wrong", MailFile.POP, 0));
+			th.Join(10000);
 
 			MailFile.RecMail rm = new MailFile.RecMail(pop.ConvertMailMessage(mi.m_buf));
 			Assert.Equal("特許の通知", rm.subject);
