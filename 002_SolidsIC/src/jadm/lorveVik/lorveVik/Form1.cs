@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
+using quaneTro;
 
 namespace lorveVik
 {
@@ -459,7 +460,7 @@ namespace lorveVik
             if ((result & DragDropEffects.Move) == DragDropEffects.Move)
             {
                 //ドロップ先に移動したとき、このTreeViewからは削除する
-                tv.Nodes.Remove((TreeNode)e.Item);
+                ((TreeNode)e.Item).Remove();
             }
         }
 
@@ -583,7 +584,7 @@ namespace lorveVik
                 {
                     TreeNodeInfo tinfo = (TreeNodeInfo)targetNode.Tag;
 
-                    if (tinfo.PanelName == "UcGroup" || tinfo.PanelName == "UcGroupTop")
+                    if (tinfo.PanelName == "UcGroup" || (tinfo.PanelName == "UcGroupTop" && ((TreeNodeInfo)sourceNode.Tag).PanelName == "UcGroup"))
                     {
                         TreeNode cloneNode = (TreeNode)sourceNode.Clone();
 
