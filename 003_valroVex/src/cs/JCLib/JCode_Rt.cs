@@ -2869,6 +2869,7 @@ namespace valroVex {
 									bf.bm_set(map,i);
 								}
 							}
+							xti.CloseDataFile(fsar);
 						}
 						if (map != null) {
 							int cnt = 0;
