@@ -210,6 +210,38 @@ namespace Tests
 			Assert.False(xc.LoginXmlDb("taro", "pw2"));
 		}
 
+		// Form1's DragDrop handler as the tree calls it when a node is dropped at the target's place
+		void Drop(TreeNode source, TreeNode target)
+		{
+			System.Drawing.Point p = m_form.treeView1.PointToScreen(new System.Drawing.Point(target.Bounds.X + 2, target.Bounds.Y + 2));
+			DragEventArgs e = new DragEventArgs(new DataObject(source), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move);
+			typeof(Form1).GetMethod("treeView1_DragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(m_form, new object[] { m_form.treeView1, e });
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void UserDroppedOnGroupMovesThereAndOnRootIsRefused()
+		{
+			Form1 f = Start(true);
+			XmlClass xc = Program.m_xmlclass;
+			int g1 = xc.SaveData("Organize", "group", Row("", "", "営業部", "-1", "3"));
+			int g2 = xc.SaveData("Organize", "group", Row("", "", "開発部", "-1", "3"));
+			xc.SaveData("Organize", "user", Row("", "", "taro", "山田太郎", "", "2", "", "", "", g1.ToString()));
+			f.treeView1.Nodes.Clear();
+			f.SetTreeMenu();
+			TreeNode root = f.treeView1.Nodes[0];
+			root.ExpandAll();
+			TreeNode u = root.Nodes[0].Nodes[0];
+
+			Drop(u, root);
+			Assert.Equal(g1.ToString(), xc.GetData("Organize", "user", null, "login", "taro")[9]);
+
+			Drop(u, root.Nodes[1]);
+			Assert.Equal(g2.ToString(), xc.GetData("Organize", "user", null, "login", "taro")[9]);
+			Assert.Equal("山田太郎", root.Nodes[1].Nodes[0].Text);
+		}
+
 		[Fact]
 		public void JCodeSettingAddsFieldOnSave()
 		{
