@@ -78,7 +78,13 @@ namespace Tests
 			Assert.Equal(64, wh[0]);
 			Assert.Equal(16, wh[1]);
 
-			byte[] tif = MakeTiff(mmr, 64, 16);
+			// 画像の名前 (19 バイト) と番号は位置 (0) と別の 7 で書き、読み戻す
+			ImgFile wimg = new ImgFile();
+			TiffItem wti = NewTiffItem();
+			Encoding.ASCII.GetBytes("04123456_0001.tif").CopyTo(wti.docname, 0);
+			Encoding.ASCII.GetBytes("00000007").CopyTo(wti.idnumber, 0);
+			wimg.AddTiffItem(wti, mmr, 4, 64, 16, 0);
+			byte[] tif = wimg.SaveMemory().ToArray();
 			Assert.Equal("II", Encoding.ASCII.GetString(tif, 0, 2));
 			MemoryStream ms = new MemoryStream(tif);
 			ImgFile img = new ImgFile();
@@ -88,6 +94,9 @@ namespace Tests
 			Assert.NotNull(ti);
 			Assert.Equal(64, ti.GetValue(TiffItem.Pw));
 			Assert.Equal(4, ti.GetValue(TiffItem.Pcompress));
+			Assert.Equal(wti.docname, ti.docname);
+			Assert.Equal(7, ti.id);
+			Assert.Same(ti, img.GetTiffItemById(7));
 			byte[] mr2 = img.GetTiffData(ms, ti);
 
 			int[] wh2 = new int[2];

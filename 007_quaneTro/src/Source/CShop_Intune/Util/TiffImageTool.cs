@@ -92,7 +92,7 @@ namespace quaneTro{
 										ti.idar.Add(tigd);
 									}
 									stream.Seek(therot+6+n*12+m_nts+m_headlen,SeekOrigin.Begin);
-									stream.Read(ti.docname,0,14);
+									stream.Read(ti.docname,0,19);
 									stream.Read(ti.idnumber,0,8);
 									try{
 										ti.id=(int)Convert.ToInt32(en.GetString(ti.idnumber,0,8));
