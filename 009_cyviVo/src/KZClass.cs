@@ -1013,6 +1013,7 @@ namespace cyviVo
 			return ar;
 		}
 
+		[Serializable]
 		public class JunItemInfo
 		{
 			public int no;
