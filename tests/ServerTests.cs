@@ -178,8 +178,8 @@ namespace Tests
 				// belriTro alone reads the rows back
 				bel = Mono(dir, "belriTro.exe port=29410 db=" + db);
 				XdbServer xs2 = Connect(29410, db);
+				Assert.True(WaitFor(() => xs2.GetMyObject(0).GetCount("SV", "user", "") == 3));
 				Assert.Equal("鈴木花子", xs2.GetMyObject(0).GetData("SV", "user", "login", "D002", "")[3]);
-				Assert.Equal(3, xs2.GetMyObject(0).GetCount("SV", "user", ""));
 			}
 			finally
 			{

@@ -1237,6 +1237,7 @@ namespace cyviVo
 		public void PatDbToh(int mod)
 		{
 			TohMod = mod;
+			TohPer = 0;
 			TohThreadHt = new System.Threading.Thread(new System.Threading.ThreadStart(PatDbTohThread));
 			TohThreadHt.Start();
 		}
