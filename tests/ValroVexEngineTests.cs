@@ -58,6 +58,42 @@ namespace Tests
 			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
 		}
 
+		[Fact]
+		public void GXdbKeyDocTableSavesAndFindsRecords()
+		{
+			string dn = NewDir("gxd");
+			File.WriteAllText(Path.Combine(dn, "serviceenv.xml"), "<serviceenv><db>db</db><cos/></serviceenv>");
+			valroVex.GXtool gt = new valroVex.GXtool();
+			gt.SetTool(dn, null);
+			gt.AddCo("C1", "会社", 0);
+			gt.WriteTableNode(new ArrayList(), "C1", "t2", "<table><fname>t2</fname><tag>rec</tag><mkey>k1</mkey></table>",
+				"<top><rec><name>k1:String:名前:Single</name><num>k2:String:番号:Single</num></rec></top>", null);
+			string[][] paths = gt.GetPathInfo("C1", "t2", null, 0);
+
+			// the KeyDoc flavour of a table: GXdb opened with Open_new
+			valroVex.GXdb gdb = new valroVex.GXdb(gt.m_db + "\\C1\\t2", 1);
+			gdb.SetData(gt.m_db, 0);
+			gdb.SetData("k1", 2);
+			gdb.SetData(dn + "\\C1\\base\\t2.xml", 3);
+			gdb.SetData("rec", 4);
+			Assert.Equal(0, gdb.Open_new("C1", "t2"));
+			Hashtable sht = new Hashtable();
+			Assert.Equal(0, gdb.SaveData(paths, new string[] { "", "", "", "山田", "001" }, "", "", sht));
+			Assert.Equal(1, gdb.SaveData(paths, new string[] { "", "", "", "鈴木", "002" }, "", "", sht));
+			gdb.Commit(sht);
+			Assert.Equal("002", gdb.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Equal("001", gdb.GetData(paths, "k1", "山田", sht)[4]);
+			gdb.Close();
+
+			valroVex.GXdb again = new valroVex.GXdb(gt.m_db + "\\C1\\t2", 1);
+			again.SetData(gt.m_db, 0);
+			again.SetData("k1", 2);
+			again.SetData(dn + "\\C1\\base\\t2.xml", 3);
+			Assert.Equal(0, again.Open_new("C1", "t2"));
+			Assert.Equal("002", again.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Null(again.GetData(paths, "k1", "佐藤", sht));
+		}
+
 		static valroVex.MainInfo CdDoc(string pn, string an, string title, string pa)
 		{
 			valroVex.MainInfo mi = new valroVex.MainInfo();
