@@ -376,41 +376,48 @@ namespace Tests
 			string received = null;
 			Thread peer = new Thread(delegate ()
 			{
-				using (TcpClient c = listener.AcceptTcpClient())
+				try
 				{
-					NetworkStream ns = c.GetStream();
-					StreamReader sr = new StreamReader(ns, Encoding.ASCII);
-					StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
-					sw.NewLine = "\r\n";
-					sw.AutoFlush = true;
-					sw.WriteLine("220 peer");
-					string line;
-					while ((line = sr.ReadLine()) != null)
+					using (TcpClient c = listener.AcceptTcpClient())
 					{
-						dialog.Append(line).Append('\n');
-						if (line == "DATA")
+						NetworkStream ns = c.GetStream();
+						StreamReader sr = new StreamReader(ns, Encoding.ASCII);
+						StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
+						sw.NewLine = "\r\n";
+						sw.AutoFlush = true;
+						sw.WriteLine("220 peer");
+						string line;
+						while ((line = sr.ReadLine()) != null)
 						{
-							sw.WriteLine("354 go");
-							StringBuilder body = new StringBuilder();
-							while ((line = sr.ReadLine()) != null && line != ".")
+							dialog.Append(line).Append('\n');
+							if (line == "DATA")
 							{
-								body.Append(line).Append("\r\n");
+								sw.WriteLine("354 go");
+								StringBuilder body = new StringBuilder();
+								while ((line = sr.ReadLine()) != null && line != ".")
+								{
+									body.Append(line).Append("\r\n");
+								}
+								received = body.Append(".\r\n").ToString();
+								sw.WriteLine("250 queued");
 							}
-							received = body.Append(".\r\n").ToString();
-							sw.WriteLine("250 queued");
-						}
-						else if (line == "QUIT")
-						{
-							sw.WriteLine("221 bye");
-							break;
-						}
-						else
-						{
-							sw.WriteLine("250 ok");
+							else if (line == "QUIT")
+							{
+								sw.WriteLine("221 bye");
+								break;
+							}
+							else
+							{
+								sw.WriteLine("250 ok");
+							}
 						}
 					}
 				}
+				catch (Exception)
+				{
+				}
 			});
+			peer.IsBackground = true;
 			peer.Start();
 			int rc = gm.SendMail("127.0.0.1", 29670, "", "", "to@example.com", "from@example.com", sdata);
 			peer.Join(10000);
