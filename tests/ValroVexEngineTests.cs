@@ -46,15 +46,22 @@ namespace Tests
 			Assert.Equal("002", rec[4]);
 			Assert.Equal("山田", odi.m_xdb.GetDataByNo(paths, 0)[3]);
 
+			// a record saved again under its id takes its new key
+			Assert.Equal(1, odi.m_xdb.SaveData(paths, new string[] { "", "", "1", "佐藤", "002" }, "", "", sht));
+			odi.m_xdb.Commit(sht);
+			Assert.Equal("002", odi.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
+			Assert.Null(odi.m_xdb.GetData(paths, "k1", "鈴木", sht));
+
 			// a second tool opens the saved table from the folder
 			valroVex.GXtool gt2 = new valroVex.GXtool();
 			gt2.SetTool(dn, null);
 			ArrayList dblst2 = new ArrayList();
 			gt2.CreateCoXdb(dblst2, "C1", 0);
 			valroVex.OpenDbInfo odi2 = gt2.GetDbInfoByTable(dblst2, "C1", "t1");
-			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
+			Assert.Null(odi2.m_xdb.GetData(paths, "k1", "鈴木", sht));
 			Assert.Equal(0, odi2.m_xdb.GetId("k1", "山田"));
-			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 鈴木", sht, null);
+			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 佐藤", sht, null);
 			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
 		}
 

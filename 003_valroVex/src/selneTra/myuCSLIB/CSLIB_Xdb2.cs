@@ -491,7 +491,7 @@ namespace valroVex
 
 						if(ii > -1)
 						{
-							xml=GetOuterXml(mi,mi.id,ref ddate);
+							xml=GetHDXml(mi,mi.id,ref ddate);
 						}
 
 						SetDataToArray(1,mi.id,mi);
@@ -508,7 +508,7 @@ namespace valroVex
 
 						if(ii > -1)
 						{
-							xml=GetOuterXml(bi,bi.id,null,ref ddate);
+							xml=GetHDXml(bi,bi.id,ref ddate);
 						}
 
 						SetDataToArray(1,bi.id,bi);

@@ -1963,6 +1963,7 @@ namespace valroVex
 		}
 		public void LocalDeleteKeyData(string dat,int mpos)
 		{
+			m_dht.HTableAddObject(dat,mpos);
 			byte[] datdat = GetBytes(dat);
 			KeyIndexBlock kib;
 			KeyIndexRec kir;
@@ -2790,10 +2791,45 @@ namespace valroVex
 
 
 
+		//削除したキーの位置をブロックから外す
+		public void DeleteBlocks(StringUtil su,string dn,string key,HTable ht,
+			Encoding enc)
+		{
+			BlockHead bh = null;
+			for(int i=0;i<ht.hsidx.Count;i++)
+				{
+					HTable.HTableObj hto = (HTable.HTableObj)ht.hsidx[i];
+					BlockHead bh2 = null;
+					for(int j=0;j<m_bheads.Count && bh2 == null;j++)
+						{
+							if(((BlockHead)m_bheads[j]).key.CompareTo(hto.key) >= 0)
+								bh2 = (BlockHead)m_bheads[j];
+						}
+					if(bh2 == null)
+						continue;
+					if(bh != bh2)
+						{
+							if(bh != null)
+								bh.SaveBlock(su,dn,key,enc);
+							bh2.ReadBlock(su,dn,key,enc,"");
+							bh = bh2;
+						}
+					for(int j=0;j<hto.objs.Count;j++)
+						bh.ht.HTableDeleteMPosArray(hto.key,(int)hto.objs[j]);
+				}
+			if(bh != null)
+				{
+					bh.SaveBlock(su,dn,key,enc);
+					WriteCtrlDat(su,dn,key,enc);
+				}
+		}
+
 		public void Save()
 		{
 			StringUtil su = new StringUtil();
 			Encoding enc = Encoding.GetEncoding("SHIFT-JIS");
+			DeleteBlocks(su,m_dn,"ki" + m_skey,m_dht,enc);
+			m_dht = new HTable();
 			MargeBlock(su,m_dn,"ki" + m_skey,m_uht,enc);
 			
 			m_uht = new HTable();
