@@ -377,61 +377,25 @@ namespace Tests
 			string sdata = gm.MakeSendMailData("to@example.com", "from@example.com", "特許の件", "", "", "本文です。", afiles, "", "SN1", 0, "valroVex");
 
 			// a small SMTP peer on 127.0.0.1 takes the mail
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 29670);
-			listener.Start();
-			StringBuilder dialog = new StringBuilder();
-			string received = null;
-			Thread peer = new Thread(delegate ()
-			{
-				try
-				{
-					using (TcpClient c = listener.AcceptTcpClient())
-					{
-						NetworkStream ns = c.GetStream();
-						StreamReader sr = new StreamReader(ns, Encoding.ASCII);
-						StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
-						sw.NewLine = "\r\n";
-						sw.AutoFlush = true;
-						sw.WriteLine("220 peer");
-						string line;
-						while ((line = sr.ReadLine()) != null)
-						{
-							dialog.Append(line).Append('\n');
-							if (line == "DATA")
-							{
-								sw.WriteLine("354 go");
-								StringBuilder body = new StringBuilder();
-								while ((line = sr.ReadLine()) != null && line != ".")
-								{
-									body.Append(line).Append("\r\n");
-								}
-								received = body.Append(".\r\n").ToString();
-								sw.WriteLine("250 queued");
-							}
-							else if (line == "QUIT")
-							{
-								sw.WriteLine("221 bye");
-								break;
-							}
-							else
-							{
-								sw.WriteLine("250 ok");
-							}
-						}
-					}
-				}
-				catch (Exception)
-				{
-				}
-			});
-			peer.IsBackground = true;
-			peer.Start();
+			SmtpPeer peer = new SmtpPeer(29670, null);
 			int rc = gm.SendMail("127.0.0.1", 29670, "", "", "to@example.com", "from@example.com", sdata);
-			peer.Join(10000);
-			listener.Stop();
+			peer.Stop();
 			Assert.Equal(0, rc);
-			Assert.Contains("MAIL FROM:from@example.com", dialog.ToString());
-			Assert.Contains("RCPT TO:to@example.com", dialog.ToString());
+			Assert.Contains("HELO ", peer.dialog.ToString());
+			Assert.Contains("MAIL FROM:from@example.com", peer.dialog.ToString());
+			Assert.Contains("RCPT TO:to@example.com", peer.dialog.ToString());
+			string received = peer.received;
+
+			// with a login it goes EHLO and AUTH PLAIN; a refused login ends the send
+			SmtpPeer refuse = new SmtpPeer(29671, "AUTH");
+			Assert.Equal(-1002, gm.SendMail("127.0.0.1", 29671, "user", "pw", "to@example.com", "from@example.com", sdata));
+			refuse.Stop();
+			Assert.StartsWith("EHLO ", refuse.dialog.ToString());
+			Assert.DoesNotContain("MAIL FROM", refuse.dialog.ToString());
+			SmtpPeer norcpt = new SmtpPeer(29672, "RCPT");
+			Assert.Equal(-1004, gm.SendMail("127.0.0.1", 29672, "", "", "to@example.com", "from@example.com", sdata));
+			norcpt.Stop();
+			Assert.DoesNotContain("DATA", norcpt.dialog.ToString());
 
 			// what the peer got parses back: headers, the ISO-2022-JP body and the attachment
 			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
@@ -448,6 +412,76 @@ namespace Tests
 			valroVex.gMail.RecMail rs = new valroVex.gMail.RecMail(gm.ConvertMailMessage(sjis));
 			Assert.Equal("plain", rs.subject);
 			Assert.Equal("明細書の本文\r\n", rs.body);
+		}
+
+		// one SMTP session on 127.0.0.1: 250 to every command but the one to refuse (550), 354 to DATA
+		class SmtpPeer
+		{
+			public StringBuilder dialog = new StringBuilder();
+			public string received;
+			TcpListener listener;
+			Thread thread;
+
+			public SmtpPeer(int port, string refuse)
+			{
+				listener = new TcpListener(IPAddress.Loopback, port);
+				listener.Start();
+				thread = new Thread(delegate ()
+				{
+					try
+					{
+						using (TcpClient c = listener.AcceptTcpClient())
+						{
+							NetworkStream ns = c.GetStream();
+							StreamReader sr = new StreamReader(ns, Encoding.ASCII);
+							StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
+							sw.NewLine = "\r\n";
+							sw.AutoFlush = true;
+							sw.WriteLine("220 peer");
+							string line;
+							while ((line = sr.ReadLine()) != null)
+							{
+								dialog.Append(line).Append('\n');
+								if (refuse != null && line.StartsWith(refuse))
+								{
+									sw.WriteLine("550 refused");
+								}
+								else if (line == "DATA")
+								{
+									sw.WriteLine("354 go");
+									StringBuilder body = new StringBuilder();
+									while ((line = sr.ReadLine()) != null && line != ".")
+									{
+										body.Append(line).Append("\r\n");
+									}
+									received = body.Append(".\r\n").ToString();
+									sw.WriteLine("250 queued");
+								}
+								else if (line == "QUIT")
+								{
+									sw.WriteLine("221 bye");
+									break;
+								}
+								else
+								{
+									sw.WriteLine("250 ok");
+								}
+							}
+						}
+					}
+					catch (Exception)
+					{
+					}
+				});
+				thread.IsBackground = true;
+				thread.Start();
+			}
+
+			public void Stop()
+			{
+				thread.Join(10000);
+				listener.Stop();
+			}
 		}
 
 		[Fact]
