@@ -386,6 +386,16 @@ namespace Tests
 			Assert.Contains("RCPT TO:to@example.com", peer.dialog.ToString());
 			string received = peer.received;
 
+			// what the peer got parses back: headers, the ISO-2022-JP body and the attachment
+			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
+			Assert.Equal("特許の件", rm.subject);
+			Assert.Equal("from@example.com", rm.from);
+			Assert.Equal("valroVex", rm.mailer);
+			Assert.StartsWith("本文です。", rm.body);
+			Assert.Single(rm.tar);
+			Assert.Equal("memo.txt", ((valroVex.gMail.TempFileRec)rm.tar[0]).fname);
+			Assert.Equal("attached data", Encoding.ASCII.GetString(((valroVex.gMail.TempFileRec)rm.tar[0]).tdat));
+
 			// with a login it goes EHLO and AUTH PLAIN; a refused login ends the send
 			SmtpPeer refuse = new SmtpPeer(29671, "AUTH");
 			Assert.Equal(-1002, gm.SendMail("127.0.0.1", 29671, "user", "pw", "to@example.com", "from@example.com", sdata));
@@ -396,16 +406,6 @@ namespace Tests
 			Assert.Equal(-1004, gm.SendMail("127.0.0.1", 29672, "", "", "to@example.com", "from@example.com", sdata));
 			norcpt.Stop();
 			Assert.DoesNotContain("DATA", norcpt.dialog.ToString());
-
-			// what the peer got parses back: headers, the ISO-2022-JP body and the attachment
-			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
-			Assert.Equal("特許の件", rm.subject);
-			Assert.Equal("from@example.com", rm.from);
-			Assert.Equal("valroVex", rm.mailer);
-			Assert.StartsWith("本文です。", rm.body);
-			Assert.Single(rm.tar);
-			Assert.Equal("memo.txt", ((valroVex.gMail.TempFileRec)rm.tar[0]).fname);
-			Assert.Equal("attached data", Encoding.ASCII.GetString(((valroVex.gMail.TempFileRec)rm.tar[0]).tdat));
 
 			// a Shift_JIS mail in 8 bit
 			byte[] sjis = Encoding.GetEncoding("shift_jis").GetBytes("Subject: plain\r\nContent-Type: text/plain; charset=Shift_JIS\r\nContent-Transfer-Encoding: 8bit\r\n\r\n明細書の本文\r\n.\r\n");
