@@ -200,6 +200,66 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PCdromWritesDvdCsvContentsAndReadsThemBack()
+		{
+			string dn = NewDir("dvd");
+			string preki = Path.Combine(dn, "PatDocReki.xml");
+			File.WriteAllText(preki, "<top><kss><ks><key>A</key><sname>特開</sname><kstype>0</kstype><sort>1</sort></ks></kss></top>");
+
+			valroVex.PCdrom pw = new valroVex.PCdrom(preki);
+			pw.m_pver = 1;
+			pw.m_thru = 1;
+			pw.m_mver = 2;
+			pw.ver = "2.0";
+			pw.o_hdate = "(H)15.06.04";
+			pw.o_cdtype = "P(2003)-001";
+			pw.ban = "000001";
+			valroVex.CdKsInfo cki = new valroVex.CdKsInfo();
+			cki.name = "公開特許公報(A)";
+			cki.ks = "A";
+			cki.fpn = "2003-012345";
+			cki.epn = "2003-012346";
+			cki.buflen = 2048;
+			for (int i = 0; i < 2; i++)
+			{
+				valroVex.MainInfo mi = CdDoc("", "2002-00010" + i, i == 0 ? "検索装置" : "", "特許株式会社");
+				mi.pn = "2003-01234" + (5 + i);
+				mi.si.Add("01");
+				cki.contentsar.Add(mi);
+			}
+			valroVex.CdKeyListInfo an = new valroVex.CdKeyListInfo();
+			an.key = "PN";
+			an.name = "公開番号";
+			an.keylen = 12;
+			an.keydoc = 1;
+			an.ht = new quaneTro.HTable();
+			an.ht.HTableAddObject("002003012345", Ptrs(0));
+			an.ht.HTableAddObject("002003012346", Ptrs(1));
+			cki.keyar.Add(an);
+			pw.ksar.Add(cki);
+			pw.MakeAbstruct(dn, "DVD1", "");
+
+			valroVex.PCdrom pc = new valroVex.PCdrom(preki);
+			Assert.Equal(0, pc.Open(Path.Combine(dn, "DVD1")));
+			Assert.Equal(1, pc.m_pver);
+			Assert.Equal("2003", pc.nnen);
+			pc.ReadContents();
+			pc.ReadKeyList();
+			pc.ReadKeyData();
+			Assert.Equal(2, pc.GetCdList("", null, null, 100).Count);
+			ArrayList hits = pc.GetList(pc.Kensaku("PN", "2003012346"));
+			Assert.Single(hits);
+			valroVex.MainInfo back = (valroVex.MainInfo)hits[0];
+			Assert.Equal("2003012346", back.file);
+			Assert.Equal("特開2003-12346", back.wpn);
+			Assert.Equal("2002-000101", back.an);
+			Assert.Equal("", back.title);
+			Assert.Equal("01", (string)back.si[0]);
+			Assert.Equal("特許株式会社", ((valroVex.CdPaInfo)back.pa[0]).name);
+			Assert.Equal("検索装置", ((valroVex.MainInfo)((valroVex.CdKsInfo)pc.ksar[0]).contentsar[0]).title);
+		}
+
+		[Fact]
 		public void PCdromWritesDesignCdCsvAndReadsItBack()
 		{
 			string dn = NewDir("dg");

@@ -1827,7 +1827,7 @@ namespace valroVex
 			if (titl>0) {
 			    mi.title = lars[5+sic+1+ipcc+titl];
 			}
-			int pac = Convert.ToInt32(lars[5+sic+1+ipcc+titl+1]);
+			int pac = Convert.ToInt32(lars[5+sic+1+ipcc+2]);
 			for (i=0;i<pac;i++) {
 			    CdPaInfo pai = new CdPaInfo();
 			    pai.co = lars[5+sic+1+ipcc+4+i*5];
