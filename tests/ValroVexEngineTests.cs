@@ -90,6 +90,10 @@ namespace Tests
 			gdb.Commit(sht);
 			Assert.Equal("002", gdb.GetData(paths, "k1", "鈴木", sht)[4]);
 			Assert.Equal("001", gdb.GetData(paths, "k1", "山田", sht)[4]);
+			// the records of a key as XML of the table's base (BlockData.ReadKeyData)
+			string[][] tree = { new string[] { "鈴木", "" } };
+			gdb.GetKeyDoc("k1").GetTreeDatasByDatas(tree, sht, gdb, 1);
+			Assert.Equal("<rec><name>鈴木</name><num>002</num></rec>\r\n", tree[0][1]);
 			gdb.Close();
 
 			valroVex.GXdb again = new valroVex.GXdb(gt.m_db + "\\C1\\t2", 1);
