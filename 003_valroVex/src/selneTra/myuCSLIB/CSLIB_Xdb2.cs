@@ -489,9 +489,9 @@ namespace valroVex
 
 						string xml=null;
 
-						if(ii > -1)
+						if(ii > -1 && mi.id < MemBaseCount(1))
 						{
-							xml=GetHDXml(mi,mi.id,ref ddate);
+							xml=GetOuterXml((MemInfo)GetDataToArray(1,mi.id),mi.id,ref ddate);
 						}
 
 						SetDataToArray(1,mi.id,mi);
@@ -506,9 +506,9 @@ namespace valroVex
 
 						string[] xml=null;
 
-						if(ii > -1)
+						if(ii > -1 && bi.id < MemBaseCount(1))
 						{
-							xml=GetHDXml(bi,bi.id,ref ddate);
+							xml=GetOuterXml((BinaryInfo)GetDataToArray(1,bi.id),bi.id,null,ref ddate);
 						}
 
 						SetDataToArray(1,bi.id,bi);
