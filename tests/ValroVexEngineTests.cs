@@ -10,13 +10,24 @@ using Xunit;
 
 namespace Tests
 {
-	public class ValroVexEngineTests
+	public class ValroVexEngineTests : IDisposable
 	{
-		static string NewDir(string name)
+		ArrayList m_dirs = new ArrayList();
+
+		string NewDir(string name)
 		{
 			string dn = Path.Combine(Path.GetTempPath(), "valro-" + name + "-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dn);
+			m_dirs.Add(dn);
 			return dn;
+		}
+
+		public void Dispose()
+		{
+			foreach (string dn in m_dirs)
+			{
+				Directory.Delete(dn, true);
+			}
 		}
 
 		[Fact]
