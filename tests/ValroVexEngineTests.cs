@@ -101,6 +101,7 @@ namespace Tests
 			gdb.Commit(sht);
 			Assert.Equal("002", gdb.GetData(paths, "k1", "鈴木", sht)[4]);
 			Assert.Equal("001", gdb.GetData(paths, "k1", "山田", sht)[4]);
+
 			// the records of a key as XML of the table's base (BlockData.ReadKeyData)
 			string[][] tree = { new string[] { "鈴木", "" } };
 			gdb.GetKeyDoc("k1").GetTreeDatasByDatas(tree, sht, gdb, 1);
