@@ -10,13 +10,24 @@ using Xunit;
 
 namespace Tests
 {
-	public class ValroVexEngineTests
+	public class ValroVexEngineTests : IDisposable
 	{
-		static string NewDir(string name)
+		ArrayList m_dirs = new ArrayList();
+
+		string NewDir(string name)
 		{
 			string dn = Path.Combine(Path.GetTempPath(), "valro-" + name + "-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dn);
+			m_dirs.Add(dn);
 			return dn;
+		}
+
+		public void Dispose()
+		{
+			foreach (string dn in m_dirs)
+			{
+				Directory.Delete(dn, true);
+			}
 		}
 
 		[Fact]
@@ -46,16 +57,64 @@ namespace Tests
 			Assert.Equal("002", rec[4]);
 			Assert.Equal("山田", odi.m_xdb.GetDataByNo(paths, 0)[3]);
 
+			// a record saved again under its id takes its new key
+			Assert.Equal(1, odi.m_xdb.SaveData(paths, new string[] { "", "", "1", "佐藤", "002" }, "", "", sht));
+			odi.m_xdb.Commit(sht);
+			Assert.Equal("002", odi.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
+			Assert.Null(odi.m_xdb.GetData(paths, "k1", "鈴木", sht));
+
 			// a second tool opens the saved table from the folder
 			valroVex.GXtool gt2 = new valroVex.GXtool();
 			gt2.SetTool(dn, null);
 			ArrayList dblst2 = new ArrayList();
 			gt2.CreateCoXdb(dblst2, "C1", 0);
 			valroVex.OpenDbInfo odi2 = gt2.GetDbInfoByTable(dblst2, "C1", "t1");
-			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
+			Assert.Null(odi2.m_xdb.GetData(paths, "k1", "鈴木", sht));
 			Assert.Equal(0, odi2.m_xdb.GetId("k1", "山田"));
-			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 鈴木", sht, null);
+			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 佐藤", sht, null);
 			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
+		}
+
+		[Fact]
+		public void GXdbKeyDocTableSavesAndFindsRecords()
+		{
+			string dn = NewDir("gxd");
+			File.WriteAllText(Path.Combine(dn, "serviceenv.xml"), "<serviceenv><db>db</db><cos/></serviceenv>");
+			valroVex.GXtool gt = new valroVex.GXtool();
+			gt.SetTool(dn, null);
+			gt.AddCo("C1", "会社", 0);
+			gt.WriteTableNode(new ArrayList(), "C1", "t2", "<table><fname>t2</fname><tag>rec</tag><mkey>k1</mkey></table>",
+				"<top><rec><name>k1:String:名前:Single</name><num>k2:String:番号:Single</num></rec></top>", null);
+			string[][] paths = gt.GetPathInfo("C1", "t2", null, 0);
+
+			// the KeyDoc flavour of a table: GXdb opened with Open_new
+			valroVex.GXdb gdb = new valroVex.GXdb(gt.m_db + "\\C1\\t2", 1);
+			gdb.SetData(gt.m_db, 0);
+			gdb.SetData("k1", 2);
+			gdb.SetData(dn + "\\C1\\base\\t2.xml", 3);
+			gdb.SetData("rec", 4);
+			Assert.Equal(0, gdb.Open_new("C1", "t2"));
+			Hashtable sht = new Hashtable();
+			Assert.Equal(0, gdb.SaveData(paths, new string[] { "", "", "", "山田", "001" }, "", "", sht));
+			Assert.Equal(1, gdb.SaveData(paths, new string[] { "", "", "", "鈴木", "002" }, "", "", sht));
+			gdb.Commit(sht);
+			Assert.Equal("002", gdb.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Equal("001", gdb.GetData(paths, "k1", "山田", sht)[4]);
+
+			// the records of a key as XML of the table's base (BlockData.ReadKeyData)
+			string[][] tree = { new string[] { "鈴木", "" } };
+			gdb.GetKeyDoc("k1").GetTreeDatasByDatas(tree, sht, gdb, 1);
+			Assert.Equal("<rec><name>鈴木</name><num>002</num></rec>\r\n", tree[0][1]);
+			gdb.Close();
+
+			valroVex.GXdb again = new valroVex.GXdb(gt.m_db + "\\C1\\t2", 1);
+			again.SetData(gt.m_db, 0);
+			again.SetData("k1", 2);
+			again.SetData(dn + "\\C1\\base\\t2.xml", 3);
+			Assert.Equal(0, again.Open_new("C1", "t2"));
+			Assert.Equal("002", again.GetData(paths, "k1", "鈴木", sht)[4]);
+			Assert.Null(again.GetData(paths, "k1", "佐藤", sht));
 		}
 
 		static valroVex.MainInfo CdDoc(string pn, string an, string title, string pa)
@@ -154,6 +213,66 @@ namespace Tests
 
 			string[][] rows = pc.GetDatasByMap(pc.GetPathInfo("cd", new string[] { "AN", "Title" }, 0), pc.Kensaku("AN", "2003-012345"));
 			Assert.Equal(new string[] { "2003-012345", "検索装置" }, rows[0]);
+		}
+
+		[Fact]
+		public void PCdromWritesDvdCsvContentsAndReadsThemBack()
+		{
+			string dn = NewDir("dvd");
+			string preki = Path.Combine(dn, "PatDocReki.xml");
+			File.WriteAllText(preki, "<top><kss><ks><key>A</key><sname>特開</sname><kstype>0</kstype><sort>1</sort></ks></kss></top>");
+
+			valroVex.PCdrom pw = new valroVex.PCdrom(preki);
+			pw.m_pver = 1;
+			pw.m_thru = 1;
+			pw.m_mver = 2;
+			pw.ver = "2.0";
+			pw.o_hdate = "(H)15.06.04";
+			pw.o_cdtype = "P(2003)-001";
+			pw.ban = "000001";
+			valroVex.CdKsInfo cki = new valroVex.CdKsInfo();
+			cki.name = "公開特許公報(A)";
+			cki.ks = "A";
+			cki.fpn = "2003-012345";
+			cki.epn = "2003-012346";
+			cki.buflen = 2048;
+			for (int i = 0; i < 2; i++)
+			{
+				valroVex.MainInfo mi = CdDoc("", "2002-00010" + i, i == 0 ? "検索装置" : "", "特許株式会社");
+				mi.pn = "2003-01234" + (5 + i);
+				mi.si.Add("01");
+				cki.contentsar.Add(mi);
+			}
+			valroVex.CdKeyListInfo an = new valroVex.CdKeyListInfo();
+			an.key = "PN";
+			an.name = "公開番号";
+			an.keylen = 12;
+			an.keydoc = 1;
+			an.ht = new quaneTro.HTable();
+			an.ht.HTableAddObject("002003012345", Ptrs(0));
+			an.ht.HTableAddObject("002003012346", Ptrs(1));
+			cki.keyar.Add(an);
+			pw.ksar.Add(cki);
+			pw.MakeAbstruct(dn, "DVD1", "");
+
+			valroVex.PCdrom pc = new valroVex.PCdrom(preki);
+			Assert.Equal(0, pc.Open(Path.Combine(dn, "DVD1")));
+			Assert.Equal(1, pc.m_pver);
+			Assert.Equal("2003", pc.nnen);
+			pc.ReadContents();
+			pc.ReadKeyList();
+			pc.ReadKeyData();
+			Assert.Equal(2, pc.GetCdList("", null, null, 100).Count);
+			ArrayList hits = pc.GetList(pc.Kensaku("PN", "2003012346"));
+			Assert.Single(hits);
+			valroVex.MainInfo back = (valroVex.MainInfo)hits[0];
+			Assert.Equal("2003012346", back.file);
+			Assert.Equal("特開2003-12346", back.wpn);
+			Assert.Equal("2002-000101", back.an);
+			Assert.Equal("", back.title);
+			Assert.Equal("01", (string)back.si[0]);
+			Assert.Equal("特許株式会社", ((valroVex.CdPaInfo)back.pa[0]).name);
+			Assert.Equal("検索装置", ((valroVex.MainInfo)((valroVex.CdKsInfo)pc.ksar[0]).contentsar[0]).title);
 		}
 
 		[Fact]
@@ -334,54 +453,14 @@ namespace Tests
 			string sdata = gm.MakeSendMailData("to@example.com", "from@example.com", "特許の件", "", "", "本文です。", afiles, "", "SN1", 0, "valroVex");
 
 			// a small SMTP peer on 127.0.0.1 takes the mail
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 29670);
-			listener.Start();
-			StringBuilder dialog = new StringBuilder();
-			string received = null;
-			Thread peer = new Thread(delegate ()
-			{
-				using (TcpClient c = listener.AcceptTcpClient())
-				{
-					NetworkStream ns = c.GetStream();
-					StreamReader sr = new StreamReader(ns, Encoding.ASCII);
-					StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
-					sw.NewLine = "\r\n";
-					sw.AutoFlush = true;
-					sw.WriteLine("220 peer");
-					string line;
-					while ((line = sr.ReadLine()) != null)
-					{
-						dialog.Append(line).Append('\n');
-						if (line == "DATA")
-						{
-							sw.WriteLine("354 go");
-							StringBuilder body = new StringBuilder();
-							while ((line = sr.ReadLine()) != null && line != ".")
-							{
-								body.Append(line).Append("\r\n");
-							}
-							received = body.Append(".\r\n").ToString();
-							sw.WriteLine("250 queued");
-						}
-						else if (line == "QUIT")
-						{
-							sw.WriteLine("221 bye");
-							break;
-						}
-						else
-						{
-							sw.WriteLine("250 ok");
-						}
-					}
-				}
-			});
-			peer.Start();
+			SmtpPeer peer = new SmtpPeer(29670, null);
 			int rc = gm.SendMail("127.0.0.1", 29670, "", "", "to@example.com", "from@example.com", sdata);
-			peer.Join(10000);
-			listener.Stop();
+			peer.Stop();
 			Assert.Equal(0, rc);
-			Assert.Contains("MAIL FROM:from@example.com", dialog.ToString());
-			Assert.Contains("RCPT TO:to@example.com", dialog.ToString());
+			Assert.Contains("HELO ", peer.dialog.ToString());
+			Assert.Contains("MAIL FROM:from@example.com", peer.dialog.ToString());
+			Assert.Contains("RCPT TO:to@example.com", peer.dialog.ToString());
+			string received = peer.received;
 
 			// what the peer got parses back: headers, the ISO-2022-JP body and the attachment
 			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
@@ -393,11 +472,92 @@ namespace Tests
 			Assert.Equal("memo.txt", ((valroVex.gMail.TempFileRec)rm.tar[0]).fname);
 			Assert.Equal("attached data", Encoding.ASCII.GetString(((valroVex.gMail.TempFileRec)rm.tar[0]).tdat));
 
+			// with a login it goes EHLO and AUTH PLAIN; a refused login ends the send
+			SmtpPeer refuse = new SmtpPeer(29671, "AUTH");
+			Assert.Equal(-1002, gm.SendMail("127.0.0.1", 29671, "user", "pw", "to@example.com", "from@example.com", sdata));
+			refuse.Stop();
+			Assert.StartsWith("EHLO ", refuse.dialog.ToString());
+			Assert.DoesNotContain("MAIL FROM", refuse.dialog.ToString());
+			SmtpPeer norcpt = new SmtpPeer(29672, "RCPT");
+			Assert.Equal(-1004, gm.SendMail("127.0.0.1", 29672, "", "", "to@example.com", "from@example.com", sdata));
+			norcpt.Stop();
+			Assert.DoesNotContain("DATA", norcpt.dialog.ToString());
+
 			// a Shift_JIS mail in 8 bit
 			byte[] sjis = Encoding.GetEncoding("shift_jis").GetBytes("Subject: plain\r\nContent-Type: text/plain; charset=Shift_JIS\r\nContent-Transfer-Encoding: 8bit\r\n\r\n明細書の本文\r\n.\r\n");
 			valroVex.gMail.RecMail rs = new valroVex.gMail.RecMail(gm.ConvertMailMessage(sjis));
 			Assert.Equal("plain", rs.subject);
 			Assert.Equal("明細書の本文\r\n", rs.body);
+		}
+
+		// one SMTP session on 127.0.0.1: 250 to every command but the one to refuse (550), 354 to DATA
+		class SmtpPeer
+		{
+			public StringBuilder dialog = new StringBuilder();
+			public string received;
+			TcpListener listener;
+			Thread thread;
+
+			public SmtpPeer(int port, string refuse)
+			{
+				listener = new TcpListener(IPAddress.Loopback, port);
+				listener.Start();
+				thread = new Thread(delegate ()
+				{
+					try
+					{
+						using (TcpClient c = listener.AcceptTcpClient())
+						{
+							NetworkStream ns = c.GetStream();
+							StreamReader sr = new StreamReader(ns, Encoding.ASCII);
+							StreamWriter sw = new StreamWriter(ns, Encoding.ASCII);
+							sw.NewLine = "\r\n";
+							sw.AutoFlush = true;
+							sw.WriteLine("220 peer");
+							string line;
+							while ((line = sr.ReadLine()) != null)
+							{
+								dialog.Append(line).Append('\n');
+								if (refuse != null && line.StartsWith(refuse))
+								{
+									sw.WriteLine("550 refused");
+								}
+								else if (line == "DATA")
+								{
+									sw.WriteLine("354 go");
+									StringBuilder body = new StringBuilder();
+									while ((line = sr.ReadLine()) != null && line != ".")
+									{
+										body.Append(line).Append("\r\n");
+									}
+									received = body.Append(".\r\n").ToString();
+									sw.WriteLine("250 queued");
+								}
+								else if (line == "QUIT")
+								{
+									sw.WriteLine("221 bye");
+									break;
+								}
+								else
+								{
+									sw.WriteLine("250 ok");
+								}
+							}
+						}
+					}
+					catch (Exception)
+					{
+					}
+				});
+				thread.IsBackground = true;
+				thread.Start();
+			}
+
+			public void Stop()
+			{
+				thread.Join(10000);
+				listener.Stop();
+			}
 		}
 
 		[Fact]
