@@ -244,10 +244,39 @@ namespace Tests
 				Assert.Equal(3, jro.GetCount("SA", "user", ""));
 				Assert.Null(jro.GetData("SA", "user", "login", "F004", ""));
 				Assert.Equal("山田太郎", jro.GetData("SA", "user", "login", "D001", "")[3]);
+
+				// two rows added before one commit get the ids that commit gives them
+				Assert.Equal(3, jro.SaveData("SA", "user", new string[] { "", "", "F004", "高橋", "G4" }, ""));
+				Assert.Equal(4, jro.SaveData("SA", "user", new string[] { "", "", "G005", "田中", "G4" }, ""));
+				jro.Commit("SA", "user", "");
+				Assert.Equal("4", jro.GetData("SA", "user", "login", "G005", "")[1]);
 			}
 			finally
 			{
 				Kill(bel);
+			}
+		}
+
+		[Fact]
+		public void KiteisAreKeptPerGtype()
+		{
+			string home = MakeHome("kitei", 29430, "<local>1</local>");
+			XdbServer xs = new XdbServer();
+			Assert.True(xs.LocalOpen(home, "JCode", "自社コード", "MPT01"));
+			try
+			{
+				Assert.True(xs.AddCo("KT", "会社"));
+				Assert.True(xs.AddTable("KT", "user", "ユーザ", Cols));
+				JCodeRtObject jro = xs.GetMyObject(0);
+				jro.SaveJCodeKiteis("KT", "user", "G", new string[][] { new string[] { "grp", "G1\tG2" }, new string[] { "name", "" } }, "");
+				string[][] k = jro.GetJCodeKiteis("KT", "user", "G", "");
+				Assert.Equal(new string[] { "grp", "G1\tG2" }, k[0]);
+				Assert.Equal(new string[] { "name", null }, k[1]);
+				Assert.Null(jro.GetJCodeKiteis("KT", "user", "", "")[0][1]);
+			}
+			finally
+			{
+				xs.Close();
 			}
 		}
 

@@ -2597,7 +2597,7 @@ namespace valroVex {
 			return kitei;
 		}
 
-		public void SaveJCodeKiteis(string co,string table,string[][] kitei,string conmsg) {
+		public void SaveJCodeKiteis(string co,string table,string gtype,string[][] kitei,string conmsg) {
 			XmlDocument xdoc = new XmlDocument();
 			xdoc.XmlResolver = null;
 			string fn = m_db_dn + "\\" + co + "\\JCodeData.xml";
@@ -2625,9 +2625,9 @@ namespace valroVex {
 					XmlUtil.SetInnerText(kNode,"Code",kitei[i][0]);
 					ksNode.AppendChild(kNode);
 				}
-				XmlNode dsNode = kNode.SelectSingleNode("Datas");
+				XmlNode dsNode = kNode.SelectSingleNode("Data" + gtype + "s");
 				if (dsNode == null) {
-					dsNode = xdoc.CreateNode(XmlNodeType.Element,"Datas","");
+					dsNode = xdoc.CreateNode(XmlNodeType.Element,"Data" + gtype + "s","");
 					kNode.AppendChild(dsNode);
 				}
 				dsNode.RemoveAll();
@@ -3431,7 +3431,7 @@ namespace valroVex {
 						int dno = 0;
 						int delno = xti.GetDeleteNo(ref dno);
 						if (delno == -1) {
-							no = xti.Total;
+							no = xti.Total + xti.m_addlst.Count;
 							xti.m_addlst.Add(dat);
 						} else {
 							no = delno;
