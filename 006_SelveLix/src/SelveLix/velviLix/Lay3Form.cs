@@ -851,7 +851,7 @@ namespace velviLix
 
         private void contextMenuStrip1_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            m_mdownpos = PointToClient(Cursor.Position);
+            m_mdownpos = myLayouter1.PointToClient(Cursor.Position);
             if (myLayouter1.SelectedItems.Count > 0) {
                 コピーCToolStripMenuItem.Enabled = true;
                 切り取りTToolStripMenuItem.Enabled = true;
@@ -973,6 +973,7 @@ namespace velviLix
         {
             if (m_l3kd != null) {
                 IDataObject iData = Clipboard.GetDataObject();
+                if (iData == null) return;
                 string strPast = (string)iData.GetData(DataFormats.Text);
                 myLayouter1.Past(strPast);
                 myLayouter1.Refresh();
@@ -985,6 +986,7 @@ namespace velviLix
         public bool HaveClipboard()
         {
             IDataObject iData = Clipboard.GetDataObject();
+            if (iData == null) return(false);
             string strPast = (string)iData.GetData(DataFormats.Text);
             XmlNode iNode = myLayouter1.GetItemNode(strPast);
             if (iNode != null) {

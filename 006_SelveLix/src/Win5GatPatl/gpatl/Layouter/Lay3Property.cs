@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using System.Security.Principal;
 using System.Security.Permissions;
 using SyriRel;
-using SyriRel.myLayouter;
-using myUtil;
-using myZen;
+using static SyriRel.myLayouter;
 
 namespace velviLix
 {
