@@ -80,6 +80,7 @@ namespace velviLix
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "公報種別毎作成";
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Lay3SelCopy_FormClosed);
             this.ResumeLayout(false);
             this.PerformLayout();
 

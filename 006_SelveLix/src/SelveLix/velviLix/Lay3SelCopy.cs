@@ -31,6 +31,14 @@ namespace velviLix
                 treeView1.SelectedNode = treeView1.Nodes[0];
             }
         }
+        //Mono では閉じてハンドルが破棄された TreeView の SelectedNode が最初の選択に戻るので、
+        //ハンドルを先に破棄して選択を残す
+        private void Lay3SelCopy_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            TreeNode tn = treeView1.SelectedNode;
+            treeView1.Dispose();
+            treeView1.SelectedNode = tn;
+        }
         private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
         {
             button1.Enabled = (treeView1.SelectedNode != null);
