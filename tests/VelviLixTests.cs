@@ -93,8 +93,12 @@ namespace Tests
 				Lay3Form l3f = mf.OpenLayout(lvi);
 				Assert.Same(l3f, mf.OpenLayout(lvi));
 
-				l3f.AddLayoutItem(0, 200, 200);
-				l3f.myLayouter1.AddedItemData(30, 40);
+				// 追加 from the right-click menu lands where the menu was opened, with an empty clipboard
+				Clipboard.Clear();
+				Cursor.Position = l3f.myLayouter1.PointToScreen(new System.Drawing.Point(30, 40));
+				Call(l3f, "contextMenuStrip1_Opening", null, new System.ComponentModel.CancelEventArgs());
+				Call(l3f, "文字TToolStripMenuItem_Click", null, EventArgs.Empty);
+				Assert.Equal(30 * 2100 / l3f.myLayouter1.m_dw, l3f.myLayouter1.Items[0].x);
 				l3f.AddLayoutItem(1, 200, 200);
 				l3f.myLayouter1.AddedItemData(60, 90);
 				Assert.StartsWith("*", l3f.Text);
@@ -118,6 +122,12 @@ namespace Tests
 				Assert.Equal("(11)/【公開番号】", b.title);
 				Assert.Equal(t.x, b.x);
 				Assert.True(b.y > t.y);
+
+				l3f.Copy();
+				Assert.True(l3f.HaveClipboard());
+				l3f.Past();
+				Assert.Equal(4, l3f.myLayouter1.Items.Count);
+				l3f.SaveLayout();
 				l3f.Close();
 			}
 		}
