@@ -184,6 +184,15 @@ namespace Tests
 			Call(p, "listView1_MouseClick", lv, new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + r.Height / 2, 0));
 		}
 
+		static void Mouse(myLayouter lay, myLayouter.myLayoutItem li, params string[] handlers)
+		{
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, (li.x + 5) * lay.m_dw / lay.m_layw, (li.y + 5) * lay.m_dw / lay.m_layw, 0);
+			foreach (string h in handlers)
+			{
+				Call(lay, h, lay, h.EndsWith("Move") ? new MouseEventArgs(MouseButtons.None, 0, e.X, e.Y, 0) : e);
+			}
+		}
+
 		[Fact]
 		public void PerKindLayoutIsCopiedFromAKindThatHasOne()
 		{
@@ -197,6 +206,9 @@ namespace Tests
 				Lay3Form l3f = mf.OpenLayout(mf.listView1.Items[0]);
 				TreeView tv = (TreeView)Field(l3f, "treeView1");
 				Assert.Equal(2, tv.Nodes[0].Nodes.Count);
+				myLayouter lay = l3f.myLayouter1;
+				Mouse(lay, lay.Items[0], "myLayouter_MouseDown", "myLayouter_MouseClick", "myLayouter_MouseMove");
+				Assert.Single(lay.SelectedItems);
 
 				int roots = -1, kinds = -1;
 				Timer timer = new Timer();
@@ -221,7 +233,10 @@ namespace Tests
 				timer.Dispose();
 				Assert.Equal(1, roots);
 				Assert.Equal(1, kinds);
-				Assert.Equal(2, l3f.myLayouter1.Items.Count);
+				Assert.Equal(2, lay.Items.Count);
+				// items of the new kind's layout can be selected with the mouse
+				Mouse(lay, lay.Items[1], "myLayouter_MouseDown", "myLayouter_MouseClick");
+				Assert.Same(lay.Items[1], lay.SelectedItems[0]);
 				l3f.SaveLayout();
 				l3f.Close();
 			}

@@ -439,6 +439,7 @@ namespace SyriRel
             {
                 m_startx = -1;
                 m_starty = -1;
+                m_HitItem = null;
             }
         }
         public int MoveSelectedHit(int x, int y)
