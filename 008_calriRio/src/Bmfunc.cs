@@ -7,8 +7,6 @@ using System.IO;
 using Microsoft.VisualBasic;
 
 using quaneTro;
-using myuPInterop;
-using EBRDMPRJ.PINTG;
 
 namespace calriRio
 {

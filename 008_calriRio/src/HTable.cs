@@ -10,8 +10,6 @@ using System.Collections;
 using Microsoft.VisualBasic;
 
 using quaneTro;
-using myuPInterop;
-using EBRDMPRJ.PINTG;
 
 namespace calriRio
 {

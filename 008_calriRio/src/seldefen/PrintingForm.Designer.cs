@@ -26,7 +26,7 @@ namespace calriRio
 		public SyriRel.myLayout m_myLayout1 = new SyriRel.myLayout();
 		public PrintPageInfo m_ppi = new PrintPageInfo();
 
-		public myuAppInfo m_ai = null;
+		public valroVex.zenvatroAppInfo m_ai = null;
 		public string m_layoutfile = "";
 		public string m_login = "";
 		public string m_cdn = "";

@@ -4,13 +4,11 @@ using System.Text;
 using System.Xml ;
 using SyriRel;
 using quaneTro;
-using quaneTro.ixriTecDoc ;
+using static quaneTro.ixriTecDoc ;
 using Microsoft.Win32;
 using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
-using calriRio.pni ;
-using ZenvatroMexp;
 
 namespace calriRio
 {

@@ -2,6 +2,8 @@ using System;
 using System.Text;
 using System.IO;
 using System.IO.Compression;
+using quaneTro;
+using valroVex;
 
 namespace calriRio
 {

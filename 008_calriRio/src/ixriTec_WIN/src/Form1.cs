@@ -8,6 +8,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Xml;
 using quaneTro;
+using valroVex;
 
 namespace calriRio
 {

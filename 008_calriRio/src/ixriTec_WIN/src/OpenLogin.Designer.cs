@@ -1,0 +1,22 @@
+namespace calriRio
+{
+	partial class OpenLogin
+	{
+		private System.ComponentModel.IContainer components = null;
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.Name = "OpenLogin";
+			this.Text = "ログイン";
+		}
+	}
+}

@@ -1,0 +1,22 @@
+namespace calriRio
+{
+	partial class SaveAppInfo
+	{
+		private System.ComponentModel.IContainer components = null;
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.Name = "SaveAppInfo";
+			this.Text = "登録情報";
+		}
+	}
+}
