@@ -66,7 +66,7 @@ namespace valroVex
                         props["secure"] = (bool)true;
                         BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
                         TcpChannel myClientChannel = new TcpChannel(props, null, provider);
-                        ChannelServices.RegisterChannel(myClientChannel, true);
+                        ChannelServices.RegisterChannel(myClientChannel, false);
 
                         JCodeRtObject remote = (JCodeRtObject)Activator.GetObject(typeof(JCodeRtObject), "tcp://" + host + ":" + port.ToString() + "/JCodeRtObject");
                         if (remote != null)
@@ -104,7 +104,7 @@ namespace valroVex
                         props["secure"] = (bool)true;
                         BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
                         TcpChannel myClientChannel = new TcpChannel(props, null, provider);
-                        ChannelServices.RegisterChannel(myClientChannel, true);
+                        ChannelServices.RegisterChannel(myClientChannel, false);
                         string confn = xdn + "\\connectserver-" + Environment.MachineName + ".xml";
                         if (!File.Exists(confn))
                         {
@@ -173,7 +173,7 @@ namespace valroVex
             return ret;
         }
 
-        public bool LocalOpen(string xdn, string title, string name, string appcode)
+        public bool LocalOpen(string xdn, string name, string title, string appcode)
         {
             m_local = 1;
 
@@ -324,7 +324,7 @@ namespace valroVex
         public string[][] GetPathInfo(string co, string table, string outkeys)
         {
             string[][] ret = null;
-            JCodeRtObject rt = GetMyObject(co);
+            JCodeRtObject rt = GetMyObject(GetRemoteNoByCo(co));
             if (rt != null)
             {
                 ret = rt.GetPathInfo(co, table, outkeys);

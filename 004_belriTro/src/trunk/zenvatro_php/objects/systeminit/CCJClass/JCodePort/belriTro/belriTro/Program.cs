@@ -113,7 +113,7 @@ namespace belriTro
                         System.Runtime.Remoting.Channels.Tcp.TcpChannel ch = new System.Runtime.Remoting.Channels.Tcp.TcpChannel(
                             prop, null, ser);
 
-                        System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(ch, true);
+                        System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(ch, false);
                         System.Runtime.Remoting.RemotingConfiguration.RegisterWellKnownServiceType(
                             typeof(valroVex.JCodeRtObject), "JCodeRtObject", System.Runtime.Remoting.WellKnownObjectMode.SingleCall);
 
