@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Drawing;
+using System.Windows.Forms;
+using quaneTro;
+using SyriRel;
+
+namespace calriRio
+{
+    // ダウンロード文献の抄録表示
+    public partial class SLayoutForm : Form
+    {
+        // 文献番号
+        public string m_docnumber = "";
+        // 抄録レイアウト
+        public SyourokuInfo m_sInfo = null;
+
+        public SLayoutForm()
+        {
+            InitializeComponent();
+            myLayout1.m_Sample = true;
+            myLayout1.ItemPaint += new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
+            SetLayoutFile();
+        }
+
+        private void SLayoutForm_Load(object sender, EventArgs e)
+        {
+            Program.m_util.OpenWindowRec(this, "SLayoutForm");
+        }
+
+        private void SLayoutForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            Program.m_util.SaveWindowRec(this, "SLayoutForm");
+        }
+
+        // 抄録レイアウトファイル名を取得（抄録レイアウターのExtractフォルダ）
+        public static string GetLayoutFile()
+        {
+            string dn = Program.m_form.m_cdn + "\\Extract";
+            string fname = Program.m_util.GetProfileString("DownLoad", "SLayoutFile", "");
+            if (fname != "")
+            {
+                return dn + "\\" + fname;
+            }
+            if (Directory.Exists(dn))
+            {
+                string[] fs = Directory.GetFiles(dn, "*.xml");
+                Array.Sort(fs);
+                if (fs.Length > 0)
+                {
+                    return fs[0];
+                }
+            }
+            return "";
+        }
+
+        // 抄録レイアウトを読み込む
+        public void SetLayoutFile()
+        {
+            m_sInfo = null;
+            string fname = GetLayoutFile();
+            if (fname != "" && File.Exists(fname))
+            {
+                m_sInfo = new SyourokuInfo(fname);
+            }
+        }
+
+        // 文献を抄録レイアウトで表示
+        public void SetLayout(string docnumber)
+        {
+            m_docnumber = docnumber;
+            this.Text = "抄録表示 " + docnumber;
+            myLayout1.ClearData();
+            if (m_sInfo != null && docnumber != "")
+            {
+                DlClass dlc = new DlClass();
+                myLayout1.SetLayout(myLayout1.Width, myLayout1.Height, 1);
+                m_sInfo.m_mis.Clear();
+                SyourokuInfo.SyourokuDoc sd = new SyourokuInfo.SyourokuDoc();
+                string[] arr_pat = XmlUtil.GetDocKey(Program.m_form.m_pr, docnumber);
+                sd.title = docnumber;
+                if (arr_pat != null)
+                {
+                    sd.ks = arr_pat[0];
+                    sd.file = arr_pat[2];
+                }
+                m_sInfo.m_mis.Add(sd);
+                SyourokuInfo si = dlc.GetLayXml(sd, m_sInfo);
+                dlc.SetLayoutByXml(myLayout1, si);
+            }
+            myLayout1.Refresh();
+        }
+
+        // 図面の描画
+        void myLayout1_ItemPaint(object sender, PaintEventArgs e)
+        {
+            myLayout.SubDrawInfo sdi = (myLayout.SubDrawInfo)sender;
+            DlClass dlc = new DlClass();
+            byte[] bp = dlc.GetDDImageData(sdi.m_file, sdi.m_ino);
+            if (bp != null)
+            {
+                Image img = Image.FromStream(new MemoryStream(bp));
+                e.Graphics.DrawImage(img, e.ClipRectangle);
+            }
+        }
+    }
+}
