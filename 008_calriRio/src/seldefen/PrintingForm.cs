@@ -340,7 +340,7 @@ namespace calriRio
 				mi.file = sd.file;
 				mi.ks = sd.ks;
 
-				string fn = m_pfile.GetProfileString("DownLoad","SaveDn",Program.m_form.m_cdn)+"\\SaveDData\\"+sd.title;
+				string fn = m_pfile.GetProfileString("DownLoad","SaveDn",Program.m_form.m_cdn)+"\\SaveDData\\"+sd.title.Replace("/","-");
 				if(Directory.Exists(fn)){
 					if(File.Exists(fn+"\\document.xml")){
 						try{

@@ -218,7 +218,7 @@ namespace calriRio
 							ds = null;
 						}
 					}	// /SDO
-					else if (ds != null && di != null)
+					else if (ds != null && (di != null || tag.StartsWith("IMG ")))
 					{
 						if (tag.StartsWith("IMG "))
 						{
@@ -462,7 +462,7 @@ namespace calriRio
 			for (int i = 0; i < si.m_mis.Count; i++)
 			{
 				SyourokuInfo.SyourokuDoc sd = (SyourokuInfo.SyourokuDoc)si.m_mis[i];
-				string dir = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + sd.title;
+				string dir = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + sd.title.Replace("/", "-");
 				if (System.IO.Directory.Exists( dir) &&
 					System.IO.File.Exists(dir + "\\document.xml"))
 				{
