@@ -117,12 +117,6 @@ namespace calriRio
             {
                 return;
             }
-            if (Program.m_form.CheckAppInfo(docno) == false)
-            {
-                MessageBox.Show("登録情報が入力されていません。");
-                return;
-            }
-
             if (comboBox1.SelectedIndex == 0)
             {
                 DDText dt = (DDText)Program.m_form.GetForm("DDText");
@@ -186,11 +180,19 @@ namespace calriRio
         // 印刷
         private void button1_Click(object sender, EventArgs e)
         {
+            if (listView1.SelectedItems.Count > 0)
+            {
+                Program.m_form.OpenPrintingForm(listView1);
+            }
         }
 
         // 出力
         private void button2_Click(object sender, EventArgs e)
         {
+            if (listView1.SelectedItems.Count > 0)
+            {
+                Program.m_form.OpenOutPdfForm(listView1);
+            }
         }
 
         // 自社コード
