@@ -76,6 +76,8 @@ namespace calriRio
 			}
 			catch
 			{
+				// wininet.dll のない所では、スタンドインのIEのキャッシュから
+				dat=InternetExplorer.GetCacheData(url);
 			}
 
 			return dat;
@@ -119,7 +121,7 @@ namespace calriRio
 		{
 			//IEが開いている時に終了した場合。
 			MessageBox.Show("IEがユーザによって終了しました。メニューから再起動してください。");
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ie);
+			if(Marshal.IsComObject(m_ie)) Marshal.ReleaseComObject(m_ie);
 			m_ie=null;
 		}
 
@@ -475,7 +477,7 @@ namespace calriRio
 		{
 			int wc=0;
 			System.Threading.Thread.Sleep(1000);
-			HTMLDocument doc=(HTMLDocument)m_ie.Document;
+			HTMLDocument doc=(HTMLDocument)ie.Document;
 			string[] chk={"html", "tjswh", "tjitemcntkt"};
 			if(chk.Length > 1){
 				doc=GetFrameDocument(doc,chk);
@@ -620,7 +622,7 @@ namespace calriRio
 				}
 			}
 
-			Marshal.ReleaseComObject(iedoc);
+			if(Marshal.IsComObject(iedoc)) Marshal.ReleaseComObject(iedoc);
 
 			return data;
 		}
@@ -843,12 +845,13 @@ namespace calriRio
 			}
 			for(int k=0;k<sc2.Length;k++){
 				if(sc2[k].ToLower().EndsWith(".gif")){
-					if(sc1[1].IndexOf('=') > -1){
-						string[] id_scp=sc1[1].Split('=');
+					string sc=sc2[k].Substring(sc2[k].LastIndexOf('/')+1);
+					if(sc.IndexOf('=') > -1){
+						string[] id_scp=sc.Split('=');
 						id=id_scp[1].Substring(0,id_scp[1].Length-4);
 					}
 					else{
-						id=sc1[1].Substring(0,sc1[1].Length-4);
+						id=sc.Substring(0,sc.Length-4);
 					}
 				}
 			}
@@ -1215,7 +1218,7 @@ namespace calriRio
 			HTMLDocument doc=(HTMLDocument)m_ie.Document;
 			HTMLDocument doc2=GetFrameDocument(doc,chk);
 			doc2.parentWindow.scrollTo(0,scroll);
-			Marshal.ReleaseComObject(doc);
+			if(Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
 		}
 
 		public string[][] GetImageCount()
