@@ -490,7 +490,7 @@ namespace calriRio
 			{
 				JcPasswd pwc = new JcPasswd();
 
-				string passw = pwc.DecryptPasswd(dat[4],dat[2],"PASSWORD_KEY_PLACEHOLDER");
+				string passw = pwc.DecryptPasswd(dat[4],dat[2],"LOCAL_PASSWORD_KEY_PLACEHOLDER");
 
 				if(passw == passwd)
 				{

@@ -55,6 +55,7 @@ namespace calriRio
         {
             Program.m_util.OpenWindowRec(this, "Form1");
 			m_cdn = Directory.GetCurrentDirectory();
+            m_ai = new zenvatroAppInfo("MPT01", m_cdn, 1);
 
             m_pr = new quaneTro.PatReki(m_cdn + "\\PatDocReki.xml");
 
@@ -391,6 +392,33 @@ namespace calriRio
             f_evdj.MdiParent = (Form)this;
             f_evdj.Show();
         }
+        //ダウンロード一覧の選択文献を印刷する
+        public void OpenPrintingForm(ListView lv)
+        {
+            SelectPrint sp = new SelectPrint();
+            if (sp.ShowDialog() != DialogResult.OK) return;
+
+            PrintingForm pf = new PrintingForm();
+            pf.m_pfile = Program.m_util;
+            pf.m_cdn = m_cdn;
+            pf.m_layoutfile = sp.GetLayoutFile();
+            pf.SetPpiPd(sp, null, null, lv, 0);
+            pf.m_ppi.PrintListItems = sp.GetPrintListItems(lv);
+            pf.Show();
+        }
+
+        //ダウンロード一覧の選択文献をＣＳＶ・ＰＤＦに出力する
+        public void OpenOutPdfForm(ListView lv)
+        {
+            SelectOutput so = new SelectOutput();
+            so.SetColumns(lv);
+            if (so.ShowDialog() != DialogResult.OK) return;
+
+            OutPdfForm of = new OutPdfForm();
+            so.SetOutPdfForm(of, lv);
+            of.Show();
+        }
+
         private void ダウンロードファイルDToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDlList();
