@@ -61,9 +61,8 @@ namespace calriRio
             string text = dlc.GetSaveText(docnumber);
             if (text != "")
             {
-                int fs = Program.m_util.GetProfileInt("KLayout", "FontSize", 40);
-                string fnt = Program.m_util.GetProfileString("KLayout", "Font", "ＭＳ ゴシック");
-                myLayout1.m_fnt = fnt;
+                int fs = Convert.ToInt32(Program.m_util.GetProfileString("DownLoad", "FontSize", "9"));
+                string fnt = myLayout1.m_fnt;
                 myLayout1.SetLayout(myLayout1.Width, myLayout1.Height, 1);
 
                 DocSdoInfo dsi = dlc.MakemyuPatDoc(text, null);
@@ -91,7 +90,7 @@ namespace calriRio
                         {
                             if (txt != "")
                             {
-                                myLayout1.DrawDispText(txt, fs, fs + fs / 2, 0, fnt, dsr.Sdo, null, null);
+                                myLayout1.DrawDispText(txt, fs, fs + 4, 0, fnt, dsr.Sdo, null, null);
                                 txt = "";
                             }
                             DrawImage(dlc, di.ID, dsr.Sdo);
@@ -103,7 +102,7 @@ namespace calriRio
                     }
                     if (txt != "")
                     {
-                        myLayout1.DrawDispText(txt, fs, fs + fs / 2, 0, fnt, dsr.Sdo, null, null);
+                        myLayout1.DrawDispText(txt, fs, fs + 4, 0, fnt, dsr.Sdo, null, null);
                     }
                     m_sdos.Add(dsr.Sdo);
                     comboBox1.Items.Add(PatUtil.SdoName(dsr.Sdo));

@@ -100,7 +100,14 @@ namespace calriRio
             if (bp != null)
             {
                 Image img = Image.FromStream(new MemoryStream(bp));
-                e.Graphics.DrawImage(img, e.ClipRectangle);
+                int width = e.ClipRectangle.Height * img.Width / img.Height;
+                int height = e.ClipRectangle.Height;
+                if (width > e.ClipRectangle.Width)
+                {
+                    width = e.ClipRectangle.Width;
+                    height = e.ClipRectangle.Width * img.Height / img.Width;
+                }
+                e.Graphics.DrawImage(img, new Rectangle(e.ClipRectangle.X, e.ClipRectangle.Y, width, height));
             }
         }
     }
