@@ -188,9 +188,9 @@ namespace calriRio
 			// 
 			// tabControl1
 			// 
-			this.tabControl1.Controls.Add(this.tabPage3);
-			this.tabControl1.Controls.Add(this.tabPage2);
 			this.tabControl1.Controls.Add(this.tabPage1);
+			this.tabControl1.Controls.Add(this.tabPage2);
+			this.tabControl1.Controls.Add(this.tabPage3);
 			this.tabControl1.Location = new System.Drawing.Point(12, 12);
 			this.tabControl1.Name = "tabControl1";
 			this.tabControl1.SelectedIndex = 0;
@@ -391,7 +391,7 @@ namespace calriRio
 			// 
 			// numericUpDown1
 			// 
-			this.numericUpDown1.Location = new System.Drawing.Point(140, 195);
+			this.numericUpDown1.Location = new System.Drawing.Point(170, 195);
 			this.numericUpDown1.Maximum = new decimal(new int[] {72, 0, 0, 0});
 			this.numericUpDown1.Minimum = new decimal(new int[] {6, 0, 0, 0});
 			this.numericUpDown1.Name = "numericUpDown1";
@@ -408,7 +408,7 @@ namespace calriRio
 			// 
 			// numericUpDown2
 			// 
-			this.numericUpDown2.Location = new System.Drawing.Point(140, 222);
+			this.numericUpDown2.Location = new System.Drawing.Point(170, 222);
 			this.numericUpDown2.Maximum = new decimal(new int[] {72, 0, 0, 0});
 			this.numericUpDown2.Minimum = new decimal(new int[] {6, 0, 0, 0});
 			this.numericUpDown2.Name = "numericUpDown2";
