@@ -2,6 +2,8 @@
 // It has no window: it loads pages over HTTP (127.0.0.1), parses them with HtmlAgilityPack into the
 // mshtml stand-in (mshtml.cs), loads frames and the images a page shows (kept as IE keeps them in its
 // cache), submits forms and follows links when an element is clicked, and goes back through its history.
+// A window (or frame) keeps one document object whose content is replaced when a page is loaded into it,
+// so a document held by the caller (IPDLClass.ExePages) shows the page loaded after a click.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -182,8 +184,16 @@ namespace SHDocVw
 					}
 				}
 				string html = dat == null ? "" : enc.GetString(dat);
-				HTMLDocument doc = new HTMLDocument(win, url, html);
-				win.document = doc;
+				// ドキュメントのオブジェクトはウインドウごとに一つ（読み込むと中身が替わる）
+				if (win.document == null)
+				{
+					win.document = new HTMLDocument(win, url, html);
+				}
+				else
+				{
+					win.document.Open(url, html);
+				}
+				HTMLDocument doc = win.document;
 				// フレームとイメージを読み込む
 				foreach (HtmlAgilityPack.HtmlNode fn in doc.FindNodes("frame", "iframe"))
 				{

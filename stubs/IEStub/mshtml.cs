@@ -184,8 +184,17 @@ namespace mshtml
 		internal HTMLDocument(HTMLWindow2Class win, string u, string html)
 		{
 			parentWindow = win;
+			Open(u, html);
+		}
+
+		internal void Open(string u, string html)
+		{
 			url = u;
+			m_hd = new HtmlDocument();
 			m_hd.LoadHtml(html);
+			m_frames = new List<HTMLWindow2Class>();
+			m_value = new Dictionary<HtmlNode, string>();
+			m_checked = new Dictionary<HtmlNode, bool>();
 		}
 
 		public string readyState
