@@ -142,7 +142,7 @@ namespace calriRio
             {
                 if (Program.m_util.GetProfileBool("OpenLogin", "OpenIpdl", true) == true)
                 {
-                    OpenIpdl();
+                    ｉｐｄｌ検索IToolStripMenuItem_Click(null, null);
                 }
                 if (Program.m_util.GetProfileBool("OpenLogin", "OpenDLList", false) == true)
                 {
