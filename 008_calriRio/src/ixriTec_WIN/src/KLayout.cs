@@ -157,7 +157,7 @@ namespace calriRio
         // 図面リンクのイメージID
         public string GetZuImageId(myLayout.myLayoutRec rec)
         {
-            if (rec.zuLink == 2 && rec.aLink != null)
+            if (rec.aLink != null)
             {
                 DlClass dlc = new DlClass();
                 string id = dlc.GetImageNoByHref(rec.aLink);
