@@ -31,7 +31,7 @@ namespace calriRio
             {
                 for (int i = 0; i < tdata[0].Length; i++)
                 {
-                    listView1.Columns.Add(tdata[0][i], (i == 0) ? 50 : 150);
+                    listView1.Columns.Add(tdata[0][i], (tdata[0][i] == "No.") ? 50 : 150);
                     if (tdata[0][i] == "文献番号")
                     {
                         m_doccol = i;
