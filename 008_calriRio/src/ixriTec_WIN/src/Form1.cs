@@ -429,6 +429,8 @@ namespace calriRio
             DDList d_sdlg = (DDList)GetForm("DDList");
             DDText dt = (DDText)GetForm("DDText");
             DDImage di = (DDImage)GetForm("DDImage");
+            SLayoutForm sl = (SLayoutForm)GetForm("SLayoutForm");
+            KLayout kl = (KLayout)GetForm("KLayout");
             MdiClient mcr = GetMdiClient(this);
 
             if (d_sdlg != null)
@@ -437,6 +439,10 @@ namespace calriRio
                 dt.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
             if (di != null)
                 di.SetBounds((mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2, (mcr.Width - 4) / 3, (mcr.Height - 4) / 2);
+            if (sl != null)
+                sl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
+            if (kl != null)
+                kl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
         }
 
         public void OpenDlList()
