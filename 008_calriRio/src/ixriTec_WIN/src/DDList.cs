@@ -109,7 +109,30 @@ namespace calriRio
             return "";
         }
 
-        // 選択された文献を開いている表示ウインドウに表示する
+        // 表示ウインドウを取得する（開いていなければ開き、位置の記録がなければ整列する）
+        private Form OpenViewer(string name)
+        {
+            Form f = Program.m_form.GetForm(name);
+            if (f == null)
+            {
+                if (name == "DDText")
+                    Program.m_form.OpenDDText();
+                else if (name == "SLayoutForm")
+                    Program.m_form.OpenSLayout();
+                else if (name == "KLayout")
+                    Program.m_form.OpenKLayout();
+                else
+                    Program.m_form.OpenDDImage();
+                f = Program.m_form.GetForm(name);
+                if (Program.m_util.GetProfileString("WindowRec", name, "") == "")
+                {
+                    Program.m_form.SetSeikiWindowRec();
+                }
+            }
+            return f;
+        }
+
+        // 選択された文献を表示ウインドウ（表示の種類のウインドウと図面）に表示する
         public void DispDocument()
         {
             string docno = GetSelectDocNumber();
@@ -118,43 +141,13 @@ namespace calriRio
                 return;
             }
             if (comboBox1.SelectedIndex == 0)
-            {
-                DDText dt = (DDText)Program.m_form.GetForm("DDText");
-                if (dt == null)
-                {
-                    Program.m_form.OpenDDText();
-                    dt = (DDText)Program.m_form.GetForm("DDText");
-                }
-                dt.SetLayout(docno);
-            }
+                ((DDText)OpenViewer("DDText")).SetLayout(docno);
             else if (comboBox1.SelectedIndex == 1)
-            {
-                SLayoutForm sl = (SLayoutForm)Program.m_form.GetForm("SLayoutForm");
-                if (sl == null)
-                {
-                    Program.m_form.OpenSLayout();
-                    sl = (SLayoutForm)Program.m_form.GetForm("SLayoutForm");
-                }
-                sl.SetLayout(docno);
-            }
+                ((SLayoutForm)OpenViewer("SLayoutForm")).SetLayout(docno);
             else if (comboBox1.SelectedIndex == 2)
-            {
-                KLayout kl = (KLayout)Program.m_form.GetForm("KLayout");
-                if (kl == null)
-                {
-                    Program.m_form.OpenKLayout();
-                    kl = (KLayout)Program.m_form.GetForm("KLayout");
-                }
-                kl.SetLayout(docno);
-            }
+                ((KLayout)OpenViewer("KLayout")).SetLayout(docno);
+            ((DDImage)OpenViewer("DDImage")).SetLayout(docno);
 
-            DDImage di = (DDImage)Program.m_form.GetForm("DDImage");
-            if (di == null)
-            {
-                Program.m_form.OpenDDImage();
-                di = (DDImage)Program.m_form.GetForm("DDImage");
-            }
-            di.SetLayout(docno);
             DDJCode dj = (DDJCode)Program.m_form.GetForm("DDJCode");
             if (dj != null)
             {
