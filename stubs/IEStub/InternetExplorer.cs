@@ -121,9 +121,14 @@ namespace SHDocVw
 			{
 				return from;
 			}
-			if (target == "_top" || target == "_blank")
+			if (target == "_top")
 			{
 				return m_top;
+			}
+			if (target == "_blank")
+			{
+				// 新しいウインドウ（表示するウインドウはない）
+				return new HTMLWindow2Class(this, null, "");
 			}
 			if (target == "_parent")
 			{
