@@ -1,34 +1,28 @@
 // Stand-in for zenvatroWinCtrl.WindowCtrl (user32: FindWindow / button click / SetForegroundWindow).
 // The stand-in browser (InternetExplorer.cs) opens no dialog windows and has no window of its own,
-// so no dialog is ever found and there is no window to bring to the front.
+// so no dialog is ever found, no button is pressed and there is no window to bring to the front.
 using System;
 
 namespace zenvatroWinCtrl
 {
 	public class WindowCtrl
 	{
-		private string m_title = null;
-
 		public WindowCtrl()
 		{
 		}
 
-		// タイトルのウインドウを探す（スタンドインのブラウザはダイアログを開かない）
+		// タイトルのダイアログを探す（スタンドインのブラウザはダイアログを開かない）
 		public bool FindWindow(string title)
 		{
-			m_title = null;
 			return false;
 		}
 
-		// 見つけたウインドウのボタンを押す
+		// 見つけたダイアログのボタンを押す（見つかるダイアログはない）
 		public void ButtonClick(string text)
 		{
-			if (m_title == null)
-			{
-				return;
-			}
 		}
 
+		// ウインドウを前面に出す（hwnd 0: ウインドウなし）
 		public static bool SetForegroundWindow(int hwnd)
 		{
 			return hwnd != 0;
