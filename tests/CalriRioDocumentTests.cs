@@ -145,6 +145,18 @@ namespace Tests
 			Assert.NotNull(img);
 			Assert.Equal(1, img.m_ino);
 			Assert.Equal("再表2004/012345", img.m_file);
+
+			// the layout chosen in オプション (DownLoad/SLayoutFile = Extract\<file>)
+			Write(dn + "/Extract/b.xml", "<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><top><Layout><Name>名称</Name><Div>1</Div><Items>"
+				+ "<Item><Type>BIJ</Type><Title>(54)【発明の名称】</Title><X>100</X><Y>200</Y><Width>1800</Width><Height>60</Height><MultLine>false</MultLine><FontSize>40</FontSize></Item>"
+				+ "</Items></Layout></top>");
+			lantevioUtil u = (lantevioUtil)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_util").GetValue(null);
+			u.WriteProfileString("DownLoad", "SLayoutFile", "Extract\\b.xml");
+			sl.SetLayoutFile();
+			sl.SetLayout("再表2004/012345");
+			text = LayoutText(sl.myLayout1);
+			Assert.Contains("液体噴射ヘッド", text);
+			Assert.DoesNotContain("ノズル板", text);
 		}
 
 		[Fact]

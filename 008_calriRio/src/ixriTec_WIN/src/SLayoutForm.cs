@@ -33,14 +33,14 @@ namespace calriRio
             Program.m_util.SaveWindowRec(this, "SLayoutForm");
         }
 
-        // 抄録レイアウトファイル名を取得（抄録レイアウターのExtractフォルダ）
+        // 抄録レイアウトファイル名を取得（オプションで選んだ"Extract\\ファイル名"、なければ抄録レイアウターのExtractフォルダの最初のもの）
         public static string GetLayoutFile()
         {
             string dn = Program.m_form.m_cdn + "\\Extract";
             string fname = Program.m_util.GetProfileString("DownLoad", "SLayoutFile", "");
             if (fname != "")
             {
-                return dn + "\\" + fname;
+                return Program.m_form.m_cdn + "\\" + fname;
             }
             if (Directory.Exists(dn))
             {
