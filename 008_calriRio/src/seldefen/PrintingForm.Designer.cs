@@ -91,6 +91,7 @@ namespace calriRio
 			this.button1.TabIndex = 5;
 			this.button1.Text = "印刷中止";
 			this.button1.UseVisualStyleBackColor = true;
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// textBox3
 			// 

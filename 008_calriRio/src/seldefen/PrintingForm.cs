@@ -27,7 +27,7 @@ namespace calriRio
 				}
 				sdolst += csdo.Sdo;
 			}
-			if(sdolst != null){
+			if(sdolst != ""){
 				sdoarr = sdolst.Split(',');
 			}
 			return sdoarr;
@@ -106,7 +106,11 @@ namespace calriRio
 		public void PrintInfo()
 		{
 			if(m_ppi.CurDoc < m_ppi.m_mis.Count){
-				textBox1.Text = (String)m_ppi.m_mis[m_ppi.CurDoc];
+				if(m_ppi.m_mis[m_ppi.CurDoc] is MainInfo){
+					textBox1.Text = ((MainInfo)m_ppi.m_mis[m_ppi.CurDoc]).wpn;
+				}else{
+					textBox1.Text = (String)m_ppi.m_mis[m_ppi.CurDoc];
+				}
 				textBox2.Text = (m_ppi.CurDoc+1).ToString() +  "/" + m_ppi.m_mis.Count.ToString();
 				if(m_ppi.PrintStyle == 1){
 					textBox3.Text = (m_ppi.CurPage+1).ToString();
@@ -372,6 +376,8 @@ namespace calriRio
 				float lwRatio = (2000 - m_ppi.LeftMargin - m_ppi.RightMargin)/ (float)2100;
 				m_ppi.lw = e.MarginBounds.Width*lwRatio;
 				m_ppi.lh = e.MarginBounds.Bottom*lwRatio;
+				m_myLayout1.ItemPaint -=
+					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 				m_myLayout1.ItemPaint +=
 					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 				m_myLayout1.SetLayout((int)m_ppi.lw,(int)m_ppi.lh,1);
@@ -982,6 +988,8 @@ namespace calriRio
 			else
 			if(m_ppi.PrintStyle == 3)	//一覧印刷
 				ListPrint(e);
+			else
+				m_ppi.Stopped = true;
 		}
 		private delegate void PrintInfoDelegate();
 
@@ -1024,6 +1032,13 @@ namespace calriRio
 			if(m_ppi.m_pd != null){
 				m_ppi.m_pd.Close();
 				m_ppi.m_pd = null;
+			}
+		}
+
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+			lock(m_ppi){
+				m_ppi.Stopping = true;
 			}
 		}
 

@@ -404,7 +404,7 @@ namespace calriRio
             pf.m_layoutfile = sp.GetLayoutFile();
             pf.SetPpiPd(sp, null, null, lv, 0);
             pf.m_ppi.PrintListItems = sp.GetPrintListItems(lv);
-            pf.Show();
+            pf.ShowDialog();
         }
 
         //ダウンロード一覧の選択文献をＣＳＶ・ＰＤＦに出力する

@@ -41,11 +41,11 @@ namespace calriRio
 					button1.Enabled = false;
 					return;
 				}
-				textBox1.Text = m_ti.code;
+				textBox1.Text = (m_ti.code != "") ? m_ti.code : "WIS01";
 				textBox2.Text = m_ti.sn;
 				textBox3.Text = m_ti.hk;
 				textBox4.Text = m_ti.limit;
-				label5.Text = GetResultText(CheckAppInfo(m_ti.code, m_ti.sn, m_ti.hk, m_ti.limit));
+				label5.Text = GetResultText(CheckAppInfo(textBox1.Text, m_ti.sn, m_ti.hk, m_ti.limit));
 			}
 		}
 
@@ -106,6 +106,7 @@ namespace calriRio
 			}
 			else
 			{
+				m_ti.code = textBox1.Text;
 				m_ti.sn = textBox2.Text;
 				m_ti.hk = textBox3.Text;
 				m_ti.limit = textBox4.Text;

@@ -102,7 +102,7 @@ namespace calriRio
 			for(int i=0;i<OutItems.Length;i++)
 			{
 				if(OutItems[i] == false) continue;
-				outs = outs + OutKugiri + DQItem(dat[i]);
+				outs = outs + OutKugiri + DQItem(dat[i+1]);
 			}
 			sr.WriteLine(outs);
 		}
@@ -315,7 +315,7 @@ namespace calriRio
 					WriteHeader(sw);
 				}
 
-				for(int i=0;i<Docs.Count;i++)
+				for(int i=0;i<Docs.Count && !ReqStop;i++)
 				{
 					string[] d = (string[])Docs[i];
 					m_Doc = d[0];
@@ -329,7 +329,7 @@ namespace calriRio
 
 				if(LayOneDocument() == false)
 				{
-					for(int i=0;i<Docs.Count;i++)
+					for(int i=0;i<Docs.Count && !ReqStop;i++)
 					{
 						MakePdf mpdf = new MakePdf();
 						mpdf.Open(pFont);
@@ -347,7 +347,7 @@ namespace calriRio
 					MakePdf mpdf = new MakePdf();
 					mpdf.Open(pFont);
 					ArrayList sv = DivDocNos(Docs , m_ppi.m_sInfo.m_div);
-					for(int i=0;i<sv.Count;i++)
+					for(int i=0;i<sv.Count && !ReqStop;i++)
 					{
 						SLayoutPdf(mpdf , (ArrayList)sv[i]);
 					}
