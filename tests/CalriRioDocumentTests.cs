@@ -39,8 +39,10 @@ namespace Tests
 		{
 			string dn = Path.Combine(Path.GetTempPath(), "calridoc-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dn);
+			string cwd = Directory.GetCurrentDirectory();
 			Directory.SetCurrentDirectory(dn);
 			SetProgram("m_util", new lantevioUtil("calriRio"));
+			Directory.SetCurrentDirectory(cwd);
 			SetProgram("m_xmlclass", new XmlClass());
 			Form1 f = new Form1();
 			f.m_cdn = dn;
@@ -201,10 +203,13 @@ namespace Tests
 		[Fact]
 		public void DDListChoiceShowsTheDocumentInTheViewersAndItsFigures()
 		{
-			Init();
+			string dn = Init();
 			Form1 f = (Form1)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_form").GetValue(null);
 			DDList dl = new DDList();
+			string cwd = Directory.GetCurrentDirectory();
+			Directory.SetCurrentDirectory(dn);	// Form1_Load takes it as m_cdn
 			f.Show();
+			Directory.SetCurrentDirectory(cwd);
 			// no login dialog: Form1_Load starts timer1 for it
 			((System.Windows.Forms.Timer)typeof(Form1).GetField("timer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).Stop();
 			dl.MdiParent = f;
