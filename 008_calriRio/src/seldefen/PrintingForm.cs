@@ -920,8 +920,12 @@ namespace calriRio
 		}
 		public void ListPrint(PrintPageEventArgs e)
 		{
+			RectangleF vcb = e.Graphics.VisibleClipBounds;
+			if(vcb.Width == 0 && vcb.Height == 0){	//Mono の印刷ではクリップ領域が空なので用紙の大きさ（ポイント）
+				vcb = new RectangleF(0,0,e.PageBounds.Width*0.72F,e.PageBounds.Height*0.72F);
+			}
 			if(m_ppi.ListOrientation){
-				e.Graphics.TranslateTransform(e.Graphics.VisibleClipBounds.Width,0);
+				e.Graphics.TranslateTransform(vcb.Width,0);
 				e.Graphics.RotateTransform((float)(90));
 			}
 			int rows = m_pfile.GetProfileInt("ListForm","PrnRowHeight",60);
@@ -934,8 +938,8 @@ namespace calriRio
 
 			int smallheight = (int)s1.Height + (int)2;
 			int rowheight = (int)s.Height + 4;
-			int rows1 = ((int)e.Graphics.VisibleClipBounds.Height-m_ppi.TopMargin - m_ppi.ButtomMargin - rowheight)/rows;
-			int width = (int)e.Graphics.VisibleClipBounds.Width-m_ppi.LeftMargin - m_ppi.RightMargin;
+			int rows1 = ((int)vcb.Height-m_ppi.TopMargin - m_ppi.ButtomMargin - rowheight)/rows;
+			int width = (int)vcb.Width-m_ppi.LeftMargin - m_ppi.RightMargin;
 			CalcItemWidth(width);
 			e.Graphics.DrawString("("+(m_ppi.CurPage+1).ToString()+")",fnt,
 				Brushes.Black,m_ppi.LeftMargin + width/2 - 10,m_ppi.TopMargin);
