@@ -389,7 +389,7 @@ namespace calriRio
 			string fname = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + docnumber.Replace("/", "-") + "\\" + ino.ToString("000000") + ".gif";
 			if (File.Exists(fname))
 			{
-				Image img = Image.FromFile(fname);
+				Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(fname)));
 				MemoryStream ms = new MemoryStream();
 				img.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
 				rdata = new byte[ms.Length];
