@@ -26,7 +26,7 @@ namespace calriRio
 		public SyriRel.myLayout m_myLayout1 = new SyriRel.myLayout();
 		public PrintPageInfo m_ppi = new PrintPageInfo();
 
-		public myuAppInfo m_ai = null;
+		public valroVex.zenvatroAppInfo m_ai = null;
 		public string m_layoutfile = "";
 		public string m_login = "";
 		public string m_cdn = "";
@@ -91,6 +91,7 @@ namespace calriRio
 			this.button1.TabIndex = 5;
 			this.button1.Text = "印刷中止";
 			this.button1.UseVisualStyleBackColor = true;
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// textBox3
 			// 

@@ -27,7 +27,7 @@ namespace calriRio
 				}
 				sdolst += csdo.Sdo;
 			}
-			if(sdolst != null){
+			if(sdolst != ""){
 				sdoarr = sdolst.Split(',');
 			}
 			return sdoarr;
@@ -106,7 +106,11 @@ namespace calriRio
 		public void PrintInfo()
 		{
 			if(m_ppi.CurDoc < m_ppi.m_mis.Count){
-				textBox1.Text = (String)m_ppi.m_mis[m_ppi.CurDoc];
+				if(m_ppi.m_mis[m_ppi.CurDoc] is MainInfo){
+					textBox1.Text = ((MainInfo)m_ppi.m_mis[m_ppi.CurDoc]).wpn;
+				}else{
+					textBox1.Text = (String)m_ppi.m_mis[m_ppi.CurDoc];
+				}
 				textBox2.Text = (m_ppi.CurDoc+1).ToString() +  "/" + m_ppi.m_mis.Count.ToString();
 				if(m_ppi.PrintStyle == 1){
 					textBox3.Text = (m_ppi.CurPage+1).ToString();
@@ -340,7 +344,7 @@ namespace calriRio
 				mi.file = sd.file;
 				mi.ks = sd.ks;
 
-				string fn = m_pfile.GetProfileString("DownLoad","SaveDn",Program.m_form.m_cdn)+"\\SaveDData\\"+sd.title;
+				string fn = m_pfile.GetProfileString("DownLoad","SaveDn",Program.m_form.m_cdn)+"\\SaveDData\\"+sd.title.Replace("/","-");
 				if(Directory.Exists(fn)){
 					if(File.Exists(fn+"\\document.xml")){
 						try{
@@ -372,6 +376,8 @@ namespace calriRio
 				float lwRatio = (2000 - m_ppi.LeftMargin - m_ppi.RightMargin)/ (float)2100;
 				m_ppi.lw = e.MarginBounds.Width*lwRatio;
 				m_ppi.lh = e.MarginBounds.Bottom*lwRatio;
+				m_myLayout1.ItemPaint -=
+					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 				m_myLayout1.ItemPaint +=
 					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 				m_myLayout1.SetLayout((int)m_ppi.lw,(int)m_ppi.lh,1);
@@ -914,8 +920,12 @@ namespace calriRio
 		}
 		public void ListPrint(PrintPageEventArgs e)
 		{
+			RectangleF vcb = e.Graphics.VisibleClipBounds;
+			if(vcb.Width == 0 && vcb.Height == 0){	//Mono の印刷ではクリップ領域が空なので用紙の大きさ（ポイント）
+				vcb = new RectangleF(0,0,e.PageBounds.Width*0.72F,e.PageBounds.Height*0.72F);
+			}
 			if(m_ppi.ListOrientation){
-				e.Graphics.TranslateTransform(e.Graphics.VisibleClipBounds.Width,0);
+				e.Graphics.TranslateTransform(vcb.Width,0);
 				e.Graphics.RotateTransform((float)(90));
 			}
 			int rows = m_pfile.GetProfileInt("ListForm","PrnRowHeight",60);
@@ -928,8 +938,8 @@ namespace calriRio
 
 			int smallheight = (int)s1.Height + (int)2;
 			int rowheight = (int)s.Height + 4;
-			int rows1 = ((int)e.Graphics.VisibleClipBounds.Height-m_ppi.TopMargin - m_ppi.ButtomMargin - rowheight)/rows;
-			int width = (int)e.Graphics.VisibleClipBounds.Width-m_ppi.LeftMargin - m_ppi.RightMargin;
+			int rows1 = ((int)vcb.Height-m_ppi.TopMargin - m_ppi.ButtomMargin - rowheight)/rows;
+			int width = (int)vcb.Width-m_ppi.LeftMargin - m_ppi.RightMargin;
 			CalcItemWidth(width);
 			e.Graphics.DrawString("("+(m_ppi.CurPage+1).ToString()+")",fnt,
 				Brushes.Black,m_ppi.LeftMargin + width/2 - 10,m_ppi.TopMargin);
@@ -982,6 +992,8 @@ namespace calriRio
 			else
 			if(m_ppi.PrintStyle == 3)	//一覧印刷
 				ListPrint(e);
+			else
+				m_ppi.Stopped = true;
 		}
 		private delegate void PrintInfoDelegate();
 
@@ -1024,6 +1036,13 @@ namespace calriRio
 			if(m_ppi.m_pd != null){
 				m_ppi.m_pd.Close();
 				m_ppi.m_pd = null;
+			}
+		}
+
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+			lock(m_ppi){
+				m_ppi.Stopping = true;
 			}
 		}
 

@@ -4,13 +4,11 @@ using System.Text;
 using System.Xml ;
 using SyriRel;
 using quaneTro;
-using quaneTro.ixriTecDoc ;
+using static quaneTro.ixriTecDoc ;
 using Microsoft.Win32;
 using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
-using calriRio.pni ;
-using ZenvatroMexp;
 
 namespace calriRio
 {
@@ -220,7 +218,7 @@ namespace calriRio
 							ds = null;
 						}
 					}	// /SDO
-					else if (ds != null && di != null)
+					else if (ds != null && (di != null || tag.StartsWith("IMG ")))
 					{
 						if (tag.StartsWith("IMG "))
 						{
@@ -391,7 +389,7 @@ namespace calriRio
 			string fname = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + docnumber.Replace("/", "-") + "\\" + ino.ToString("000000") + ".gif";
 			if (File.Exists(fname))
 			{
-				Image img = Image.FromFile(fname);
+				Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(fname)));
 				MemoryStream ms = new MemoryStream();
 				img.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
 				rdata = new byte[ms.Length];
@@ -464,7 +462,7 @@ namespace calriRio
 			for (int i = 0; i < si.m_mis.Count; i++)
 			{
 				SyourokuInfo.SyourokuDoc sd = (SyourokuInfo.SyourokuDoc)si.m_mis[i];
-				string dir = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + sd.title;
+				string dir = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + sd.title.Replace("/", "-");
 				if (System.IO.Directory.Exists( dir) &&
 					System.IO.File.Exists(dir + "\\document.xml"))
 				{

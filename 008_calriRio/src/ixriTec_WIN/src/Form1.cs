@@ -8,6 +8,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Xml;
 using quaneTro;
+using valroVex;
 
 namespace calriRio
 {
@@ -54,6 +55,7 @@ namespace calriRio
         {
             Program.m_util.OpenWindowRec(this, "Form1");
 			m_cdn = Directory.GetCurrentDirectory();
+            m_ai = new zenvatroAppInfo("MPT01", m_cdn, 1);
 
             m_pr = new quaneTro.PatReki(m_cdn + "\\PatDocReki.xml");
 
@@ -140,7 +142,7 @@ namespace calriRio
             {
                 if (Program.m_util.GetProfileBool("OpenLogin", "OpenIpdl", true) == true)
                 {
-                    OpenIpdl();
+                    ｉｐｄｌ検索IToolStripMenuItem_Click(null, null);
                 }
                 if (Program.m_util.GetProfileBool("OpenLogin", "OpenDLList", false) == true)
                 {
@@ -390,6 +392,33 @@ namespace calriRio
             f_evdj.MdiParent = (Form)this;
             f_evdj.Show();
         }
+        //ダウンロード一覧の選択文献を印刷する
+        public void OpenPrintingForm(ListView lv)
+        {
+            SelectPrint sp = new SelectPrint();
+            if (sp.ShowDialog() != DialogResult.OK) return;
+
+            PrintingForm pf = new PrintingForm();
+            pf.m_pfile = Program.m_util;
+            pf.m_cdn = m_cdn;
+            pf.m_layoutfile = sp.GetLayoutFile();
+            pf.SetPpiPd(sp, null, null, lv, 0);
+            pf.m_ppi.PrintListItems = sp.GetPrintListItems(lv);
+            pf.ShowDialog();
+        }
+
+        //ダウンロード一覧の選択文献をＣＳＶ・ＰＤＦに出力する
+        public void OpenOutPdfForm(ListView lv)
+        {
+            SelectOutput so = new SelectOutput();
+            so.SetColumns(lv);
+            if (so.ShowDialog() != DialogResult.OK) return;
+
+            OutPdfForm of = new OutPdfForm();
+            so.SetOutPdfForm(of, lv);
+            of.Show();
+        }
+
         private void ダウンロードファイルDToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDlList();
@@ -400,6 +429,8 @@ namespace calriRio
             DDList d_sdlg = (DDList)GetForm("DDList");
             DDText dt = (DDText)GetForm("DDText");
             DDImage di = (DDImage)GetForm("DDImage");
+            SLayoutForm sl = (SLayoutForm)GetForm("SLayoutForm");
+            KLayout kl = (KLayout)GetForm("KLayout");
             MdiClient mcr = GetMdiClient(this);
 
             if (d_sdlg != null)
@@ -408,6 +439,10 @@ namespace calriRio
                 dt.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
             if (di != null)
                 di.SetBounds((mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2, (mcr.Width - 4) / 3, (mcr.Height - 4) / 2);
+            if (sl != null)
+                sl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
+            if (kl != null)
+                kl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
         }
 
         public void OpenDlList()
