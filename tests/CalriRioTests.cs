@@ -231,5 +231,33 @@ namespace Tests
 			lantevioUtil u = new lantevioUtil("calriRio");
 			Assert.StartsWith("30,40,500,400", u.GetProfileString("WindowRec", "Form1", ""));
 		}
+
+		[Fact]
+		public void LayouterMenuStartsVelviLixOnTheExtractFolder()
+		{
+			string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+			Form1 f = Init(NewDir());
+			Directory.SetCurrentDirectory(bin);
+			f.m_cdn = bin;
+			Call(f, "抄録ﾚｲｱｳﾀｰLToolStripMenuItem_Click");
+			string found = null;
+			for (int i = 0; i < 100 && found == null; i++)
+			{
+				System.Threading.Thread.Sleep(100);
+				foreach (string d in Directory.GetDirectories("/proc"))
+				{
+					string cmd = "";
+					try { cmd = File.ReadAllText(d + "/cmdline").Replace('\0', ' '); } catch { }
+					if (cmd.Contains("velviLix.exe") && cmd.Contains("dn="))
+					{
+						found = cmd;
+						System.Diagnostics.Process.GetProcessById(Convert.ToInt32(Path.GetFileName(d))).Kill();
+						break;
+					}
+				}
+			}
+			Assert.NotNull(found);
+			Assert.Contains(bin + "\\Extract", found);
+		}
 	}
 }
