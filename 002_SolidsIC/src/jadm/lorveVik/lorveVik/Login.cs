@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
+using quaneTro;
 
 namespace lorveVik
 {
@@ -25,11 +26,7 @@ namespace lorveVik
             {
                 XmlDocument doc = new XmlDocument();
                 doc.Load(fnm);
-                XmlNode nd = doc.SelectSingleNode("/serviceenv/adm");
-                if (nd != null)
-                {
-                    m_contract = nd.InnerText;
-                }
+                m_contract = XmlUtil.GetInnerText(doc, "/serviceenv/adm", "");
             }
             textBox3.Enabled = (m_contract != "");
         }
