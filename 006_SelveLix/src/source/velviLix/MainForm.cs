@@ -64,8 +64,6 @@ namespace velviLix
                 tdi.m_name = Path.GetFileNameWithoutExtension(fname);
             }
             tdi.m_div = XmlUtil.GetInnerInt(lNode, "Div", 3);
-            tdi.m_open = XmlUtil.GetInnerBool(lNode, "Open", false);
-            tdi.m_drawbox = XmlUtil.GetInnerBool(lNode, "DrawBox", true);
 
             ListViewItem lvi = new ListViewItem(tdi.m_name);
             lvi.SubItems.Add(XmlUtil.GetInnerText(lNode, "Owner", ""));
@@ -195,7 +193,6 @@ namespace velviLix
             XmlUtil.SetInnerText(cDocument.SelectSingleNode("/top/Layout"), "Name", e.Label);
             cDocument.Save(tdi.m_fname);
             File.Move(tdi.m_fname, fname);
-            tdi.m_oldname = tdi.m_name;
             tdi.m_name = e.Label;
             tdi.m_fname = fname;
         }
