@@ -42,6 +42,8 @@ namespace valroVex {
 			public ArrayList m_addlst = new ArrayList();
 			//更新レコードリスト
 			public ArrayList m_updlst = new ArrayList();
+			//SaveDatas で指定された項目 (Commit で使う)
+			public string[][] UpdatePaths;
 			public Mutex WriteMutec = null;
 			public bool NoDeleteFlg = false;
 			public int CurrentReadDbNo = -1;
@@ -1948,7 +1950,6 @@ namespace valroVex {
 		public static zenvatroAppInfo m_ai = null;
 		public static string CanUpdUser = "";
 
-		public static string[][] UpdatePaths;
 		public Mutex RecMailLogMutec = new Mutex(false,"SendMailLog");
 		public string m_eco = "";
 		public string m_etable = "";
@@ -3458,9 +3459,9 @@ namespace valroVex {
 				for (int i = 0;i < dat.Length;i++) {
 					nos[i] = -1;
 				}
-				UpdatePaths = paths;
 				XmlTableInfo xti = GetXmlTableInfo(co,table);
 				if (xti != null) {
+					xti.UpdatePaths = paths;
 					xti.OpenPosfs();
 					int dno = 0;
 					for (int i = 0;i < dat.Length;i++) {
@@ -3545,7 +3546,7 @@ namespace valroVex {
 					if (xti.WriteMutec != null) {
 						xti.WriteMutec.WaitOne();
 					}
-					int[] setid = xti.GetSetId(UpdatePaths);
+					int[] setid = xti.GetSetId(xti.UpdatePaths);
 					ArrayList fsar = xti.OpenDataFile(1);
 					if (fsar.Count > 0) {
 						xti.m_posfs = new FileStream(xti.FDirName + "\\dat.dps",FileMode.Open,FileAccess.ReadWrite);
@@ -3677,8 +3678,8 @@ namespace valroVex {
 					if (xti.WriteMutec != null) {
 						xti.WriteMutec.ReleaseMutex();
 					}
+					xti.UpdatePaths = null;
 				}
-				UpdatePaths = null;
 			}
 		}
 
@@ -3688,8 +3689,8 @@ namespace valroVex {
 				if (xti != null) {
 					xti.m_updlst.Clear();
 					xti.m_addlst.Clear();
+					xti.UpdatePaths = null;
 				}
-				UpdatePaths = null;
 			}
 		}
 
