@@ -275,11 +275,8 @@ namespace valroVex
 		}
 		void AddField(MemoryStream ms,Encoding enc,string val,int len)
 		{
-			byte[] b = enc.GetBytes(val == null ? "" : val);
 			byte[] f = new byte[len];
-			for(int i = 0;i < len;i++){
-				f[i] = i < b.Length ? b[i] : (byte)' ';
-			}
+			ByteFunc.SetString(val == null ? "" : val,f,0,len,(byte)' ',enc);
 			ms.Write(f,0,len);
 		}
 	}
