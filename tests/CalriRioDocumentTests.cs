@@ -3,29 +3,16 @@ using System.IO;
 using System.Text;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Reflection;
 using System.Windows.Forms;
 using calriRio;
 using Xunit;
+using static Tests.TestUtil;
 
 namespace Tests
 {
 	// calriRio's downloaded documents: list, text, abstract layout, KLayout view, figures, 自社コード
 	public class CalriRioDocumentTests
 	{
-		static Encoding sj = Encoding.GetEncoding(932);
-
-		static void SetProgram(string name, object val)
-		{
-			typeof(Form1).Assembly.GetType("calriRio.Program").GetField(name).SetValue(null, val);
-		}
-
-		static void Write(string fn, string s)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(fn));
-			File.WriteAllText(fn, s, sj);
-		}
-
 		static void Gif(string fn)
 		{
 			using (Bitmap b = new Bitmap(40, 30))
@@ -37,8 +24,7 @@ namespace Tests
 		// a fresh calriRio (profile, Form1) in its own folder, with three documents saved as IPDLClass.MakeSaveData writes them
 		static string Init()
 		{
-			string dn = Path.Combine(Path.GetTempPath(), "calridoc-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dn);
+			string dn = NewDir("calridoc-");
 			string cwd = Directory.GetCurrentDirectory();
 			Directory.SetCurrentDirectory(dn);
 			SetProgram("m_util", new lantevioUtil("calriRio"));
@@ -47,7 +33,7 @@ namespace Tests
 			Form1 f = new Form1();
 			f.m_cdn = dn;
 			SetProgram("m_form", f);
-			lantevioUtil u = (lantevioUtil)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_util").GetValue(null);
+			lantevioUtil u = (lantevioUtil)GetProgram("m_util");
 			u.WriteProfileString("DownLoad", "SaveDn", dn + "/dl");
 
 			string sd = dn + "/dl/SaveDData/";
@@ -108,7 +94,7 @@ namespace Tests
 		public void DDTextShowsTheTextWithTheChosenBibliographicLines()
 		{
 			Init();
-			lantevioUtil u = (lantevioUtil)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_util").GetValue(null);
+			lantevioUtil u = (lantevioUtil)GetProgram("m_util");
 			u.WriteProfileString("Text", "DispBIJ", "(54)");
 			DDText dt = new DDText();
 			dt.SetLayout("特開2004-123456");
@@ -152,7 +138,7 @@ namespace Tests
 			Write(dn + "/Extract/b.xml", "<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><top><Layout><Name>名称</Name><Div>1</Div><Items>"
 				+ "<Item><Type>BIJ</Type><Title>(54)【発明の名称】</Title><X>100</X><Y>200</Y><Width>1800</Width><Height>60</Height><MultLine>false</MultLine><FontSize>40</FontSize></Item>"
 				+ "</Items></Layout></top>");
-			lantevioUtil u = (lantevioUtil)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_util").GetValue(null);
+			lantevioUtil u = (lantevioUtil)GetProgram("m_util");
 			u.WriteProfileString("DownLoad", "SLayoutFile", "Extract\\b.xml");
 			sl.SetLayoutFile();
 			sl.SetLayout("再表2004/012345");
@@ -204,14 +190,14 @@ namespace Tests
 		public void DDListChoiceShowsTheDocumentInTheViewersAndItsFigures()
 		{
 			string dn = Init();
-			Form1 f = (Form1)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_form").GetValue(null);
+			Form1 f = (Form1)GetProgram("m_form");
 			DDList dl = new DDList();
 			string cwd = Directory.GetCurrentDirectory();
 			Directory.SetCurrentDirectory(dn);	// Form1_Load takes it as m_cdn
 			f.Show();
 			Directory.SetCurrentDirectory(cwd);
 			// no login dialog: Form1_Load starts timer1 for it
-			((System.Windows.Forms.Timer)typeof(Form1).GetField("timer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).Stop();
+			((System.Windows.Forms.Timer)Get(f, "timer1")).Stop();
 			dl.MdiParent = f;
 			dl.Show();
 			try
@@ -252,7 +238,7 @@ namespace Tests
 				+ "<Tag><Code>jcode1</Code><Title>自社分類</Title><Type>Single</Type><HT>True</HT><KZen>False</KZen></Tag>"
 				+ "</Tags></Table></Tables></top>");
 			Directory.CreateDirectory(db + "/JCode/keys");
-			XmlClass xc = (XmlClass)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_xmlclass").GetValue(null);
+			XmlClass xc = (XmlClass)GetProgram("m_xmlclass");
 			xc.m_xserver = new valroVex.XdbServer();
 			Assert.True(xc.m_xserver.Create(dn, db, 29531, "localhost", "JCode", "独自コード", "MPT01"));
 
@@ -262,7 +248,7 @@ namespace Tests
 			Assert.Equal("自社分類", dj.dataGridView1.Rows[0].Cells[0].Value);
 			Assert.Equal("", dj.dataGridView1.Rows[0].Cells[1].Value);
 			dj.dataGridView1.Rows[0].Cells[1].Value = "A-01";
-			typeof(DDJCode).GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dj, new object[] { null, null });
+			Call(dj, "button1_Click", null, null);
 
 			DDJCode dj2 = new DDJCode();
 			dj2.SetLayout("再表2004/012345");

@@ -1,14 +1,14 @@
 using System;
-using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using calriRio;
 using Xunit;
+using static Tests.TestUtil;
 
 namespace Tests
 {
@@ -21,7 +21,7 @@ namespace Tests
 
 		public IpdlSiteFixture()
 		{
-			m_docdir = Path.Combine(Path.GetTempPath(), "ipdldocs-" + Guid.NewGuid().ToString("N"));
+			m_docdir = NewDir("ipdldocs-");
 			Doc("JPA2005000011", "特開2005-000011", "A", "光ファイバ接続装置", "光ファイバ同士を接続する。");
 			Doc("JPA2005000012", "特開2005-000012", "A", "光ファイバ増幅器", "光ファイバで光を増幅する。");
 			Doc("JPA2005000013", "特開2005-000013", "A", "コネクタ", "光ファイバ用のコネクタ。");
@@ -56,28 +56,11 @@ namespace Tests
 	public class CalriRioIpdlTests : IClassFixture<IpdlSiteFixture>
 	{
 		const int DbPort = 29562;
-		static Type s_program = typeof(Form1).Assembly.GetType("calriRio.Program");
-
-		static void SetProgram(string name, object val)
-		{
-			s_program.GetField(name).SetValue(null, val);
-		}
-
-		static object GetProgram(string name)
-		{
-			return s_program.GetField(name).GetValue(null);
-		}
-
-		static void CallLoad(Form f, string name)
-		{
-			f.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
-		}
 
 		// a fresh calriRio in its own folder (profile, unregistered Form1, the shipped IPDL script pointed at the test site)
 		static string Init(bool server)
 		{
-			string dn = Path.Combine(Path.GetTempPath(), "calriipdl-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dn);
+			string dn = NewDir("calriipdl-");
 			Directory.SetCurrentDirectory(dn);
 			string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ipdl.xml"), Encoding.UTF8);
 			File.WriteAllText(Path.Combine(dn, "Ipdl.xml"), script.Replace("127.0.0.1:29560", "127.0.0.1:" + IpdlSiteFixture.Port), Encoding.UTF8);
@@ -91,8 +74,7 @@ namespace Tests
 			SetProgram("m_form", f);
 			if (server)
 			{
-				File.WriteAllText(Path.Combine(dn, "serviceenv.xml"), "<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><serviceenv><channels><channel><port>" + DbPort
-					+ "</port><db>" + Path.Combine(dn, "db") + "</db><name>JCode</name><title>自社コード</title></channel></channels></serviceenv>", Encoding.GetEncoding(932));
+				WriteServiceEnv(dn, "", DbPort, Path.Combine(dn, "db"), "JCode", null, false);
 				Assert.True(((XmlClass)GetProgram("m_xmlclass")).OpenXmlServer("", "", true, "MPS01"));
 			}
 			return dn;
@@ -102,7 +84,7 @@ namespace Tests
 		{
 			Assert.True(((IPDLClass)GetProgram("m_ipdlclass")).OpenIpdl(dn, false));
 			IpdlKensaku k = new IpdlKensaku();
-			CallLoad(k, "IpdlKensaku_Load");
+			Call(k, "IpdlKensaku_Load", k, EventArgs.Empty);
 			return k;
 		}
 
@@ -132,11 +114,7 @@ namespace Tests
 			((IpdlKensaku.KenLine)k.m_lines[1]).value.Text = "増幅";
 			tdata = k.GoKensaku();
 			Assert.Equal(new string[] { "特開2005-000012" }, DocNos(tdata));
-			IpdlList il = null;
-			foreach (Form f in Application.OpenForms)
-			{
-				if (f is IpdlList) il = (IpdlList)f;
-			}
+			IpdlList il = OpenForms<IpdlList>().LastOrDefault();
 			Assert.Equal("特開2005-000012", (string)il.listView1.Items[0].Tag);
 			il.Close();
 		}
@@ -194,21 +172,17 @@ namespace Tests
 			xc.SaveRecMailLog("SDI配信 2005/01", "本文です。", "user1", "sdi@example.jp", "", "1001.eml", "特開2005-000011\t特許1234567");
 
 			RecSdiList rl = new RecSdiList();
-			CallLoad(rl, "RecSdiList_Load");
+			Call(rl, "RecSdiList_Load", rl, EventArgs.Empty);
 			Assert.Equal(1, rl.listView1.Items.Count);
 			Assert.Equal("SDI配信 2005/01", rl.listView1.Items[0].SubItems[2].Text);
 			rl.listView1.Items[0].Checked = true;
-			rl.GetType().GetMethod("button1_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rl, new object[] { rl, EventArgs.Empty });
+			Call(rl, "button1_Click", rl, EventArgs.Empty);
 			Assert.Equal(DialogResult.OK, rl.DialogResult);
 			Assert.Equal("特開2005-000011,特許1234567", rl.SelectDocs);
 
 			IpdlKensaku k = OpenKensaku(dn);
 			k.DispSdiData(rl.SelectDocs);
-			IpdlSubList sl = null;
-			foreach (Form f in Application.OpenForms)
-			{
-				if (f is IpdlSubList) sl = (IpdlSubList)f;
-			}
+			IpdlSubList sl = OpenForms<IpdlSubList>().LastOrDefault();
 			Assert.Equal(2, sl.listView1.Items.Count);
 			// a document of the mail is shown though no search listed it
 			IPDLClass.DownLoadData dd = k.GetDocument("特許1234567");
@@ -241,12 +215,7 @@ namespace Tests
 
 		static void CloseLists()
 		{
-			ArrayList fs = new ArrayList();
-			foreach (Form f in Application.OpenForms)
-			{
-				if (f is IpdlList) fs.Add(f);
-			}
-			foreach (Form f in fs)
+			foreach (Form f in OpenForms<IpdlList>())
 			{
 				f.Close();
 			}

@@ -4,12 +4,12 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using calriRio;
 using Xunit;
+using static Tests.TestUtil;
 
 namespace Tests
 {
@@ -17,34 +17,11 @@ namespace Tests
 	public class CalriRioPrintTests
 	{
 		static Encoding sj = Encoding.GetEncoding(932);
-		const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-		static void SetProgram(string name, object val)
-		{
-			typeof(Form1).Assembly.GetType("calriRio.Program").GetField(name).SetValue(null, val);
-		}
-
-		static object Get(object o, string name)
-		{
-			return o.GetType().GetField(name, Any).GetValue(o);
-		}
-
-		static void Call(object o, string name)
-		{
-			o.GetType().GetMethod(name, Any).Invoke(o, new object[] { null, null });
-		}
-
-		static void Write(string fn, string s)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(fn));
-			File.WriteAllText(fn, s, sj);
-		}
 
 		// a fresh calriRio in its own folder with the shipped 抄録 layout and three downloaded documents
 		static string Init()
 		{
-			string dn = Path.Combine(Path.GetTempPath(), "calriprint-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dn);
+			string dn = NewDir("calriprint-");
 			Directory.SetCurrentDirectory(dn);
 			Directory.CreateDirectory(dn + "/Extract");
 			File.Copy(AppDomain.CurrentDomain.BaseDirectory + "/Extract/Syouroku.xml", dn + "/Extract/Syouroku.xml");
@@ -154,7 +131,7 @@ namespace Tests
 				Assert.Equal("PDF", sp.comboBox1.Text);
 				using (PrintingForm pf = new PrintingForm())
 				{
-					pf.m_pfile = (lantevioUtil)typeof(Form1).Assembly.GetType("calriRio.Program").GetField("m_util").GetValue(null);
+					pf.m_pfile = (lantevioUtil)GetProgram("m_util");
 					pf.m_cdn = Directory.GetCurrentDirectory();
 					pf.m_layoutfile = sp.GetLayoutFile();
 					pf.SetPpiPd(sp, null, null, lv, 0);
@@ -279,7 +256,7 @@ namespace Tests
 						pf.m_pfile = new lantevioUtil("calriRio");
 						pf.m_cdn = dn;
 						pf.SetPpiPd(sp, null, null, lv, 0);
-						Call(pf, "button1_Click");		// 印刷中止
+						Call(pf, "button1_Click", null, null);		// 印刷中止
 						pf.ShowDialog();
 					}
 					Thread.Sleep(2000);
@@ -309,7 +286,7 @@ namespace Tests
 					((TextBox)Get(so, "textBox2")).Text = dn + "/stop.csv";
 					OutPdfForm of = new OutPdfForm();
 					so.SetOutPdfForm(of, lv);
-					Call(of, "button1_Click");		// 出力中止
+					Call(of, "button1_Click", null, null);		// 出力中止
 					of.ShowDialog();
 				}
 				Assert.Single(File.ReadAllLines(dn + "/stop.csv", sj));

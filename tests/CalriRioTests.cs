@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 using calriRio;
 using Xunit;
+using static Tests.TestUtil;
 
 namespace Tests
 {
@@ -16,40 +17,23 @@ namespace Tests
 		static Encoding sj = Encoding.GetEncoding(932);
 		const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-		static Type ProgramType { get { return typeof(Form1).Assembly.GetType("calriRio.Program"); } }
-
-		static object Get(object o, string name)
-		{
-			return o.GetType().GetField(name, Any).GetValue(o);
-		}
-
-		static void Call(object o, string name)
-		{
-			o.GetType().GetMethod(name, Any).Invoke(o, new object[] { null, null });
-		}
-
 		// a fresh calriRio (profile, XmlClass, Form1 after its Load) in its own folder, as Program.Main makes it
 		static Form1 Init(string dn)
 		{
 			Directory.CreateDirectory(dn);
 			Directory.SetCurrentDirectory(dn);
 			new valroVex.JCodeRtObject().UnInitXdb();
-			ProgramType.GetField("m_util").SetValue(null, new lantevioUtil("calriRio"));
-			ProgramType.GetField("m_xmlclass").SetValue(null, new XmlClass());
+			SetProgram("m_util", new lantevioUtil("calriRio"));
+			SetProgram("m_xmlclass", new XmlClass());
 			Form1 f = new Form1();
-			ProgramType.GetField("m_form").SetValue(null, f);
-			Call(f, "Form1_Load");
+			SetProgram("m_form", f);
+			Call(f, "Form1_Load", null, null);
 			((Timer)Get(f, "timer1")).Stop();
 			return f;
 		}
 
-		static lantevioUtil Util { get { return (lantevioUtil)ProgramType.GetField("m_util").GetValue(null); } }
-		static XmlClass Xml { get { return (XmlClass)ProgramType.GetField("m_xmlclass").GetValue(null); } }
-
-		static string NewDir()
-		{
-			return Path.Combine(Path.GetTempPath(), "calristart-" + Guid.NewGuid().ToString("N"));
-		}
+		static lantevioUtil Util { get { return (lantevioUtil)GetProgram("m_util"); } }
+		static XmlClass Xml { get { return (XmlClass)GetProgram("m_xmlclass"); } }
 
 		// clicks a handler that may show message boxes; closes them and returns their texts
 		static List<string> WithMessageBoxes(Action a)
@@ -87,7 +71,7 @@ namespace Tests
 		{
 			string db = cdn + "/db";
 			Directory.CreateDirectory(db);
-			File.WriteAllText(cdn + "/serviceenv.xml", "<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><serviceenv><channels><channel><port>29345</port><db>" + db + "</db><name>JCodeDB</name><title>自社コード</title></channel></channels></serviceenv>", sj);
+			WriteServiceEnv(cdn, "", 29345, db, "JCodeDB", null, false);
 			Assert.True(Xml.OpenXmlServer("localhost", "29345", true, "MPT01"));
 			Assert.True(Xml.InitDb(db));
 			Xml.InitTable("Organize", "組織", "user", "ユーザ");
@@ -101,12 +85,12 @@ namespace Tests
 		[Fact]
 		public void OpenLoginLogsInAdminToolUserAndMenusFollowServer()
 		{
-			string dn = NewDir();
+			string dn = NewDir("calristart-");
 			Form1 f = Init(dn);
 			f.m_local = true;
 			MakeDbWithAdmin(dn, "admin", "adminpw");
 
-			Call(f, "ファイルFToolStripMenuItem_DropDownOpening");
+			Call(f, "ファイルFToolStripMenuItem_DropDownOpening", null, null);
 			Assert.True(((ToolStripMenuItem)Get(f, "開くOToolStripMenuItem")).Enabled);
 			Assert.False(((ToolStripMenuItem)Get(f, "閉じるCToolStripMenuItem")).Enabled);
 
@@ -123,7 +107,7 @@ namespace Tests
 				((TextBox)Get(ol, "textBox1")).Text = "admin";
 				((TextBox)Get(ol, "textBox2")).Text = "adminpw";
 				((CheckBox)Get(ol, "checkBox2")).Checked = true;
-				List<string> msgs = WithMessageBoxes(delegate { Call(ol, "button1_Click"); });
+				List<string> msgs = WithMessageBoxes(delegate { Call(ol, "button1_Click", null, null); });
 				Assert.Empty(msgs);
 				Assert.Equal(DialogResult.OK, ol.DialogResult);
 			}
@@ -137,7 +121,7 @@ namespace Tests
 			Assert.NotEqual("", kept);
 			Assert.NotEqual("adminpw", kept);
 
-			Call(f, "ファイルFToolStripMenuItem_DropDownOpening");
+			Call(f, "ファイルFToolStripMenuItem_DropDownOpening", null, null);
 			Assert.False(((ToolStripMenuItem)Get(f, "開くOToolStripMenuItem")).Enabled);
 			Assert.True(((ToolStripMenuItem)Get(f, "閉じるCToolStripMenuItem")).Enabled);
 			Assert.True(((ToolStripMenuItem)Get(f, "サーバメンテナンスUToolStripMenuItem")).Enabled);
@@ -148,13 +132,13 @@ namespace Tests
 		[Fact]
 		public void OptionSavesDownloadListTypeAndFontInProfile()
 		{
-			Form1 f = Init(NewDir());
+			Form1 f = Init(NewDir("calristart-"));
 			using (Option o = new Option())
 			{
 				o.Show();
 				((ComboBox)Get(o, "comboBox1")).SelectedIndex = 2;
 				((NumericUpDown)Get(o, "numericUpDown1")).Value = 14;
-				Call(o, "button1_Click");
+				Call(o, "button1_Click", null, null);
 				Assert.Equal(DialogResult.OK, o.DialogResult);
 				Assert.True(o.ModifyedDownLoad);
 				Assert.False(o.ModifyedIpdlList);
@@ -171,7 +155,7 @@ namespace Tests
 		[Fact]
 		public void RegistrationRefusesMadeUpCode()
 		{
-			string dn = NewDir();
+			string dn = NewDir("calristart-");
 			Directory.CreateDirectory(dn);
 			File.WriteAllText(dn + "/AppInfo.xml", "<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><AppInfo><name>calriRio</name><code>MPT01</code><sn>TEST-0001</sn><hk>ABCDEFGHIJ</hk><limit></limit></AppInfo>", sj);
 			Form1 f = Init(dn);
@@ -185,7 +169,7 @@ namespace Tests
 				sa.Show();
 				Assert.Equal("TEST-0001", ((TextBox)Get(sa, "textBox2")).Text);
 				((TextBox)Get(sa, "textBox3")).Text = "ZYXWVUTSRQ";
-				List<string> msgs = WithMessageBoxes(delegate { Call(sa, "button1_Click"); });
+				List<string> msgs = WithMessageBoxes(delegate { Call(sa, "button1_Click", null, null); });
 				Assert.Contains("登録情報が正しくありません。", msgs);
 			}
 			Assert.Contains("ABCDEFGHIJ", File.ReadAllText(dn + "/AppInfo.xml", sj));
@@ -195,7 +179,7 @@ namespace Tests
 		[Fact]
 		public void DbUpdateSetsUpDatabaseFolder()
 		{
-			Form1 f = Init(NewDir());
+			Form1 f = Init(NewDir("calristart-"));
 			f.m_local = true;
 			string db = f.m_cdn + "/newdb";
 			using (DbUpdate du = new DbUpdate())
@@ -203,7 +187,7 @@ namespace Tests
 				du.Show();
 				((TextBox)Get(du, "textBox1")).Text = db;
 				((TextBox)Get(du, "textBox3")).Text = "JCodeDB";
-				List<string> msgs = WithMessageBoxes(delegate { Call(du, "button1_Click"); });
+				List<string> msgs = WithMessageBoxes(delegate { Call(du, "button1_Click", null, null); });
 				Assert.Contains("データベースを作成しました。", msgs);
 			}
 			Assert.True(File.Exists(db + "/Cos.xml"));
@@ -216,9 +200,9 @@ namespace Tests
 		[Fact]
 		public void HelpOpensAndClosingSavesWindowPosition()
 		{
-			Form1 f = Init(NewDir());
+			Form1 f = Init(NewDir("calristart-"));
 			f.m_cdn = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
-			Call(f, "目次CToolStripMenuItem_Click");
+			Call(f, "目次CToolStripMenuItem_Click", null, null);
 			quaneTro.HelpForm hf = (quaneTro.HelpForm)Get(f, "m_hform");
 			Assert.True(hf.Visible);
 			Assert.True(File.Exists(Path.Combine(f.m_cdn, "Help/Help.htm")));
@@ -226,8 +210,8 @@ namespace Tests
 
 			f.StartPosition = FormStartPosition.Manual;
 			f.SetBounds(30, 40, 500, 400);
-			f.GetType().GetMethod("Form1_FormClosing", Any).Invoke(f, new object[] { null, null });
-			Call(f, "Form1_FormClosed");
+			Call(f, "Form1_FormClosing", null, null);
+			Call(f, "Form1_FormClosed", null, null);
 			lantevioUtil u = new lantevioUtil("calriRio");
 			Assert.StartsWith("30,40,500,400", u.GetProfileString("WindowRec", "Form1", ""));
 		}
@@ -236,10 +220,10 @@ namespace Tests
 		public void LayouterMenuStartsVelviLixOnTheExtractFolder()
 		{
 			string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
-			Form1 f = Init(NewDir());
+			Form1 f = Init(NewDir("calristart-"));
 			Directory.SetCurrentDirectory(bin);
 			f.m_cdn = bin;
-			Call(f, "抄録ﾚｲｱｳﾀｰLToolStripMenuItem_Click");
+			Call(f, "抄録ﾚｲｱｳﾀｰLToolStripMenuItem_Click", null, null);
 			string found = null;
 			for (int i = 0; i < 100 && found == null; i++)
 			{

@@ -69,11 +69,11 @@ namespace Tests
 			{
 				Directory.CreateDirectory(Path.Combine(home, d));
 			}
-			ServerTests.WriteXml(Path.Combine(home, "PatDocReki.xml"), "<top><kss><ks><key>A</key><sname>特開</sname></ks></kss></top>");
-			ServerTests.WriteXml(Path.Combine(home, "zserviceenv.xml"), "<serviceenv><channels><channel><port>" + zport + "</port><idx>"
+			TestUtil.WriteXml(Path.Combine(home, "PatDocReki.xml"), "<top><kss><ks><key>A</key><sname>特開</sname></ks></kss></top>");
+			TestUtil.WriteXml(Path.Combine(home, "zserviceenv.xml"), "<serviceenv><channels><channel><port>" + zport + "</port><idx>"
 				+ Path.Combine(home, "zidx") + "</idx><db>" + Path.Combine(home, "zdb") + "</db></channel></channels></serviceenv>");
-			ServerTests.WriteXml(Path.Combine(home, "db", "ZConnectInfo.xml"), "<top><contactnumber/><contactpasswd/><local>" + (local ? "True" : "False") + "</local></top>");
-			ServerTests.WriteXml(Path.Combine(home, "db", "zconnectzserver.xml"), "<top><zdbs><zdb><host>127.0.0.1</host><port>" + zport + "</port></zdb></zdbs></top>");
+			TestUtil.WriteXml(Path.Combine(home, "db", "ZConnectInfo.xml"), "<top><contactnumber/><contactpasswd/><local>" + (local ? "True" : "False") + "</local></top>");
+			TestUtil.WriteXml(Path.Combine(home, "db", "zconnectzserver.xml"), "<top><zdbs><zdb><host>127.0.0.1</host><port>" + zport + "</port></zdb></zdbs></top>");
 			return home;
 		}
 

@@ -18,12 +18,8 @@ namespace Tests
 		public LorveVikTests()
 		{
 			m_cwd = Directory.GetCurrentDirectory();
-			m_dir = Path.Combine(Path.GetTempPath(), "lorvetest-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			Directory.CreateDirectory(m_dir);
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml("<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><serviceenv><channels><channel><port>29450</port><db>"
-				+ Path.Combine(m_dir, "db") + "</db><name>JCode</name><title>自社コード</title></channel></channels></serviceenv>");
-			doc.Save(Path.Combine(m_dir, "serviceenv.xml"));
+			m_dir = TestUtil.NewDir("lorvetest-");
+			TestUtil.WriteServiceEnv(m_dir, "", 29450, Path.Combine(m_dir, "db"), "JCode", null, true);
 			Directory.SetCurrentDirectory(m_dir);
 		}
 
@@ -215,8 +211,7 @@ namespace Tests
 		{
 			System.Drawing.Point p = m_form.treeView1.PointToScreen(new System.Drawing.Point(target.Bounds.X + 2, target.Bounds.Y + 2));
 			DragEventArgs e = new DragEventArgs(new DataObject(source), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move);
-			typeof(Form1).GetMethod("treeView1_DragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-				.Invoke(m_form, new object[] { m_form.treeView1, e });
+			TestUtil.Call(m_form, "treeView1_DragDrop", m_form.treeView1, e);
 			Application.DoEvents();
 		}
 

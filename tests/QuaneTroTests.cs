@@ -3,19 +3,13 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using Xunit;
+using static Tests.TestUtil;
 using quaneTro;
 
 namespace Tests
 {
 	public class QuaneTroTests
 	{
-		static string NewDir()
-		{
-			string dn = Path.Combine(Path.GetTempPath(), "qt" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			Directory.CreateDirectory(dn);
-			return dn;
-		}
-
 		static PatReki LoadReki()
 		{
 			return new PatReki(AppDomain.CurrentDomain.BaseDirectory + "\\PatDocReki.xml");
@@ -160,7 +154,7 @@ namespace Tests
 		[Fact]
 		public void GazetteDocumentReadsTextImagesAndAbstractLayout()
 		{
-			string dn = NewDir();
+			string dn = NewDir("qt");
 			string path = MakeGazetteDoc(dn);
 			PatReki pr = LoadReki();
 			ixriTecDoc docs = new ixriTecDoc();
@@ -276,7 +270,7 @@ namespace Tests
 		[Fact]
 		public void ProfileSavesValuesAndWindowLayoutsAndReadsThemBack()
 		{
-			string dn = NewDir();
+			string dn = NewDir("qt");
 			File.WriteAllText(dn + "/PatlWindowInfo.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><top><Windows>"
 				+ "<Window><Name>Lay3Form</Name><Title>抄録レイアウト</Title><MaximizeBox>true</MaximizeBox></Window></Windows></top>");
 			Profile pf = new Profile(dn, "velviLix", "PatlWindowInfo");
@@ -453,7 +447,7 @@ namespace Tests
 		[Fact]
 		public void CalendarMonthsWeeksAndHolidaysFromXml()
 		{
-			string dn = NewDir();
+			string dn = NewDir("qt");
 			File.WriteAllText(dn + "/national.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><top><years><year><from>2007</from><to>2099</to>"
 				+ "<laws><law>2</law><law>3</law></laws><nationals>"
 				+ "<national><month>1</month><type>0</type><date>01</date><title>元日</title></national>"
@@ -490,7 +484,7 @@ namespace Tests
 			// コマンド行は空白で区切り、"..." は一つの引数
 			Assert.Equal(0, pu.ExeProcess("/bin/echo \"JP 2004\" 123456", pu.PWAIT | pu.PSOUT));
 			Assert.Equal("JP 2004 123456\n", pu.m_stdout);
-			string dn = NewDir();
+			string dn = NewDir("qt");
 			Assert.Equal(0, pu.ExeProcess("/bin/pwd", "", dn, pu.PWAIT | pu.PSOUT));
 			Assert.Equal(new DirectoryInfo(dn).FullName + "\n", pu.m_stdout);
 			// 標準エラーは区切り線の後に
@@ -547,7 +541,7 @@ namespace Tests
 			Assert.Equal(12, XmlUtil.GetInnerInt(top, "Doc/Page", -1));
 			Assert.True(XmlUtil.GetInnerBool(top, "Doc/Color", false));
 			Assert.Equal(-1, XmlUtil.GetInnerInt(top, "Doc/None", -1));
-			string dn = NewDir();
+			string dn = NewDir("qt");
 			File.WriteAllText(dn + "/t.xsl", "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:output method=\"text\"/>"
 				+ "<xsl:template match=\"/\">[<xsl:value-of select=\"top/Doc/Title\"/>]</xsl:template></xsl:stylesheet>");
 			Assert.Contains("[印刷装置]", XmlUtil.TransForm(doc.OuterXml, dn + "\\t.xsl"));

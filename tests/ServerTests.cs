@@ -19,16 +19,7 @@ namespace Tests
 
 		internal static string NewDir(string name)
 		{
-			string d = Path.Combine(Path.GetTempPath(), "srvtest-" + name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			Directory.CreateDirectory(d);
-			return d;
-		}
-
-		internal static void WriteXml(string fn, string body)
-		{
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml("<?xml version=\"1.0\" encoding=\"Shift_JIS\"?>" + body);
-			doc.Save(fn);
+			return TestUtil.NewDir("srvtest-" + name + "-");
 		}
 
 		static string MakeHome(string name, int port, string extra)
@@ -36,8 +27,7 @@ namespace Tests
 			string home = NewDir(name);
 			string db = Path.Combine(home, "db");
 			Directory.CreateDirectory(db);
-			WriteXml(Path.Combine(home, "serviceenv.xml"), "<serviceenv>" + extra + "<channels><channel><port>" + port + "</port><db>" + db
-				+ "</db><name>JCodeDB</name><title>自社コード</title><type>SYS</type></channel></channels></serviceenv>");
+			TestUtil.WriteServiceEnv(home, extra, port, db, "JCodeDB", "SYS", true);
 			return home;
 		}
 
@@ -160,8 +150,7 @@ namespace Tests
 			// the channel pointed at a database folder: the service starts belriTro, a client saves rows
 			string db = Path.Combine(dir, "db");
 			Directory.CreateDirectory(db);
-			WriteXml(Path.Combine(dir, "serviceenv.xml"), "<serviceenv><channels><channel><port>29410</port><db>" + db
-				+ "</db><name>JCodeDB</name><title>自社コード</title><type>SYS</type></channel></channels></serviceenv>");
+			TestUtil.WriteServiceEnv(dir, "", 29410, db, "JCodeDB", "SYS", true);
 			CopyPrograms(dir, "belriTro.exe");
 			svc = Start(dir, "mono-service", "--no-daemon -l:" + dir + "/svc.lock solviVex.exe");
 			Process bel = null;
@@ -331,8 +320,7 @@ namespace Tests
 			xs.Close();
 
 			// with an administrator set in serviceenv.xml, calls need the token SetContactInfo hands out
-			WriteXml(Path.Combine(home, "serviceenv.xml"), "<serviceenv><adm>C001</adm><channels><channel><port>29414</port><db>" + db
-				+ "</db><name>JCodeDB</name><title>自社コード</title><type>SYS</type></channel></channels></serviceenv>");
+			TestUtil.WriteServiceEnv(home, "<adm>C001</adm>", 29414, db, "JCodeDB", "SYS", true);
 			XdbServer xs2 = new XdbServer();
 			Assert.True(xs2.LocalOpen(home, "JCode", "自社コード", "MPT01"));
 			JCodeRtObject jro2 = xs2.GetMyObject(0);

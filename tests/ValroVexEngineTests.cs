@@ -16,8 +16,7 @@ namespace Tests
 
 		string NewDir(string name)
 		{
-			string dn = Path.Combine(Path.GetTempPath(), "valro-" + name + "-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dn);
+			string dn = TestUtil.NewDir("valro-" + name + "-");
 			m_dirs.Add(dn);
 			return dn;
 		}

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Xunit;
+using static Tests.TestUtil;
 using quaneTro;
 using velviLix;
 using SyriRel;
@@ -17,8 +18,7 @@ namespace Tests
 
 		static string MakeDir()
 		{
-			string dn = Path.Combine(Path.GetTempPath(), "velvi" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dn);
+			string dn = TestUtil.NewDir("velvi");
 			File.WriteAllText(Path.Combine(dn, "PatDocReki.xml"), "<top><kss>"
 				+ "<ks><key>A</key><name>公開特許公報</name><kstype>0</kstype><htstype>0</htstype></ks>"
 				+ "<ks><key>U</key><name>公開実用新案公報</name><kstype>1</kstype><htstype>0</htstype></ks>"
@@ -35,16 +35,6 @@ namespace Tests
 			string dn = Path.Combine(Dir, name);
 			Directory.CreateDirectory(dn);
 			return dn;
-		}
-
-		static object Field(object o, string name)
-		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-		}
-
-		static void Call(object o, string name, params object[] args)
-		{
-			o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(o, args);
 		}
 
 		[Fact]
@@ -141,17 +131,17 @@ namespace Tests
 			{
 				p.Show();
 				p.SetValue(li);
-				ListView lv = (ListView)Field(p, "listView1");
+				ListView lv = (ListView)Get(p, "listView1");
 
 				Click(p, lv, 0);
-				Assert.Equal("(54)", ((TextBox)Field(p, "input")).Text);
-				Call(Field(p, "input"), "Finish", "(11)/【公開番号】");
+				Assert.Equal("(54)", ((TextBox)Get(p, "input")).Text);
+				Call(Get(p, "input"), "Finish", "(11)/【公開番号】");
 				Click(p, lv, 1);
-				ComboBox cb = (ComboBox)Field(p, "inputcb");
+				ComboBox cb = (ComboBox)Get(p, "inputcb");
 				Assert.Equal(new object[] { "False", "True" }, new object[] { cb.Items[0], cb.Items[1] });
 				Call(cb, "Finish", "True");
 				Click(p, lv, 3);
-				NumericUpDown nud = (NumericUpDown)Field(p, "inputnud");
+				NumericUpDown nud = (NumericUpDown)Get(p, "inputnud");
 				Assert.Equal(200m, nud.Value);
 				Assert.Equal(2000m, nud.Maximum);
 				Call(nud, "Finish", 300);
@@ -169,7 +159,7 @@ namespace Tests
 				sf.m_sdo = "BIJ";
 				sf.m_selectbij = "(54)/【独自】";
 				sf.Show();
-				CheckedListBox clb = (CheckedListBox)Field(sf, "checkedListBox1");
+				CheckedListBox clb = (CheckedListBox)Get(sf, "checkedListBox1");
 				Assert.Equal(3, clb.Items.Count);
 				Assert.Equal(2, clb.CheckedItems.Count);
 				clb.SetItemChecked(0, true);
@@ -204,7 +194,7 @@ namespace Tests
 			{
 				mf.Show();
 				Lay3Form l3f = mf.OpenLayout(mf.listView1.Items[0]);
-				TreeView tv = (TreeView)Field(l3f, "treeView1");
+				TreeView tv = (TreeView)Get(l3f, "treeView1");
 				Assert.Equal(2, tv.Nodes[0].Nodes.Count);
 				myLayouter lay = l3f.myLayouter1;
 				Mouse(lay, lay.Items[0], "myLayouter_MouseDown", "myLayouter_MouseClick", "myLayouter_MouseMove");
