@@ -59,11 +59,6 @@ namespace SHDocVw
 			get { return m_top.document; }
 		}
 
-		public string LocationURL
-		{
-			get { return m_top.document == null ? "" : m_top.document.url; }
-		}
-
 		// ウインドウを持たない
 		public int HWND
 		{
@@ -89,15 +84,6 @@ namespace SHDocVw
 			object[] h = (object[])m_history[m_history.Count - 1];
 			m_history.RemoveAt(m_history.Count - 1);
 			LoadWindow((HTMLWindow2Class)h[0], (string)h[1], null);
-		}
-
-		public void Quit()
-		{
-			m_top.document = null;
-			if (OnQuit != null)
-			{
-				OnQuit();
-			}
 		}
 
 		// IEのキャッシュにある、URLのデータ

@@ -15,12 +15,9 @@ namespace mshtml
 {
 	public interface IHTMLElement
 	{
-		string tagName { get; }
-		string id { get; }
 		string innerText { get; }
 		string innerHTML { get; }
 		string outerHTML { get; }
-		IHTMLElement parentElement { get; }
 		object getAttribute(string strAttributeName, int lFlags = 0);
 		void click();
 	}
@@ -28,7 +25,6 @@ namespace mshtml
 	public interface IHTMLElementCollection : IEnumerable
 	{
 		int length { get; }
-		object item(object name, object index);
 	}
 
 	public interface HTMLInputElement : IHTMLElement
@@ -86,24 +82,6 @@ namespace mshtml
 			get { return m_items.Count; }
 		}
 
-		public object item(object name, object index)
-		{
-			if (name is int)
-			{
-				int i = (int)name;
-				return i >= 0 && i < m_items.Count ? m_items[i] : null;
-			}
-			foreach (object o in m_items)
-			{
-				IHTMLElement e = (IHTMLElement)o;
-				if (e.id == (string)name || (string)e.getAttribute("name") == (string)name)
-				{
-					return o;
-				}
-			}
-			return null;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return m_items.GetEnumerator();
@@ -148,8 +126,6 @@ namespace mshtml
 		public HTMLWindow2Class parent;
 		public string name;
 		public HTMLDocument document;
-		public int scrollX = 0;
-		public int scrollY = 0;
 
 		internal HTMLWindow2Class(InternetExplorer ie, HTMLWindow2Class p, string n)
 		{
@@ -160,17 +136,15 @@ namespace mshtml
 
 		public void scrollTo(int x, int y)
 		{
-			scrollX = x;
-			scrollY = y;
 		}
 	}
 
 	public class HTMLDocument
 	{
-		private HtmlDocument m_hd = new HtmlDocument();
-		internal List<HTMLWindow2Class> m_frames = new List<HTMLWindow2Class>();
-		internal Dictionary<HtmlNode, string> m_value = new Dictionary<HtmlNode, string>();
-		internal Dictionary<HtmlNode, bool> m_checked = new Dictionary<HtmlNode, bool>();
+		private HtmlDocument m_hd;
+		internal List<HTMLWindow2Class> m_frames;
+		internal Dictionary<HtmlNode, string> m_value;
+		internal Dictionary<HtmlNode, bool> m_checked;
 		public string url;
 		public HTMLWindow2Class parentWindow;
 
@@ -200,15 +174,6 @@ namespace mshtml
 		public string readyState
 		{
 			get { return "complete"; }
-		}
-
-		public string title
-		{
-			get
-			{
-				HtmlNode t = m_hd.DocumentNode.SelectSingleNode("//title");
-				return t == null ? "" : HtmlEntity.DeEntitize(t.InnerText).Trim();
-			}
 		}
 
 		public IHTMLElement body
@@ -249,12 +214,6 @@ namespace mshtml
 			return new HTMLElementCollection(ns, this);
 		}
 
-		public IHTMLElement getElementById(string v)
-		{
-			HtmlNode n = m_hd.GetElementbyId(v);
-			return n == null ? null : (IHTMLElement)Wrap(n);
-		}
-
 		internal List<HtmlNode> FindNodes(params string[] names)
 		{
 			List<HtmlNode> ns = new List<HtmlNode>();
@@ -290,7 +249,6 @@ namespace mshtml
 				case "option": return new HTMLOptionElementClass(n, this);
 				case "textarea": return new HTMLTextAreaElementClass(n, this);
 				case "a": return new HTMLAnchorElementClass(n, this);
-				case "form": return new HTMLFormElementClass(n, this);
 				case "table": return new HTMLTableClass(n, this);
 				case "tr": return new HTMLTableRowClass(n, this);
 				case "td":
@@ -498,16 +456,6 @@ namespace mshtml
 			m_doc = d;
 		}
 
-		public string tagName
-		{
-			get { return m_node.Name.ToUpper(); }
-		}
-
-		public string id
-		{
-			get { return m_node.GetAttributeValue("id", ""); }
-		}
-
 		public string name
 		{
 			get { return HtmlEntity.DeEntitize(m_node.GetAttributeValue("name", "")); }
@@ -549,25 +497,10 @@ namespace mshtml
 			}
 		}
 
-		public IHTMLElement parentElement
-		{
-			get { return m_node.ParentNode == null || m_node.ParentNode.NodeType != HtmlNodeType.Element ? null : (IHTMLElement)m_doc.Wrap(m_node.ParentNode); }
-		}
-
 		public object getAttribute(string strAttributeName, int lFlags = 0)
 		{
 			HtmlAttribute a = m_node.Attributes[strAttributeName.ToLower()];
 			return a == null ? null : HtmlEntity.DeEntitize(a.Value);
-		}
-
-		public IHTMLElementCollection getElementsByTagName(string v)
-		{
-			List<HtmlNode> ns = new List<HtmlNode>();
-			foreach (HtmlNode n in m_node.Descendants(v.ToLower()))
-			{
-				ns.Add(n);
-			}
-			return new HTMLElementCollection(ns, m_doc);
 		}
 
 		public virtual void click()
@@ -791,18 +724,6 @@ namespace mshtml
 				return HtmlEntity.DeEntitize(m_node.InnerText);
 			}
 			set { m_doc.m_value[m_node] = value == null ? "" : value; }
-		}
-	}
-
-	public class HTMLFormElementClass : HTMLGenericElementClass
-	{
-		internal HTMLFormElementClass(HtmlNode n, HTMLDocument d) : base(n, d)
-		{
-		}
-
-		public void submit()
-		{
-			m_doc.Submit(m_node, null);
 		}
 	}
 
