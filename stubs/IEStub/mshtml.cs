@@ -329,6 +329,8 @@ namespace mshtml
 			}
 		}
 
+		private static readonly string[] s_block = { "p", "div", "tr", "table", "h1", "h2", "h3", "h4", "h5", "h6", "li", "ul", "ol", "pre", "form", "dl", "dt", "dd", "center", "blockquote", "hr", "sdo" };
+
 		// IEのinnerTextのように、ブロックを改行、セルをタブで区切る
 		internal static void Text(HtmlNode n, StringBuilder sb, bool pre)
 		{
@@ -368,7 +370,7 @@ namespace mshtml
 					}
 					break;
 			}
-			bool block = Array.IndexOf(new string[] { "p", "div", "tr", "table", "h1", "h2", "h3", "h4", "h5", "h6", "li", "ul", "ol", "pre", "form", "dl", "dt", "dd", "center", "blockquote", "hr", "sdo" }, n.Name) > -1;
+			bool block = Array.IndexOf(s_block, n.Name) > -1;
 			if (block)
 			{
 				NewLine(sb);
@@ -507,9 +509,9 @@ namespace mshtml
 		{
 		}
 
-		internal HtmlNode Ancestor(string name)
+		internal static HtmlNode Ancestor(HtmlNode n, string name)
 		{
-			HtmlNode p = m_node.ParentNode;
+			HtmlNode p = n.ParentNode;
 			while (p != null && p.Name != name)
 			{
 				p = p.ParentNode;
@@ -558,7 +560,7 @@ namespace mshtml
 			{
 				if (value && type == "radio")
 				{
-					HtmlNode form = Ancestor("form");
+					HtmlNode form = Ancestor(m_node, "form");
 					foreach (HtmlNode r in (form != null ? form : m_node.OwnerDocument.DocumentNode).Descendants("input"))
 					{
 						if (r.GetAttributeValue("name", "") == name)
@@ -584,7 +586,7 @@ namespace mshtml
 			}
 			else if (t == "submit" || t == "image")
 			{
-				HtmlNode form = Ancestor("form");
+				HtmlNode form = Ancestor(m_node, "form");
 				if (form != null)
 				{
 					m_doc.Submit(form, m_node);
@@ -774,12 +776,7 @@ namespace mshtml
 				List<HtmlNode> ns = new List<HtmlNode>();
 				foreach (HtmlNode tr in m_node.Descendants("tr"))
 				{
-					HtmlNode p = tr.ParentNode;
-					while (p != null && p.Name != "table")
-					{
-						p = p.ParentNode;
-					}
-					if (p == m_node)
+					if (Ancestor(tr, "table") == m_node)
 					{
 						ns.Add(tr);
 					}
