@@ -240,15 +240,6 @@ namespace IpdlSite
 			{
 				html = "<html><body></body></html>";
 			}
-			else if (path == "/drw" && Find(q["id"]) != null)
-			{
-				string fn = Path.Combine(Find(q["id"]).Dir, Path.GetFileName(q["N0553"] + ".gif"));
-				if (File.Exists(fn))
-				{
-					Send(ctx, File.ReadAllBytes(fn), "image/gif");
-					return;
-				}
-			}
 			else if (path.StartsWith("/img/"))
 			{
 				// /img/<id>/<NNNNNN>.gif
@@ -306,7 +297,6 @@ namespace IpdlSite
 				}
 			}
 			List<IpdlDoc> hits = new List<IpdlDoc>();
-			bool any = false;
 			foreach (IpdlDoc d in m_docs)
 			{
 				if (ks.Count > 0 && ks.IndexOf(d.Ks) < 0)
@@ -322,7 +312,6 @@ namespace IpdlSite
 					{
 						continue;
 					}
-					any = true;
 					bool lm = d.Match(q["key" + n.ToString()], val.Trim());
 					if (first)
 					{
@@ -343,7 +332,7 @@ namespace IpdlSite
 					hits.Add(d);
 				}
 			}
-			return any ? hits : new List<IpdlDoc>();
+			return hits;
 		}
 
 		private string Page(string title, string body)
@@ -453,11 +442,11 @@ namespace IpdlSite
 				string no = clear ? "" : q["doc" + si];
 				sb.Append("<tr><td>" + Select("ks" + si, kinds, ks) + "</td>");
 				sb.Append("<td><input type=\"text\" name=\"doc" + si + "\" value=\"" + H(no) + "\"></td></tr>");
-				if (!clear && q["inquiry"] != null && no != null && IpdlDoc.Digits(no) != "")
+				if (!clear && q["inquiry"] != null && no != null)
 				{
 					foreach (IpdlDoc d in m_docs)
 					{
-						if ((ks == null || ks == "" || d.Ks == ks) && IpdlDoc.Digits(d.No) == IpdlDoc.Digits(no) && found.IndexOf(d) < 0)
+						if ((ks == null || ks == "" || d.Ks == ks) && d.Match("NO", no) && found.IndexOf(d) < 0)
 						{
 							found.Add(d);
 						}
