@@ -17,17 +17,7 @@ namespace calriRio
 				m_doc = new XmlDocument();
 				m_doc.Load(cdn + "\\Ipdl.xml");
 
-				if (m_ie != null)
-				{
-					try
-					{
-						bool b = m_ie.Visible;
-					}
-					catch
-					{
-						m_ie = null;
-					}
-				}
+				m_ie = Alive(m_ie);
 				if (m_ie == null)
 				{
 					m_ie = new InternetExplorerClass();
@@ -35,13 +25,7 @@ namespace calriRio
 				}
 				m_ie.Visible = showIE;
 
-				object dyobj = null;
-				XmlNode tmpNode = m_doc.SelectSingleNode("/top/TextKensaku/Url");
-				m_ie.Navigate(tmpNode.InnerText, ref dyobj, ref dyobj, ref dyobj, ref dyobj);
-				while (m_ie.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE)
-				{
-					Application.DoEvents();
-				}
+				Navigate(m_ie, "/top/TextKensaku/Url");
 				CurrentPage = "Kensaku";
 				CurrentBPage = "";
 
@@ -56,6 +40,35 @@ namespace calriRio
 				return false;
 			}
 			return true;
+		}
+
+		// 開いているIE（ユーザが閉じていれば null）
+		private static InternetExplorer Alive(InternetExplorer ie)
+		{
+			if (ie != null)
+			{
+				try
+				{
+					bool b = ie.Visible;
+				}
+				catch
+				{
+					return null;
+				}
+			}
+			return ie;
+		}
+
+		// スクリプトの Url（path）のページを開き、読み込み終わるまで待つ
+		private void Navigate(InternetExplorer ie, string path)
+		{
+			object dyobj = null;
+			XmlNode tmpNode = m_doc.SelectSingleNode(path);
+			ie.Navigate(tmpNode.InnerText, ref dyobj, ref dyobj, ref dyobj, ref dyobj);
+			while (ie.ReadyState != tagREADYSTATE.READYSTATE_COMPLETE)
+			{
+				Application.DoEvents();
+			}
 		}
 
 		// 表の行・セルのテキスト

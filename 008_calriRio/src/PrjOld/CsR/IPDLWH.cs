@@ -127,25 +127,13 @@ namespace calriRio
 
 		public void OpenBangoKensaku()
 		{
-			if(m_ke != null){
-				try{
-					bool b=m_ke.Visible;
-				}
-				catch{
-					m_ke=null;
-				}
-			}
+			m_ke=Alive(m_ke);
 
 			if(m_ke == null){
 				m_ke = new InternetExplorerClass();
 				m_ke.Visible = true;
 
-				object dyobj=null; 
-				XmlNode tmpNode=m_doc.SelectSingleNode("/top/BangoKensaku/Url");
-				m_ke.Navigate(tmpNode.InnerText, ref dyobj, ref dyobj, ref dyobj, ref dyobj);
-				while(m_ke.ReadyState!=tagREADYSTATE.READYSTATE_COMPLETE){
-					Application.DoEvents();
-				}
+				Navigate(m_ke,"/top/BangoKensaku/Url");
 			}
 		}
 
