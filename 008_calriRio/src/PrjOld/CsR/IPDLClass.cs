@@ -42,6 +42,20 @@ namespace calriRio
 			return true;
 		}
 
+		// 番号照会：ar の文献（SetBangoKensakuParam に渡す形）を照会ページで照会し、一覧の表を返す
+		public string[][] GoInq(ArrayList ar)
+		{
+			string[][] tdata = null;
+			XmlNode oNode = m_doc.SelectSingleNode("/top/BangoKensaku/Orders/Order[@Type='GoInq']");
+			if (oNode != null)
+			{
+				bool result = true;
+				tdata = ExePages(m_ke, oNode.SelectSingleNode("Pages"), SetBangoKensakuParam(ar), ref result);
+				CurrentBPage = "List";
+			}
+			return tdata;
+		}
+
 		// 開いているIE（ユーザが閉じていれば null）
 		private static InternetExplorer Alive(InternetExplorer ie)
 		{

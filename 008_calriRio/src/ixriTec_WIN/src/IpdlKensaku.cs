@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using System.Xml;
 using quaneTro;
 
 namespace calriRio
@@ -179,7 +178,7 @@ namespace calriRio
                 return null;
             }
             string[][] tdata = ic.GetListTable();
-            OpenIpdlList(tdata);
+            OpenIpdlList<IpdlList>(tdata);
             return tdata;
         }
 
@@ -241,21 +240,33 @@ namespace calriRio
                 return null;
             }
             string[][] tdata = ic.GetListTable();
-            OpenIpdlList(tdata);
+            OpenIpdlList<IpdlList>(tdata);
             return tdata;
         }
 
-        public void OpenIpdlList(string[][] tdata)
+        // 一覧（T: IpdlList か IpdlSubList、フォーム名はクラス名）を開いて（なければ作って）、tdata を表示する
+        public void OpenIpdlList<T>(string[][] tdata) where T : IpdlList, new()
         {
-            IpdlList il = (IpdlList)Program.m_form.GetForm("IpdlList");
+            T il = (T)Program.m_form.GetForm(typeof(T).Name);
             if (il == null)
             {
-                il = new IpdlList();
+                il = new T();
                 il.MdiParent = this.MdiParent;
                 il.Show();
             }
             il.SetList(tdata);
             il.Activate();
+        }
+
+        // 文献番号の文献キー（dk）と、その種別の検索キー・番号。文献キーがなければ null
+        private string[] GetKeyNo(string docno, out string[] dk)
+        {
+            dk = XmlUtil.GetDocKey(Program.m_form.m_pr, docno);
+            if (dk == null)
+            {
+                return null;
+            }
+            return XmlUtil.GetKeyNoByKs(dk[0]).Split(',');
         }
 
         // 受信ＳＤＩの文献を番号照会して、サブ一覧に表示する
@@ -265,12 +276,12 @@ namespace calriRio
             ArrayList ar = new ArrayList();
             foreach (string docno in docs.Split(new char[] { ',', '\t' }))
             {
-                string[] dk = XmlUtil.GetDocKey(Program.m_form.m_pr, docno.Trim());
-                if (dk == null)
+                string[] dk;
+                string[] kn = GetKeyNo(docno.Trim(), out dk);
+                if (kn == null)
                 {
                     continue;
                 }
-                string[] kn = XmlUtil.GetKeyNoByKs(dk[0]).Split(',');
                 if (kn.Length == 2)
                 {
                     ar.Add(kn[0] + "@" + kn[1] + "@" + dk[2]);
@@ -285,23 +296,7 @@ namespace calriRio
             {
                 ic.OpenBangoKensaku();
                 ic.MoveInq();
-                string[][] tdata = null;
-                XmlNode oNode = ic.m_doc.SelectSingleNode("/top/BangoKensaku/Orders/Order[@Type='GoInq']");
-                if (oNode != null)
-                {
-                    bool result = true;
-                    tdata = ic.ExePages(ic.m_ke, oNode.SelectSingleNode("Pages"), ic.SetBangoKensakuParam(ar), ref result);
-                    ic.CurrentBPage = "List";
-                }
-                IpdlSubList sl = (IpdlSubList)Program.m_form.GetForm("IpdlSubList");
-                if (sl == null)
-                {
-                    sl = new IpdlSubList();
-                    sl.MdiParent = this.MdiParent;
-                    sl.Show();
-                }
-                sl.SetList(tdata);
-                sl.Activate();
+                OpenIpdlList<IpdlSubList>(ic.GoInq(ar));
             }
             finally
             {
@@ -315,12 +310,12 @@ namespace calriRio
             IPDLClass ic = Program.m_ipdlclass;
             if (FindRow(ic.GetListTable(), docno) == false)
             {
-                string[] dk = XmlUtil.GetDocKey(Program.m_form.m_pr, docno);
-                if (dk == null)
+                string[] dk;
+                string[] kn = GetKeyNo(docno, out dk);
+                if (kn == null)
                 {
                     return null;
                 }
-                string[] kn = XmlUtil.GetKeyNoByKs(dk[0]).Split(',');
                 ic.MoveKensaku();
                 if (ic.GoBangoList(kn[0], GetBangoKey(), docno) == false)
                 {
