@@ -16,7 +16,7 @@ namespace calriRio
 
         private void IpdlList_Load(object sender, EventArgs e)
         {
-            int nFontSize = Convert.ToInt32(Program.m_util.GetProfileString("IpdlList", "FontSize", "9"));
+            int nFontSize = Program.m_util.GetProfileInt("IpdlList", "FontSize", 9);
             listView1.Font = new System.Drawing.Font(listView1.Font.FontFamily, (float)nFontSize);
         }
 
