@@ -344,7 +344,7 @@ namespace calriRio
 				mi.file = sd.file;
 				mi.ks = sd.ks;
 
-				string fn = m_pfile.GetProfileString("DownLoad","SaveDn",Program.m_form.m_cdn)+"\\SaveDData\\"+sd.title.Replace("/","-");
+				string fn = DlClass.GetSaveDir(sd.title);
 				if(Directory.Exists(fn)){
 					if(File.Exists(fn+"\\document.xml")){
 						try{

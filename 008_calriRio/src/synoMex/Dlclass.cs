@@ -14,12 +14,22 @@ namespace calriRio
 {
 	public class DlClass
 	{
+		// ダウンロード先フォルダ
+		public static string GetSaveDn()
+		{
+			return Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn);
+		}
+
+		// 文献の保存フォルダ（"/"は"-"にする）
+		public static string GetSaveDir(string docnumber)
+		{
+			return GetSaveDn() + "\\SaveDData\\" + docnumber.Replace("/", "-");
+		}
+
 		public string GetSaveText(string docnumber)
 		{
 			string text = "";
-			string cDn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn);
-
-			string fname = cDn + "\\SaveDData\\" + docnumber.Replace("/", "-") + "\\document.xml";
+			string fname = GetSaveDir(docnumber) + "\\document.xml";
 			if (File.Exists(fname))
 			{
 				System.Text.Encoding enc = System.Text.Encoding.GetEncoding("SHIFT-JIS");
@@ -370,7 +380,7 @@ namespace calriRio
 		{
 			byte [] rdata = null;
 			
-			string fname = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + docnumber.Replace("/", "-") + "\\" + ino.ToString("000000") + ".gif";
+			string fname = GetSaveDir(docnumber) + "\\" + ino.ToString("000000") + ".gif";
 			if (File.Exists(fname))
 			{
 				FileStream fs = new FileStream(fname, FileMode.Open, FileAccess.Read);
@@ -386,7 +396,7 @@ namespace calriRio
 		{
 			byte [] rdata = null;
 			
-			string fname = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + docnumber.Replace("/", "-") + "\\" + ino.ToString("000000") + ".gif";
+			string fname = GetSaveDir(docnumber) + "\\" + ino.ToString("000000") + ".gif";
 			if (File.Exists(fname))
 			{
 				Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(fname)));
@@ -462,7 +472,7 @@ namespace calriRio
 			for (int i = 0; i < si.m_mis.Count; i++)
 			{
 				SyourokuInfo.SyourokuDoc sd = (SyourokuInfo.SyourokuDoc)si.m_mis[i];
-				string dir = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + sd.title.Replace("/", "-");
+				string dir = GetSaveDir(sd.title);
 				if (System.IO.Directory.Exists( dir) &&
 					System.IO.File.Exists(dir + "\\document.xml"))
 				{

@@ -72,7 +72,7 @@ namespace calriRio
         {
             listView1.Items.Clear();
 
-            string sdn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData";
+            string sdn = DlClass.GetSaveDn() + "\\SaveDData";
             if (!Directory.Exists(sdn))
             {
                 return;

@@ -350,7 +350,7 @@ namespace calriRio
             {
                 return false;
             }
-            string dn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData\\" + docno.Replace("/", "-");
+            string dn = DlClass.GetSaveDir(docno);
             Directory.CreateDirectory(dn);
             byte[] rb = System.Text.Encoding.GetEncoding("SHIFT-JIS").GetBytes(dd.xml);
             File.WriteAllBytes(dn + "\\document.xml", rb);

@@ -54,7 +54,7 @@ namespace calriRio
             if (docnumber != "")
             {
                 // ダウンロードフォルダを取得
-                string sdn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn);
+                string sdn = DlClass.GetSaveDn();
                 if (!Directory.Exists(sdn))
                 {
                     MessageBox.Show("ダウンロード先フォルダーがありません。オプション設定で設定し直してください。");
@@ -62,7 +62,7 @@ namespace calriRio
                 }
 
                 // 文献のフォルダ名を作成
-                string ddirnm = sdn + "\\SaveDData\\" + docnumber.Replace("/","-");
+                string ddirnm = DlClass.GetSaveDir(docnumber);
 
                 if (Directory.Exists(ddirnm))
                 {
@@ -100,11 +100,8 @@ namespace calriRio
         {
             if (comboBox1.SelectedIndex > -1)
             {
-                // ダウンロードフォルダを取得
-                string sdn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn);
-
                 // イメージファイル名を作成
-                string fn = sdn + "\\SaveDData\\" + m_docnumber.Replace("/", "-") + "\\" + comboBox1.Text + ".gif";
+                string fn = DlClass.GetSaveDir(m_docnumber) + "\\" + comboBox1.Text + ".gif";
 
                 try
                 {
