@@ -16,6 +16,10 @@ namespace calriRio
             {
                 components.Dispose();
             }
+            if (disposing && (m_pf != null))
+            {
+                m_pf.Dispose();
+            }
             base.Dispose(disposing);
         }
 

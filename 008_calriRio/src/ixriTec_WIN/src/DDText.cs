@@ -10,6 +10,8 @@ namespace calriRio
     {
         // 文献番号
         public string m_docnumber = "";
+        // 書誌の表示項目を取る印刷フォーム（表示のたびには作らない）
+        PrintingForm m_pf = null;
 
         public DDText()
         {
@@ -27,7 +29,7 @@ namespace calriRio
         }
 
         // 文献のテキストを作成
-        public static string MakeText(string docnumber)
+        public string MakeText(string docnumber)
         {
             DlClass dlc = new DlClass();
             string text = dlc.GetSaveText(docnumber);
@@ -38,11 +40,13 @@ namespace calriRio
             DocSdoInfo dsi = dlc.MakemyuPatDoc(text, null);
 
             // 書誌の表示項目
-            PrintingForm pf = new PrintingForm();
-            pf.m_pfile = Program.m_util;
-            pf.m_cdn = Program.m_form.m_cdn;
-            pf.GetBijs(dsi);
-            pf.Dispose();
+            if (m_pf == null)
+            {
+                m_pf = new PrintingForm();
+                m_pf.m_pfile = Program.m_util;
+                m_pf.m_cdn = Program.m_form.m_cdn;
+            }
+            m_pf.GetBijs(dsi);
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int i = 0; i < dsi.Sdos.Count; i++)
