@@ -174,6 +174,8 @@ namespace calriRio
 		private void PrintingForm_Load(object sender, System.EventArgs e)
 		{
 			m_myLayout1.m_Sample = true;
+			m_myLayout1.ItemPaint +=
+				new SyriRel.myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 			backgroundWorker1.RunWorkerAsync();
 		}
 	}

@@ -376,10 +376,6 @@ namespace calriRio
 				float lwRatio = (2000 - m_ppi.LeftMargin - m_ppi.RightMargin)/ (float)2100;
 				m_ppi.lw = e.MarginBounds.Width*lwRatio;
 				m_ppi.lh = e.MarginBounds.Bottom*lwRatio;
-				m_myLayout1.ItemPaint -=
-					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
-				m_myLayout1.ItemPaint +=
-					new myLayout.myLayoutItemPaint(myLayout1_ItemPaint);
 				m_myLayout1.SetLayout((int)m_ppi.lw,(int)m_ppi.lh,1);
 				m_myLayout1.TopMargin = m_ppi.TopMargin ;
 				m_myLayout1.LeftMargin = m_ppi.LeftMargin ;
