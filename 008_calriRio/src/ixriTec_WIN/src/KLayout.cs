@@ -19,6 +19,8 @@ namespace calriRio
         // 図面の見出し（図１など）とイメージID
         private Hashtable m_zus = new Hashtable();
         private bool m_zuover = false;
+        // 図面のイメージ（イメージID→Image、文献ごとに一度だけ読み込む）
+        private Hashtable m_imgs = new Hashtable();
 
         public KLayout()
         {
@@ -55,6 +57,7 @@ namespace calriRio
             myLayout1.ClearData();
             m_sdos.Clear();
             m_zus.Clear();
+            m_imgs.Clear();
             comboBox1.Items.Clear();
 
             DlClass dlc = new DlClass();
@@ -93,7 +96,7 @@ namespace calriRio
                                 myLayout1.DrawDispText(txt, fs, fs + 4, 0, fnt, dsr.Sdo, null, null);
                                 txt = "";
                             }
-                            DrawImage(dlc, di.ID, dsr.Sdo);
+                            DrawImage(di.ID, dsr.Sdo);
                         }
                         else
                         {
@@ -111,15 +114,25 @@ namespace calriRio
             myLayout1.Refresh();
         }
 
-        // 図面を配置
-        private void DrawImage(DlClass dlc, int ino, string sdo)
+        // 図面のイメージ（なければnull）
+        private Image GetImage(int ino)
         {
-            byte[] bp = dlc.GetDDImageData(m_docnumber, ino);
-            if (bp == null)
+            if (!m_imgs.ContainsKey(ino))
+            {
+                byte[] bp = new DlClass().GetDDImageData(m_docnumber, ino);
+                m_imgs[ino] = bp == null ? null : Image.FromStream(new MemoryStream(bp));
+            }
+            return (Image)m_imgs[ino];
+        }
+
+        // 図面を配置
+        private void DrawImage(int ino, string sdo)
+        {
+            Image img = GetImage(ino);
+            if (img == null)
             {
                 return;
             }
-            Image img = Image.FromStream(new MemoryStream(bp));
             int w = img.Width;
             if (w > myLayout1.Width - 80)
             {
@@ -134,11 +147,9 @@ namespace calriRio
         void myLayout1_ItemPaint(object sender, PaintEventArgs e)
         {
             myLayout.SubDrawInfo sdi = (myLayout.SubDrawInfo)sender;
-            DlClass dlc = new DlClass();
-            byte[] bp = dlc.GetDDImageData(m_docnumber, sdi.m_ino);
-            if (bp != null)
+            Image img = GetImage(sdi.m_ino);
+            if (img != null)
             {
-                Image img = Image.FromStream(new MemoryStream(bp));
                 e.Graphics.DrawImage(img, e.ClipRectangle);
             }
         }

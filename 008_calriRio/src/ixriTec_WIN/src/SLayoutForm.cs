@@ -14,6 +14,8 @@ namespace calriRio
         public string m_docnumber = "";
         // 抄録レイアウト
         public SyourokuInfo m_sInfo = null;
+        // 図面のイメージ（文献番号とイメージID→Image、文献ごとに一度だけ読み込む）
+        private System.Collections.Hashtable m_imgs = new System.Collections.Hashtable();
 
         public SLayoutForm()
         {
@@ -71,6 +73,7 @@ namespace calriRio
             m_docnumber = docnumber;
             this.Text = "抄録表示 " + docnumber;
             myLayout1.ClearData();
+            m_imgs.Clear();
             if (m_sInfo != null && docnumber != "")
             {
                 DlClass dlc = new DlClass();
@@ -95,11 +98,15 @@ namespace calriRio
         void myLayout1_ItemPaint(object sender, PaintEventArgs e)
         {
             myLayout.SubDrawInfo sdi = (myLayout.SubDrawInfo)sender;
-            DlClass dlc = new DlClass();
-            byte[] bp = dlc.GetDDImageData(sdi.m_file, sdi.m_ino);
-            if (bp != null)
+            string key = sdi.m_file + "\t" + sdi.m_ino;
+            if (!m_imgs.ContainsKey(key))
             {
-                Image img = Image.FromStream(new MemoryStream(bp));
+                byte[] bp = new DlClass().GetDDImageData(sdi.m_file, sdi.m_ino);
+                m_imgs[key] = bp == null ? null : Image.FromStream(new MemoryStream(bp));
+            }
+            Image img = (Image)m_imgs[key];
+            if (img != null)
+            {
                 int width = e.ClipRectangle.Height * img.Width / img.Height;
                 int height = e.ClipRectangle.Height;
                 if (width > e.ClipRectangle.Width)
