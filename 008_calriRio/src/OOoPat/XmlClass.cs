@@ -1020,6 +1020,19 @@ namespace calriRio
 			return ret;
 		}
 
+		//インスト情報（serviceenv.xml）を読み込む。なければnull
+		public XmlDocument GetInstEnv()
+		{
+			string servicepath = Program.m_form.m_cdn + @"\serviceenv.xml";
+			if(!File.Exists(servicepath))
+			{
+				return null;
+			}
+			XmlDocument xmldoc = new XmlDocument();
+			xmldoc.Load(servicepath);
+			return xmldoc;
+		}
+
 		//インスト情報からＤＢのアドレスをゲットする
 		public string GetInstDb()
 		{

@@ -35,11 +35,9 @@ namespace calriRio
 		{
 			textBox1.Text = Program.m_xmlclass.GetInstDb();
 			textBox2.Text = "29345";
-			string servicepath = Program.m_form.m_cdn + "\\serviceenv.xml";
-			if (File.Exists(servicepath))
+			XmlDocument doc = Program.m_xmlclass.GetInstEnv();
+			if (doc != null)
 			{
-				XmlDocument doc = new XmlDocument();
-				doc.Load(servicepath);
 				XmlNode cnode = doc.SelectSingleNode("/serviceenv/channels/channel");
 				if (cnode != null)
 				{

@@ -19,11 +19,9 @@ namespace calriRio
 		public string GetServicePort()
 		{
 			string port = "29345";
-			string servicepath = Program.m_form.m_cdn + "\\serviceenv.xml";
-			if (File.Exists(servicepath))
+			XmlDocument doc = Program.m_xmlclass.GetInstEnv();
+			if (doc != null)
 			{
-				XmlDocument doc = new XmlDocument();
-				doc.Load(servicepath);
 				XmlNode pnode = doc.SelectSingleNode("/serviceenv/channels/channel/port");
 				if (pnode != null && pnode.InnerText != "")
 				{
