@@ -45,36 +45,44 @@ namespace calriRio
 			InitializeComponent();
 		}
 
+		//<cdn>\Extract の *.xml（名前順、フォルダがなければ空）
+		public static string[] GetExtractFiles(string cdn)
+		{
+			string edn = cdn + "\\Extract";
+			if (!Directory.Exists(edn))
+			{
+				return new string[0];
+			}
+			string[] files = Directory.GetFiles(edn, "*.xml");
+			Array.Sort(files);
+			return files;
+		}
+
 		//<cdn>\Extract のレイアウトファイル
 		public static ArrayList GetLayoutFiles(string cdn)
 		{
 			ArrayList ar = new ArrayList();
-			string edn = cdn + "\\Extract";
-			if (Directory.Exists(edn))
+			string[] files = GetExtractFiles(cdn);
+			for (int i = 0; i < files.Length; i++)
 			{
-				string[] files = Directory.GetFiles(edn, "*.xml");
-				Array.Sort(files);
-				for (int i = 0; i < files.Length; i++)
+				SLayoutFileInfo li = new SLayoutFileInfo();
+				li.FileName = files[i];
+				li.Name = Path.GetFileNameWithoutExtension(files[i]);
+				try
 				{
-					SLayoutFileInfo li = new SLayoutFileInfo();
-					li.FileName = files[i];
-					li.Name = Path.GetFileNameWithoutExtension(files[i]);
-					try
-					{
-						XmlDocument doc = new XmlDocument();
-						doc.Load(files[i]);
-						XmlNode node = doc.SelectSingleNode("/top/Layout");
-						if (node == null)
-							continue;
-						li.Name = XmlUtil.GetInnerText(node, "Name", li.Name);
-						li.Div = Convert.ToInt32(XmlUtil.GetInnerText(node, "Div", "3"));
-					}
-					catch
-					{
+					XmlDocument doc = new XmlDocument();
+					doc.Load(files[i]);
+					XmlNode node = doc.SelectSingleNode("/top/Layout");
+					if (node == null)
 						continue;
-					}
-					ar.Add(li);
+					li.Name = XmlUtil.GetInnerText(node, "Name", li.Name);
+					li.Div = Convert.ToInt32(XmlUtil.GetInnerText(node, "Div", "3"));
 				}
+				catch
+				{
+					continue;
+				}
+				ar.Add(li);
 			}
 			return ar;
 		}

@@ -102,15 +102,10 @@ namespace calriRio
 		{
 			//抄録レイアウト（抄録ﾚｲｱｳﾀｰの Extract フォルダ）
 			comboBox2.Items.Add("（最初のレイアウト）");
-			string edn = Program.m_form.m_cdn + "\\Extract";
-			if (Directory.Exists(edn))
+			string[] files = SelectPrint.GetExtractFiles(Program.m_form.m_cdn);
+			for (int i = 0; i < files.Length; i++)
 			{
-				string[] files = Directory.GetFiles(edn, "*.xml");
-				Array.Sort(files);
-				for (int i = 0; i < files.Length; i++)
-				{
-					comboBox2.Items.Add(Path.GetFileName(files[i]));
-				}
+				comboBox2.Items.Add(Path.GetFileName(files[i]));
 			}
 			foreach (FontFamily ff in FontFamily.Families)
 			{

@@ -38,20 +38,15 @@ namespace calriRio
         // 抄録レイアウトファイル名を取得（オプションで選んだ"Extract\\ファイル名"、なければ抄録レイアウターのExtractフォルダの最初のもの）
         public static string GetLayoutFile()
         {
-            string dn = Program.m_form.m_cdn + "\\Extract";
             string fname = Program.m_util.GetProfileString("DownLoad", "SLayoutFile", "");
             if (fname != "")
             {
                 return Program.m_form.m_cdn + "\\" + fname;
             }
-            if (Directory.Exists(dn))
+            string[] fs = SelectPrint.GetExtractFiles(Program.m_form.m_cdn);
+            if (fs.Length > 0)
             {
-                string[] fs = Directory.GetFiles(dn, "*.xml");
-                Array.Sort(fs);
-                if (fs.Length > 0)
-                {
-                    return fs[0];
-                }
+                return fs[0];
             }
             return "";
         }
