@@ -21,7 +21,7 @@ namespace calriRio
             Program.m_util.OpenWindowRec(this, "DDList");
             Program.m_util.OpenListViewColumn(listView1, "DDList");
 
-            int nFontSize = Convert.ToInt32(Program.m_util.GetProfileString("DownLoad", "FontSize", "9"));
+            int nFontSize = Program.m_util.GetProfileInt("DownLoad", "FontSize", 9);
             listView1.Font = new System.Drawing.Font(listView1.Font.FontFamily, (float)nFontSize);
 
             comboBox1.SelectedIndex = Program.m_util.GetProfileInt("DownLoad", "DispType", (int)0);

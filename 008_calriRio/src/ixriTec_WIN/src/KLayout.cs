@@ -64,7 +64,7 @@ namespace calriRio
             string text = dlc.GetSaveText(docnumber);
             if (text != "")
             {
-                int fs = Convert.ToInt32(Program.m_util.GetProfileString("DownLoad", "FontSize", "9"));
+                int fs = Program.m_util.GetProfileInt("DownLoad", "FontSize", 9);
                 string fnt = myLayout1.m_fnt;
                 myLayout1.SetLayout(myLayout1.Width, myLayout1.Height, 1);
 
