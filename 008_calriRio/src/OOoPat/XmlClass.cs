@@ -736,8 +736,12 @@ namespace calriRio
 
 		public string[] MakeJCodeData(string docno)
 		{
+			return MakeJCodeData(docno, GetPathInfo("JCode","keys",null));
+		}
 
-			string[][] paths = GetPathInfo("JCode","keys",null);
+		//パス情報を読んだ後ならそれを渡す
+		public string[] MakeJCodeData(string docno, string[][] paths)
+		{
 
 			string[] data = new string[paths.Length];
 

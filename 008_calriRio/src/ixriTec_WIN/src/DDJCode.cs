@@ -43,7 +43,7 @@ namespace calriRio
             m_data = Program.m_xmlclass.GetData("JCode", "keys", m_paths, "docno", docnumber);
             if (m_data == null)
             {
-                m_data = Program.m_xmlclass.MakeJCodeData(docnumber);
+                m_data = Program.m_xmlclass.MakeJCodeData(docnumber, m_paths);
             }
             // 0:Upd 1:ID 2:docno
             for (int i = 3; i < m_paths.Length && i < m_data.Length; i++)
