@@ -435,14 +435,11 @@ namespace calriRio
 
             if (d_sdlg != null)
                 d_sdlg.SetBounds(0, 0, mcr.Width - 4, (mcr.Height - 4) / 2);
-            if (dt != null)
-                dt.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
+            foreach (Form f in new Form[] { dt, sl, kl })
+                if (f != null)
+                    f.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
             if (di != null)
                 di.SetBounds((mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2, (mcr.Width - 4) / 3, (mcr.Height - 4) / 2);
-            if (sl != null)
-                sl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
-            if (kl != null)
-                kl.SetBounds(0, (mcr.Height - 4) / 2, (mcr.Width - 4) * 2 / 3, (mcr.Height - 4) / 2);
         }
 
         public void OpenDlList()
