@@ -148,12 +148,18 @@ namespace calriRio
                 ((KLayout)OpenViewer("KLayout")).SetLayout(docno);
             ((DDImage)OpenViewer("DDImage")).SetLayout(docno);
 
+            SetDDJCode(docno);
+            this.Activate();
+        }
+
+        // 自社コード画面が開いていれば文献を表示
+        private void SetDDJCode(string docno)
+        {
             DDJCode dj = (DDJCode)Program.m_form.GetForm("DDJCode");
             if (dj != null)
             {
                 dj.SetLayout(docno);
             }
-            this.Activate();
         }
 
         private void listView1_SelectedIndexChanged(object sender, EventArgs e)
@@ -197,11 +203,7 @@ namespace calriRio
                 return;
             }
             Program.m_form.OpenDDJCode();
-            DDJCode dj = (DDJCode)Program.m_form.GetForm("DDJCode");
-            if (dj != null)
-            {
-                dj.SetLayout(docno);
-            }
+            SetDDJCode(docno);
         }
 
         // 更新
