@@ -736,8 +736,12 @@ namespace calriRio
 
 		public string[] MakeJCodeData(string docno)
 		{
+			return MakeJCodeData(docno, GetPathInfo("JCode","keys",null));
+		}
 
-			string[][] paths = GetPathInfo("JCode","keys",null);
+		//パス情報を読んだ後ならそれを渡す
+		public string[] MakeJCodeData(string docno, string[][] paths)
+		{
 
 			string[] data = new string[paths.Length];
 
@@ -1018,6 +1022,19 @@ namespace calriRio
 
 
 			return ret;
+		}
+
+		//インスト情報（serviceenv.xml）を読み込む。なければnull
+		public XmlDocument GetInstEnv()
+		{
+			string servicepath = Program.m_form.m_cdn + @"\serviceenv.xml";
+			if(!File.Exists(servicepath))
+			{
+				return null;
+			}
+			XmlDocument xmldoc = new XmlDocument();
+			xmldoc.Load(servicepath);
+			return xmldoc;
 		}
 
 		//インスト情報からＤＢのアドレスをゲットする

@@ -21,7 +21,7 @@ namespace calriRio
             Program.m_util.OpenWindowRec(this, "DDList");
             Program.m_util.OpenListViewColumn(listView1, "DDList");
 
-            int nFontSize = Convert.ToInt32(Program.m_util.GetProfileString("DownLoad", "FontSize", "9"));
+            int nFontSize = Program.m_util.GetProfileInt("DownLoad", "FontSize", 9);
             listView1.Font = new System.Drawing.Font(listView1.Font.FontFamily, (float)nFontSize);
 
             comboBox1.SelectedIndex = Program.m_util.GetProfileInt("DownLoad", "DispType", (int)0);
@@ -72,7 +72,7 @@ namespace calriRio
         {
             listView1.Items.Clear();
 
-            string sdn = Program.m_util.GetProfileString("DownLoad", "SaveDn", Program.m_form.m_cdn) + "\\SaveDData";
+            string sdn = DlClass.GetSaveDn() + "\\SaveDData";
             if (!Directory.Exists(sdn))
             {
                 return;
@@ -148,12 +148,18 @@ namespace calriRio
                 ((KLayout)OpenViewer("KLayout")).SetLayout(docno);
             ((DDImage)OpenViewer("DDImage")).SetLayout(docno);
 
+            SetDDJCode(docno);
+            this.Activate();
+        }
+
+        // 自社コード画面が開いていれば文献を表示
+        private void SetDDJCode(string docno)
+        {
             DDJCode dj = (DDJCode)Program.m_form.GetForm("DDJCode");
             if (dj != null)
             {
                 dj.SetLayout(docno);
             }
-            this.Activate();
         }
 
         private void listView1_SelectedIndexChanged(object sender, EventArgs e)
@@ -197,11 +203,7 @@ namespace calriRio
                 return;
             }
             Program.m_form.OpenDDJCode();
-            DDJCode dj = (DDJCode)Program.m_form.GetForm("DDJCode");
-            if (dj != null)
-            {
-                dj.SetLayout(docno);
-            }
+            SetDDJCode(docno);
         }
 
         // 更新
