@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -33,6 +34,9 @@ namespace Tests
 			Assert.Contains("XYZ789", pdf);
 			Assert.Contains("/Filter[/CCITTFaxDecode]", pdf);
 			Assert.Contains("/Columns 64/Rows 16/K -1", pdf);
+			// the figure's stream is as long as its /Length says (MR header left out)
+			Match m = Regex.Match(pdf, @"/CCITTFaxDecode.*?/Length (\d+)\n>>\nstream\n", RegexOptions.Singleline);
+			Assert.Equal("endstream", pdf.Substring(m.Index + m.Length + int.Parse(m.Groups[1].Value), 9));
 			Assert.Contains("%%EOF", pdf);
 		}
 

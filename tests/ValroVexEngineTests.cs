@@ -62,6 +62,14 @@ namespace Tests
 			Assert.Equal("002", odi.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
 			Assert.Null(odi.m_xdb.GetData(paths, "k1", "鈴木", sht));
 
+			// of four records (ids 0-3) id 2 is deleted
+			Assert.Equal(2, odi.m_xdb.SaveData(paths, new string[] { "", "", "", "田中", "003" }, "", "", sht));
+			Assert.Equal(3, odi.m_xdb.SaveData(paths, new string[] { "", "", "", "高橋", "004" }, "", "", sht));
+			odi.m_xdb.Commit(sht);
+			odi.m_xdb.DeleteByNos(new int[][] { new int[] { 2 } });
+			odi.m_xdb.Commit(sht);
+			Assert.Null(odi.m_xdb.GetData(paths, "k1", "田中", sht));
+
 			// a second tool opens the saved table from the folder
 			valroVex.GXtool gt2 = new valroVex.GXtool();
 			gt2.SetTool(dn, null);
@@ -71,8 +79,11 @@ namespace Tests
 			Assert.Equal("002", odi2.m_xdb.GetData(paths, "k1", "佐藤", sht)[4]);
 			Assert.Null(odi2.m_xdb.GetData(paths, "k1", "鈴木", sht));
 			Assert.Equal(0, odi2.m_xdb.GetId("k1", "山田"));
-			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 佐藤", sht, null);
-			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
+			Assert.Null(odi2.m_xdb.GetData(paths, "k1", "田中", sht));
+			Assert.Equal("004", odi2.m_xdb.GetData(paths, "k1", "高橋", sht)[4]);
+			Assert.Equal(new string[] { "", "", "3", "高橋", "004" }, odi2.m_xdb.GetDataByNo(paths, 3));
+			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 佐藤 or 高橋", sht, null);
+			Assert.Equal(3, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
 		}
 
 		[Fact]

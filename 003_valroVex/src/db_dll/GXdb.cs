@@ -777,7 +777,7 @@ namespace valroVex
 		{
 			byte[] nxtbuf = GetMemBase(1,no);
 			ByteFunc.SetInt(-1,nxtbuf,0);
-			ByteFunc.SetInt(1,nxtbuf,4);
+			ByteFunc.SetInt(2,nxtbuf,4);
 			ByteFunc.SetInt(-1,nxtbuf,8);
 			PutMemBase(no,nxtbuf);
 			m_delbase.Add(no);

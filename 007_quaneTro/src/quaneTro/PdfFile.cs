@@ -712,7 +712,7 @@ namespace quaneTro
 			obj.type = PN_IMG;
 			obj.p1 = imgw;
 			obj.p2 = imgh;
-			obj.p3 = imgs;
+			obj.p3 = obj.dat.Length;
 			obj.p4 = m_nimgcount;			//m_nobjcountではないことに注意
 			m_obj.Add((PdfObj)(obj));
 		

@@ -219,7 +219,7 @@ namespace valroVex
 					{
 						MemInfo mi = new MemInfo();
 						mi.id = GetIdFromXml(xml);
-						if(mi.id > -1)	//id属性の記述があることが肝要。
+						if(mi.id > -1 || xml.IndexOf(" del=\"1\"") > -1)	//id属性の記述があることが肝要。削除したデータは空き
 						{
 							this.AddMembase(fs,mi.id,mi);
 						}
