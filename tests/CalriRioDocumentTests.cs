@@ -40,7 +40,7 @@ namespace Tests
 			Write(sd + "特開2004-123456/document.xml", "<SDO id=\"BIJ\">(11)【公開番号】特開2004-123456(P2004-123456A)<BR/>(54)【発明の名称】画像処理装置<BR/>(71)【出願人】<BR/>【氏名又は名称】東西電機株式会社<BR/></SDO>"
 				+ "<SDO id=\"ABJ\">(57)【要約】<BR/>【課題】輪郭を抽出する。<BR/>【選択図】<A href=\"/tjk/drw.ipdl?N0000=237&amp;N0553=000002\">図２</A><BR/></SDO>"
 				+ "<SDO id=\"DEJ\">【０００１】<BR/>図１は構成を示す。<BR/></SDO>"
-				+ "<SDO id=\"DRJ\">【図１】<BR/><IMG src=\"/i/1.gif\" alt=\"【図１】 ID=000001\" width=\"40\" height=\"30\"/><BR/>【図２】<BR/><IMG src=\"/i/2.gif\" alt=\"【図２】 ID=000002\" width=\"40\" height=\"30\"/><BR/></SDO>");
+				+ "<SDO id=\"DRJ\">【図１】構成図<BR/><IMG src=\"/i/1.gif\" alt=\"【図１】 ID=000001\" width=\"40\" height=\"30\"/><BR/>【図２】振動制御のブロック図<BR/><IMG src=\"/i/2.gif\" alt=\"【図２】 ID=000002\" width=\"40\" height=\"30\"/><BR/></SDO>");
 			Gif(sd + "特開2004-123456/000001.gif");
 			Gif(sd + "特開2004-123456/000002.gif");
 			Write(sd + "再表2004-012345/document.xml", "<SDO id=\"BIJ\">(11)【国際公開番号】WO2004/012345<BR/>(54)【発明の名称】液体噴射ヘッド<BR/></SDO>"
@@ -160,7 +160,7 @@ namespace Tests
 			Assert.Contains("画像処理装置", text);
 			Assert.Contains("図１は構成を示す。", text);
 
-			// "図１" in the text and the 選択図 link lead to the figures' image ids
+			// "図１" in the text (the caption 【図１】構成図) and the 選択図 link lead to the figures' image ids
 			SyriRel.myLayout.myLayoutRec zu1 = null, link = null;
 			int images = 0;
 			foreach (SyriRel.myLayout.myLayoutObject o in kl.myLayout1.Pages[0].Objects)

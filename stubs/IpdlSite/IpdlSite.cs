@@ -473,7 +473,7 @@ namespace IpdlSite
 			{
 				ksname = KindNames[ki];
 			}
-			string nolabel = (d.Ks == "A" || d.Ks == "C") ? "公開番号" : "登録番号";
+			string nolabel = (d.Ks == "A" || d.Ks == "C") ? "公開番号" : (d.Ks == "B" ? "特許番号" : "登録番号");
 			sb.Append("<SDO BIJ>(19)【発行国】日本国特許庁(JP)<BR>(12)【公報種別】" + H(ksname) + "<BR>(11)【" + nolabel + "】" + H(d.No)
 				+ "<BR>(43)【発行日】" + H(d.Date) + "<BR>(54)【発明の名称】" + H(d.Title) + "<BR>(51)【国際特許分類】" + H(d.Ipc)
 				+ "<BR>(71)【出願人】<BR>【氏名又は名称】" + H(d.Applicant) + "<BR></SDO>");

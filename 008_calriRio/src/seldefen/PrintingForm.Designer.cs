@@ -165,13 +165,13 @@ namespace calriRio
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "PrintingForm";
 			this.Text = "PrintingForm";
-			this.Load += new System.EventHandler(this.PrintingForm_Load);
+			this.Shown += new System.EventHandler(this.PrintingForm_Shown);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 
 		}
 		#endregion
-		private void PrintingForm_Load(object sender, System.EventArgs e)
+		private void PrintingForm_Shown(object sender, System.EventArgs e)
 		{
 			m_myLayout1.m_Sample = true;
 			m_myLayout1.ItemPaint +=

@@ -46,7 +46,14 @@ namespace calriRio
         // 図面番号を半角の「図n」にする
         public string ToZuban(string ss)
         {
-            return myLayout1.ToHankakuZuban(ss.Replace("【", "").Replace("】", "").Trim());
+            ss = ss.Replace("【", "").Replace("】", "").Trim();
+            // 説明付きの見出し（図２振動制御のブロック図）は先頭の図番号まで
+            int n = ss.StartsWith("図") ? 1 : ss.Length;
+            while (n < ss.Length && myLayout1.IsNumber(ss[n]))
+            {
+                n++;
+            }
+            return myLayout1.ToHankakuZuban(ss.Substring(0, n));
         }
 
         // 文献を表示

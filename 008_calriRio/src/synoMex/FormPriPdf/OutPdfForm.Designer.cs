@@ -97,7 +97,7 @@ namespace calriRio
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "OutPdfForm";
             this.Text = "OutPdfForm";
-            this.Load += new System.EventHandler(this.OutPdfForm_Load);
+            this.Shown += new System.EventHandler(this.OutPdfForm_Shown);
             this.ResumeLayout(false);
             this.PerformLayout();
 

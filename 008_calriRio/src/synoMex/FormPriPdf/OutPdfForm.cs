@@ -43,7 +43,7 @@ namespace calriRio
 			textBox2.Text = m_Msg;
 		}
 
-		private void OutPdfForm_Load(object sender, System.EventArgs e)
+		private void OutPdfForm_Shown(object sender, System.EventArgs e)
 		{
 			backgroundWorker1.RunWorkerAsync();
 		}

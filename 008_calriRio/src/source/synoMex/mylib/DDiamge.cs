@@ -68,6 +68,7 @@ namespace calriRio
                 {
                     // ファイル名取得
                     string[] fs = Directory.GetFiles(ddirnm, "*.gif");
+                    Array.Sort(fs, StringComparer.Ordinal);
                     if (fs != null)
                     {
                         for (int i = 0; i < fs.Length; i++)
