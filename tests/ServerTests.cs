@@ -152,7 +152,8 @@ namespace Tests
 			Directory.CreateDirectory(db);
 			TestUtil.WriteServiceEnv(dir, "", 29410, db, "JCodeDB", "SYS", true);
 			CopyPrograms(dir, "belriTro.exe");
-			svc = Start(dir, "mono-service", "--no-daemon -l:" + dir + "/svc.lock solviVex.exe");
+			// a lock file of its own: mono-service refuses to start on a lock file that a TERM during the first start's set-up left behind
+			svc = Start(dir, "mono-service", "--no-daemon -l:" + dir + "/svc2.lock solviVex.exe");
 			Process bel = null;
 			try
 			{
