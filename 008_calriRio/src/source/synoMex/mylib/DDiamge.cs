@@ -68,9 +68,9 @@ namespace calriRio
                 {
                     // ファイル名取得
                     string[] fs = Directory.GetFiles(ddirnm, "*.gif");
-                    Array.Sort(fs, StringComparer.Ordinal);
                     if (fs != null)
                     {
+                        Array.Sort(fs, StringComparer.Ordinal);
                         for (int i = 0; i < fs.Length; i++)
                         {
                             FileInfo fi = new FileInfo(fs[i]);
