@@ -327,7 +327,7 @@ namespace SyriRel {
             }
             else {
                 if ((vbar1.Value + vbar1.SmallChange * WhellJump > vbar1.Maximum - vbar1.LargeChange)) {
-                    vbar1.Value = vbar1.Maximum - vbar1.LargeChange;
+                    vbar1.Value = Math.Max(0, vbar1.Maximum - vbar1.LargeChange);
                 }
                 else {
                     vbar1.Value = vbar1.Value + vbar1.SmallChange * WhellJump;
@@ -2038,7 +2038,7 @@ namespace SyriRel {
                             mlobj.Recs[i].m_x = lx;
                             mlobj.Recs[i].m_y = y;
                         }
-                        lx += mlobj.Recs[i].m_w;
+                        lx += (mlobj.m_type == 1) ? mlobj.Recs[i].m_w : mlobj.Recs[i].m_fs;
                     }
                 }
                 mlobj.m_x = layl;
@@ -3216,7 +3216,7 @@ namespace SyriRel {
                         for (j = 0; j < Objects[i].Recs.Count; j++) {
                             Objects[i].Recs[j].m_drag = 1;
                         }
-                        return Objects[i].Recs[j];
+                        return (j > 0) ? Objects[i].Recs[j - 1] : null;
                     }
                 }
             }
