@@ -808,6 +808,7 @@ namespace SyriRel
                 }
                 Items[i].Selected = true;
                 SelectedItems.Add(Items[i]);
+                SelectedIndices.Add(i);
             }
             DrawLayout();
             KeyEventArgs e = new KeyEventArgs(Keys.Up);
@@ -840,6 +841,7 @@ namespace SyriRel
         {
             SelectedIndex = -1;
             SelectedItems.Clear();
+            SelectedIndices.Clear();
             for (int i = 0; i < Items.Count; i++)
             {
                 if (i == index)
@@ -847,6 +849,7 @@ namespace SyriRel
                     Items[i].Selected = true;
                     SelectedIndex = i;
                     SelectedItems.Add(Items[i]);
+                    SelectedIndices.Add(i);
                 }
                 else
                 {
@@ -872,7 +875,7 @@ namespace SyriRel
         }
         public void NextSelect(Object send, KeyEventArgs e, int updown)
         {
-            if (SelectedItems.Count == 0)
+            if (SelectedItems.Count == 0 && Items.Count > 0)
             {
                 Items[0].Selected = true;
                 SelectedItems.Add(Items[0]);
@@ -1727,7 +1730,7 @@ namespace SyriRel
                             }
                             else if (cg.Style == 1)
                             {
-                                txt = GetDispDate(g, txt, cg.Width);
+                                txt = GetDispDate(g, txt, m_dwtype[k]);
                             }
                             else if (cg.Style == 2)
                             {
