@@ -824,12 +824,15 @@ namespace SyriRel {
 						g.Dispose();
 					}
 				}else if(m_mvi!=null){
-					m_mvi.Height+=e.Location.Y-m_mdowny;
-					m_mdowny=e.Location.Y;
-					SetForm();
-					Graphics g = this.CreateGraphics();
-					DrawForm(g);
-					g.Dispose();
+					if(m_mvi.Height + (e.Location.Y - m_mdowny) > 0)
+					{
+						m_mvi.Height+=e.Location.Y-m_mdowny;
+						m_mdowny=e.Location.Y;
+						SetForm();
+						Graphics g = this.CreateGraphics();
+						DrawForm(g);
+						g.Dispose();
+					}
 				}else{
 					DragFunc(sender,e, vsbar1,hsbar1, e.Location.X, e.Location.Y);
 				}
@@ -1025,7 +1028,7 @@ namespace SyriRel {
 			}
 		}
 		private myColMapHeader  IsColumnClick(int sx,int sy){
-			int tw=0; 
+			int tw=ColumnHeaderWidth; 
 			for(int ii=0; ii < Columns.Count; ii++){
 				myColMapHeader clm =Columns[ii];
 				if(tw - m_scrx <= sx && clm.Width + tw - m_scrx>= sx && 0 <= sy && ColHeight+4 >= sy )
