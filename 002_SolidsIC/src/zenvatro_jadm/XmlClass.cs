@@ -101,8 +101,10 @@ namespace lorveVik
 		{
 			for ( int i = 0; i < m_cotables.Count; i++) {
 				XmlClass.CoInfo ci = (XmlClass.CoInfo)m_cotables[i];
+				if ( ci.Name != co ) continue;
 				for ( int ii = 0; ii < ci.m_tables.Count; ii++) {
 					XmlClass.TableInfo ti = (XmlClass.TableInfo)ci.m_tables[ii];
+					if ( ti.Name != table ) continue;
 					return ti.m_ht;
 				}
 			}
