@@ -294,6 +294,30 @@ namespace valroVex
 					{//対象では無いので次のバッファに移動
 						ofs.Write(datbuf,ptr2,(7 + buflen + buf.cnt* 4));
 					}
+					else
+					{
+						int ncnt = 0;
+						byte[] nbuf = new byte[buf.cnt * 4];
+						for(int j = 0 ; j < buf.cnt ; j ++)
+						{
+							int v = ByteFunc.SubInt(buf.mbuf , j * 4);
+							if(v != mpos)
+							{
+								ByteFunc.SetInt(v , nbuf , ncnt * 4);
+								ncnt ++;
+							}
+						}
+						if(ncnt > 0)
+						{
+							byte[] m_buf = new byte[7 + buflen + ncnt * 4];
+							ByteFunc.SetByte((byte)buf.type,m_buf,0);
+							ByteFunc.SetShort(buflen,m_buf,1);
+							ByteFunc.SetByte(buf.key,m_buf,3,buflen);
+							ByteFunc.SetInt(ncnt ,m_buf,3 + buflen);
+							ByteFunc.SetByte(nbuf , m_buf,7 + buflen , ncnt * 4);
+							ofs.Write(m_buf ,0 , m_buf.Length);
+						}
+					}
 				}
 				else if(buf.type == 2)
 				{
@@ -342,6 +366,32 @@ namespace valroVex
 					if( mctemp != 0 )
 					{//対象では無いので次のバッファに移動
 						ofs.Write(datbuf,ptr2,(7 + buflen + buf.cnt));
+					}
+					else
+					{
+						ArrayList dar = ByteFunc.GetIntArray(buf.mbuf);
+						int ncnt = 0;
+						byte[] nbuf = new byte[dar.Count * 4];
+						for(int j = 0 ; j < dar.Count ; j ++)
+						{
+							int v = (int)dar[j];
+							if(v != mpos)
+							{
+								ByteFunc.SetInt(v , nbuf , ncnt * 4);
+								ncnt ++;
+							}
+						}
+						if(ncnt > 0)
+						{
+							byte[] wiar = ByteFunc.GetIntByteByte(ByteFunc.SubByte(nbuf , 0 , ncnt * 4));
+							byte[] m_buf = new byte[7 + buflen + wiar.Length];
+							ByteFunc.SetByte((byte)buf.type,m_buf,0);
+							ByteFunc.SetShort(buflen,m_buf,1);
+							ByteFunc.SetByte(buf.key,m_buf,3,buflen);
+							ByteFunc.SetInt(wiar.Length ,m_buf,3 + buflen);
+							ByteFunc.SetByte(wiar , m_buf,7 + buflen , wiar.Length);
+							ofs.Write(m_buf ,0 , m_buf.Length);
+						}
 					}
 
 				}
