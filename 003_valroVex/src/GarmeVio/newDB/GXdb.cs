@@ -262,6 +262,20 @@ namespace valroVex
 			}
 			return fnd;
 		}
+		private bool CheckDataFormBinary( Regcmp reg, string[] xdats, string[] keys, string[] dats, int ao )
+		{
+			for( int i=0; i<keys.Length; i++ ) {
+				string datat = GetDataFromXml( keys[i], xdats );
+				bool hit = ( datat != null && RegcmpArray( reg, dats[i], datat, '\t' ) == 0 );
+				if( ao == 0 && !hit ) {
+					return false;
+				}
+				if( ao != 0 && hit ) {
+					return true;
+				}
+			}
+			return ao == 0;
+		}
 		public byte[] MakeBc()
 		{
 			byte[] bc = {0x01,0x02,0x04,0x08,0x10,0x20,0x40,0x80};
@@ -315,16 +329,22 @@ namespace valroVex
 							b = GetMemBase(0,i);
 							int ii = ByteFunc.SubInt( b, 0 );
 							if( ii > -1 ) {
-								MemInfo mi = (MemInfo)GetDataToArray( 0, ii );
-								string xdat = GetOuterXml( mi, ii, ref s );
-								if( xdat != "" ) {
-									if( CheckDataFormxml( reg, xdat, keys, dats, ao ) ) {
-										nosi.Add( (int)i );
-										if( nosi.Count == nn ) {
-											k = MakeInts( nosi );
-											noss.Add( k );
-											nosi.Clear();
-										}
+								bool fnd;
+								if( m_binary == 0 ) {
+									MemInfo mi = (MemInfo)GetDataToArray( 0, ii );
+									string xdat = GetOuterXml( mi, ii, ref s );
+									fnd = ( xdat != "" && CheckDataFormxml( reg, xdat, keys, dats, ao ) );
+								} else {
+									BinaryInfo bi = (BinaryInfo)GetDataToArray( 0, ii );
+									string[] xdats = GetOuterXml( bi, ii, (string[][])null, ref s );
+									fnd = ( xdats != null && CheckDataFormBinary( reg, xdats, keys, dats, ao ) );
+								}
+								if( fnd ) {
+									nosi.Add( (int)i );
+									if( nosi.Count == nn ) {
+										k = MakeInts( nosi );
+										noss.Add( k );
+										nosi.Clear();
 									}
 								}
 							}
