@@ -360,7 +360,7 @@ namespace valroVex
 				for (i=0; i<(pNode.ChildNodes).Count ; i++ ){
 					try {
 						System.Drawing.Color cl	= System.Drawing.ColorTranslator.FromHtml(pNode.ChildNodes[i].InnerText);
-						pitem.colortable[i]		= new PdfRGB(cl.R, cl.G, cl.B);
+						pitem.colortable[i]		= new PdfRGB(cl.R/255.0, cl.G/255.0, cl.B/255.0);
 					}
 					catch{
 						pitem.colortable[i]		= new PdfRGB(0,0,0);
