@@ -545,7 +545,7 @@ namespace valroVex
 					return;
 				}
 
-				if(argll[1].IndexOf("plain") == 0){
+				if(argll[1].IndexOf("plain") == 0 && name == ""){
 					body = GetPlain( su , blines , bm , tenc , bcharset , 0);
 					return;
 				}
@@ -1043,9 +1043,17 @@ namespace valroVex
 
 				SendData(stream, "DATA\r\n");
 				line = gMail.ReceiveData(stream);
+				if(line.IndexOf("354") != 0){
+					stream.Close();
+					return -1017;
+				}
 
 				SendData(stream,sdata);
 				line = gMail.ReceiveData(stream);
+				if(line.IndexOf("250") != 0){
+					stream.Close();
+					return -1017;
+				}
 
 				SendData(stream, "QUIT\r\n");
 				line = gMail.ReceiveData(stream);
@@ -1158,7 +1166,7 @@ namespace valroVex
 				string[] tmps = su.GetDivLines(body,95);
 				if(tmps != null){
 					for(int tmpi = 0 ; tmpi < tmps.Length ; tmpi++){
-						wss.Write(tmps[tmpi] + "\r\n");
+						wss.Write((tmps[tmpi].StartsWith(".") ? "." : "") + tmps[tmpi] + "\r\n");
 					}
 				}
 			}
@@ -1227,6 +1235,13 @@ namespace valroVex
 
 				ReceiveData(stream);
 
+				foreach(string rcpt in (cc + "," + bcc).Split(',')){
+					if(rcpt.Trim() != ""){
+						SendData(stream,  "RCPT TO:" + su.TrimFrom(rcpt) + "\r\n");
+						ReceiveData(stream);
+					}
+				}
+
 				SendData(stream, "DATA\r\n");
 				ReceiveData(stream);
 
@@ -1238,6 +1253,7 @@ namespace valroVex
 
 				//切断
 				client.Close();
+				return buf;
 			}
 			catch{
 			}
@@ -1734,7 +1750,7 @@ namespace valroVex
 
 			//問い合わせ
 			if(byfrom != null){
-				if(rmail.from.IndexOf(byfrom) > 0){
+				if(rmail.from.IndexOf(byfrom) > -1){
 					rc = 0;
 				}
 				else{
