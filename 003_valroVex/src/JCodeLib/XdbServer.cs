@@ -399,7 +399,7 @@ namespace valroVex
 
         public JCodeRtObject GetMyObject(int no)
         {
-            if (no < remotear.Count)
+            if (no >= 0 && no < remotear.Count)
             {
                 RemoteInfo ri = (RemoteInfo)remotear[no];
                 return ri.remote;
