@@ -4,6 +4,7 @@ using System.Xml;
 using System.Windows.Forms;
 using System.Collections;
 using System.Runtime.Remoting;
+using System.Security;
 using quaneTro;
 using cyviVo;
 
@@ -396,7 +397,7 @@ namespace valroVex
 				if (coNode == null) {
 					XmlNode cNode = topNode.SelectSingleNode("cos");
 					coNode = m_doc.CreateNode(XmlNodeType.Element,"co","");
-					coNode.InnerXml = "<id>" + co + "</id><name>" + name + "</name>";
+					coNode.InnerXml = "<id>" + SecurityElement.Escape(co) + "</id><name>" + SecurityElement.Escape(name) + "</name>";
 					cNode.AppendChild(coNode);
 					m_doc.Save(m_dn + "\\serviceenv.xml");
 					if (!Directory.Exists(m_dn + "\\" + co)) {
@@ -876,7 +877,7 @@ namespace valroVex
 			else {
 				XmlNode ctNode = GetCoTable(co);
 				if (ctNode != null) {
-					int no = 0;
+					int no = 2;
 					XmlNode tbTopNode = ctNode.SelectSingleNode("/top/new");
 					if (tbTopNode != null) {
 						no = Convert.ToInt32(tbTopNode.InnerText);
@@ -917,7 +918,7 @@ namespace valroVex
 		{
 			for (int i = 0;i < rNode.ChildNodes.Count;i++) {
 				if (rNode.ChildNodes[i].NodeType == XmlNodeType.Element) {
-					GetPathData(ar,rNode.ChildNodes[i],path);
+					GetPathData(ar,rNode.ChildNodes[i],rNode.ParentNode == rNode.OwnerDocument.DocumentElement ? path : (path != "" ? path + "/" : "") + rNode.Name);
 				}
 				else
 				if (rNode.ChildNodes[i].NodeType == XmlNodeType.Text 
