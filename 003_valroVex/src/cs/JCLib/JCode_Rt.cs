@@ -1092,8 +1092,11 @@ namespace valroVex {
 										if (kco > 0) {
 											obuf = new byte[kco * 8];
 											pfss[ijj].Read(obuf,0,kco * 8);
-											ret = ByteFunc.SubInt(obuf,0);
-											ijk = 1;
+											int hit = QusHit(bf,kmap,obuf,kco);
+											if (hit > -1) {
+												ret = hit;
+												ijk = 1;
+											}
 										}
 									} else {
 										pfss[ijj].Read(bs,0,4);
@@ -1577,6 +1580,8 @@ namespace valroVex {
 							int fli = GetFirstKey(kpfs,pfss,reg,maxdat,ref sp,ref efsno);
 							if (fli == -1) {
 								sp = GetMaxNo(kpfs) + 1;
+							} else if (fli > -1) {
+								sp = fli + 1;
 							}
 						} else {
 							sp = GetMaxNo(kpfs) + 1;
@@ -3546,6 +3551,7 @@ namespace valroVex {
 					if (xti.WriteMutec != null) {
 						xti.WriteMutec.WaitOne();
 					}
+					try {
 					int[] setid = xti.GetSetId(xti.UpdatePaths);
 					ArrayList fsar = xti.OpenDataFile(1);
 					if (fsar.Count > 0) {
@@ -3675,8 +3681,10 @@ namespace valroVex {
 					xti.CloseDataFile(fsar);
 					xti.m_posfs.Close();
 					xti.NoDeleteFlg = false;
+					} finally {
 					if (xti.WriteMutec != null) {
 						xti.WriteMutec.ReleaseMutex();
+					}
 					}
 					xti.UpdatePaths = null;
 				}
@@ -4467,6 +4475,7 @@ namespace valroVex {
 									kdats.Add(kdat);
 								}
 							}
+						} else if (kdat == null) {
 						} else if (kdat[0] == "IC" || kdat[0] == "FI") {
 							if (line != "") {
 								if (kdat[1] != "") {
