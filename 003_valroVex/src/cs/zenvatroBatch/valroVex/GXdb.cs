@@ -23,7 +23,7 @@ namespace valroVex
 						ws.Write("<" +ss[0]);
 						this.WriteAttribute(ws,pNode);
 						ws.Write(">");
-						ws.Write(pNode.InnerText);
+						ws.Write(System.Security.SecurityElement.Escape(pNode.InnerText));
 						ws.Write("</" +ss[0] +">");
 					}
 					else {
@@ -75,6 +75,7 @@ namespace valroVex
 		public int AddNode(string dat,Hashtable sht)
 		{
 			MemLock(2);
+			try {
 			this.OpenTFileBase();
 			string ndat	= GetLXmlNodes(dat);
 
@@ -102,12 +103,16 @@ namespace valroVex
 			if(this.GetUpdCount()>=autocommit) {
 				CommitFunc(sht);
 			}
-			MemUnLock(2);
+			}
+			finally {
+				MemUnLock(2);
+			}
 			return(nextid-1);
 		}
 		public int UpdNode(string dat,Hashtable sht)
 		{
 			MemLock(2);
+			try {
 			this.OpenTFileBase();
 			string ndat	= GetLXmlNodes(dat);
 
@@ -146,12 +151,16 @@ namespace valroVex
 			if(this.GetUpdCount()>=autocommit) {
 				CommitFunc(sht);
 			}
-			MemUnLock(2);
+			}
+			finally {
+				MemUnLock(2);
+			}
 			return(nextid-1);
 		}
 		public int DelNode(string dat)
 		{
 			MemLock(2);
+			try {
 			this.OpenTFileBase();
 			string ndat	= GetLXmlNodes(dat);
 
@@ -169,7 +178,10 @@ namespace valroVex
 					this.DeleteDataToArray(no);
 				}
 			}
-			MemUnLock(2);
+			}
+			finally {
+				MemUnLock(2);
+			}
 			return(0);
 		}
 		public void GetMDivData(int m)
