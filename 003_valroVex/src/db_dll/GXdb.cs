@@ -701,12 +701,18 @@ namespace valroVex
 							m_txts.Read(buf1,0,txtpos);
 						}
 
-						// 次の行から最後まで
+						// 次のレコードから最後まで
 						byte[] buf2 = null;
-						int nxtpos = GetNextBrPos(txtpos);
+						int nxtpos = -1;
+						if(txtpos < m_txts.Length)
+						{
+							m_txts.Seek(txtpos,System.IO.SeekOrigin.Begin);
+							m_txts.Read(d0,0,2);
+							nxtpos = txtpos + 2 + ByteFunc.SubShort(d0,0);
+						}
 						if(nxtpos > -1)
 						{
-							dpos = nxtpos - txtpos;
+							dpos = nxtpos - txtpos - 2;
 							buf2 = new byte[m_txts.Length - nxtpos];
 							m_txts.Seek(nxtpos,System.IO.SeekOrigin.Begin);
 							m_txts.Read(buf2,0,(int)m_txts.Length-nxtpos);
@@ -1120,7 +1126,7 @@ namespace valroVex
 							if(cwts.Length > 1)
 							{
 								lvl = Convert.ToInt32(cwts[1]);
-								if(cwts[2] == "p") press = 1;
+								if(cwts.Length > 2 && cwts[2] == "p") press = 1;
 							}
 							return(5);
 						}
