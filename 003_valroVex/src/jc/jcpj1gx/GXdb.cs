@@ -144,6 +144,12 @@ namespace valroVex
 						while(xml != null)
 						{
 							int p0 = xml.IndexOf("id=\"");
+							if(p0 < 0)
+							{
+								ws.Write(xml + "\r\n");
+								xml = lf.ReadLine();
+								continue;
+							}
 							int p1 = xml.IndexOf("\"",p0 + 5);
 						
 							string xid = xml.Substring(p0 + 4,p1 - p0 - 4);
@@ -229,7 +235,8 @@ namespace valroVex
 							return -1;
 						}
 								
-						sho = mi.id;
+						if(mi.id > -1)
+							sho = mi.id;
 						xml = sr.ReadLine();
 					}
 					sr.Close();
@@ -333,7 +340,16 @@ namespace valroVex
 						nextid = CnvInt(cc,-1);
 						if(this.nextid != -1)
 						{
-							this.MakeMembase(fs,tdn);
+							if(this.MakeMembase(fs,tdn) == -1)
+							{
+								fs.SetLength(0);
+								fs.Close();
+								if(nolock == 0)
+								{
+									this.MemUnLock(2);
+								}
+								return -1;
+							}
 						}
 					}
 				}
@@ -718,6 +734,8 @@ namespace valroVex
 						if(this.m_ss[this.pos] == '<')
 						{
 							this.pos = NextTxt(this.pos);
+							if(this.pos == -1)
+								this.pos = this.m_ss.Length;
 						}
 						if(this.pos < this.m_ss.Length)
 						{
@@ -745,6 +763,8 @@ namespace valroVex
 									if(this.m_ss[this.pos + j + vi] == '<')
 									{
 										int vv = NextTxt(this.pos + j + vi);
+										if(vv == -1)
+											vv = this.m_ss.Length;
 										vi = vv - this.pos - j;
 									}
 									if(this.pos + j + vi < this.m_ss.Length)
