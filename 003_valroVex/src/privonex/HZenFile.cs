@@ -290,6 +290,7 @@ namespace valroVex
          return toh;
        }
      }
+     toh = null;
      if (flg == 0)
      {
        toh = new Toh1000();
