@@ -98,6 +98,8 @@ namespace valroVex
 			while (chk == 0)
 			{
 				offset = siki.IndexOfAny(("+-").ToCharArray(),cmp);
+				while (offset > 0 && ("*/%").IndexOf(siki[offset - 1]) > -1)
+					offset = siki.IndexOfAny(("+-").ToCharArray(), offset + 1);
 				if (offset > -1)  // ある時 
 				{ 
 					item = siki.Substring(cmp, offset - cmp);
