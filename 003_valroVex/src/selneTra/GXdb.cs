@@ -74,13 +74,6 @@ namespace valroVex
                         }
                         else if (retcmp > 0)
                         {
-                            ws.Write("<dat>" + dat + "</dat><no>" + id.ToString() + "</no>\r\n");
-                            cnt++;
-                            if (cnt == this.cdiv + 1)
-                            {
-                                cp = ws.curPos;
-                                cp = ("<dat>" + dat + "</dat><no>" + id.ToString() + "</no>").Length;
-                            }
                             dat = null;
                             cp = ws.curPos;
                             ws.Write(line + "\r\n");
@@ -90,11 +83,6 @@ namespace valroVex
                                 cp = ws.curPos;
                             }
                         }
-                    }
-                    if (dat != null)
-                    {
-                        ws.Write("<dat>" + dat + "</dat><no>" + id.ToString() + "</no>\r\n");
-                        cnt++;
                     }
                     cp = ws.curPos;
                     sr.Close();
@@ -109,13 +97,6 @@ namespace valroVex
                         ht.HTableAddObject(st2, kyr2[1]);
                     }
                 }
-            }
-            else
-            {
-                WsString ws = new WsString();
-                ws.Write("<dat>" + dat + "</dat><no>" + id.ToString() + "</no>\r\n");
-                KyRec kyr = new KyRec(0, 0, ws.GetBuffer(), this);
-                ht.HTableAddObject(dat, kyr);
             }
         }
 
@@ -695,6 +676,7 @@ namespace valroVex
                             if (dat[j] == null && setb == 1)
                             {
                                 mi.txt = this.NewDataByBase(xml, keyset[0]);
+                                xml = mi.txt;
                                 mi.upd = 1;
                                 this.SetDataToArray(0, k, mi);
                                 dat[j] = "";
@@ -742,6 +724,7 @@ namespace valroVex
                             if (dat[j] == null && setb == 1)
                             {
                                 mi.txt = this.NewDataByBase(xml, keyset[0]);
+                                xml = mi.txt;
                                 mi.upd = 1;
                                 this.SetDataToArray(0, k, mi);
                                 dat[j] = "";
@@ -782,6 +765,7 @@ namespace valroVex
                             if (dat[j] == null && setb == 1)
                             {
                                 mi.txt = this.NewDataByBase(xml, keyset[0]);
+                                xml = mi.txt;
                                 mi.upd = 1;
                                 this.SetDataToArray(0, k, mi);
                                 dat[j] = "";
@@ -955,7 +939,7 @@ namespace valroVex
                         {
                             BinaryInfo bi = (BinaryInfo)GetDataToArray(0, id);
                             int findid = -1;
-                            string[] xml = GetOuterXml(bi, j, null, ref findid);
+                            string[] xml = GetOuterXml(bi, id, null, ref findid);
                             string[] ki2 = key.Split(':');
                             string xdat = GetDataFromXml(ki2[0], xml);
                             if (xdat != null)
@@ -996,7 +980,7 @@ namespace valroVex
                 ws.Write(" ");
                 ws.Write(dNode.Attributes[k].Name);
                 ws.Write("=\"");
-                ws.Write(dNode.Attributes[k].Value);
+                ws.Write(System.Security.SecurityElement.Escape(dNode.Attributes[k].Value));
                 ws.Write("\"");
             }
         }
