@@ -170,6 +170,8 @@ namespace valroVex
 		public string GetRanking(int flg,int nn,string tag,string tag1)
 		{
 			MemLock(0);
+			try
+			{
 			byte[] buf=null;
 			MemInfo mi;
 			ArrayList ar=new ArrayList();
@@ -249,8 +251,12 @@ namespace valroVex
 
 			sw=sp.GetString();
 
-			MemUnLock(0);
 			return sw;
+			}
+			finally
+			{
+				MemUnLock(0);
+			}
 		}
 
 
@@ -411,9 +417,9 @@ namespace valroVex
 										}
 									}
 								}
-								DeleteDataToArray(nos[i][j]);
 
 							}
+							DeleteDataToArray(nos[i][j]);
 						}
 						else
 						{
@@ -444,10 +450,20 @@ namespace valroVex
 										}
 									}
 								}
-								DeleteDataToArray(nos[i][j]);
 
 							}
+							DeleteDataToArray(nos[i][j]);
 						}
+					}
+				}
+			}
+			else
+			{
+				for(i=0; i < nos.Length; i++)
+				{
+					for(j=0; j < nos[i].Length; j++)
+					{
+						DeleteDataToArray(nos[i][j]);
 					}
 				}
 			}
