@@ -780,7 +780,7 @@ namespace valroVex
 											if(codat[j2] != "")			// "" だけはキーに登録しない
 												DeleteKeyData(this.m_hkey[i] ,s1[0] ,codat[j2] ,bi.id);
 										}
-										string[] cdat = dt.Split('\t');
+										string[] cdat = (dt != null) ? dt.Split('\t') : new string[0];
 										for(int j2 = 0;j2 < cdat.Length;j2++)
 										{
 											if(cdat[j2] != "")			// "" だけはキーに登録しない
@@ -790,7 +790,7 @@ namespace valroVex
 								}
 								else
 								{
-									string[] cdat = dt.Split('\t');
+									string[] cdat = (dt != null) ? dt.Split('\t') : new string[0];
 									for(int j2 = 0;j2 < cdat.Length;j2++)
 									{
 										if(cdat[j2] != "")			// "" だけはキーに登録しない
@@ -923,7 +923,7 @@ namespace valroVex
 											if(codat[j2] != "")			// "" だけはキーに登録しない
 												DeleteKeyData(this.m_hkey[i] ,s1[0] ,codat[j2] ,mi.id);
 										}
-										string[] cdat = dt.Split('\t');
+										string[] cdat = (dt != null) ? dt.Split('\t') : new string[0];
 										for(int j2 = 0;j2 < cdat.Length;j2++)
 										{
 											if(cdat[j2] != "")			// "" だけはキーに登録しない
@@ -933,7 +933,7 @@ namespace valroVex
 								}
 								else
 								{
-									string[] cdat = dt.Split('\t');
+									string[] cdat = (dt != null) ? dt.Split('\t') : new string[0];
 									for(int j2 = 0;j2 < cdat.Length;j2++)
 									{
 										if(cdat[j2] != "")			// "" だけはキーに登録しない
