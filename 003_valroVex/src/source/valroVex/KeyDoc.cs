@@ -994,7 +994,7 @@ find_old_cnt++;
 							string sname = m_dn+"\\key"+m_skey+"\\dat-"+wdi.no.ToString()+".dat";
 							File.Move(stmp , sname);
 						  } else {
-							i2 = -1;
+							break;
 						  }
 						wdi.WriteDb(bar.maxbuf[i2] , 0);
 					}
@@ -1115,7 +1115,7 @@ find_old_cnt++;
 			string sdat = dat.Substring(0,pos);
 			byte[] sdatdat = GetBytes(sdat);
 			cno = this.GetFBlock(sdatdat , sdatdat.Length);
-			eno = cno+1;//(4)
+			eno = m_bar.Count;//(4)
 			for (i = cno+1; i < m_bar.Count ; i++) {
 				bar = (DocBlock)m_bar[i];
 				byte[] hbuf=null;
@@ -1173,12 +1173,14 @@ find_old_cnt++;
 				}//lock(t_kd)
 				if (t_db != null ) {
 					MemoryStream hms = new MemoryStream(t_kcnt/8+1);
+					lock(t_kd) {
 					if (t_db.no != t_kd.m_lastbno) {
 						t_kd.m_lastbno = t_db.no;
 						t_kd.m_lastbd = t_db.ReadKeyBlockData( t_kd.m_dn , t_kd.m_skey , t_enc);
 					}
 					if (t_kd.m_lastbd != null ) {
 						t_kd.m_lastbd.ReadKeyMPos(t_bf , hms , t_flg , t_dat , t_enc , t_reg);
+					}
 					}
 					lock(t_kd) {
 						if (t_kd.km_map == null) {
@@ -1250,12 +1252,14 @@ find_old_cnt++;
 				byte[] ibuf = new byte[t_kcnt/8+1];
 				hms.Write(ibuf , 0 , ibuf.Length);
 				hms.Seek(0 , SeekOrigin.Begin);
+				lock(t_kd) {
 				if (t_db.no != t_kd.m_lastbno) {
 					t_kd.m_lastbno = t_db.no;
 					t_kd.m_lastbd = t_db.ReadKeyBlockData(t_kd.m_dn , t_kd.m_skey , t_enc);
 				}
 				if (t_kd.m_lastbd != null ) {
 					t_kd.m_lastbd.ReadKeyMPos(t_bf , hms , t_flg , t_dat , t_enc , t_reg);
+				}
 				}
 				lock(t_kd) {
 					if (t_kd.km_map == null) {
@@ -1271,12 +1275,14 @@ find_old_cnt++;
 				lock(t_kd) {
 					t_db = (DocBlock)t_kd.m_bar[no];
 				}
+				lock(t_kd) {
 				if (t_db.no != t_kd.m_lastbno) {
 					t_kd.m_lastbno = t_db.no;
 					t_kd.m_lastbd = t_db.ReadKeyBlockData(t_kd.m_dn , t_kd.m_skey , t_enc);
 				}
 				if (t_kd.m_lastbd != null ) {
 					t_kd.m_lastbd.ReadKeyList(t_bf ,t_ht , t_flg , t_dat , t_withmpos , t_kcnt , t_enc , t_reg);
+				}
 				}
 			}
 } else if (func == "GetMapByOwnData") {
