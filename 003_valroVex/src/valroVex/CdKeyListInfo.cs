@@ -45,6 +45,7 @@ namespace valroVex
 			xx.lkey = this.lkey;
 			xx.name = this.name;
 			xx.ename = this.ename;
+			xx.kid = this.kid;
 			xx.keydoc = this.keydoc;
 			xx.keylen = this.keylen;
 			xx.keynum = this.keynum;
