@@ -53,7 +53,9 @@ namespace valroVex
 		{
 			CdKsInfo xx = new CdKsInfo();
 			xx.name = this.name;
+			xx.ename = this.ename;
 			xx.ks = this.ks;
+			xx.kshts = this.kshts;
 			xx.ksno = this.ksno;
 			xx.kstype = this.kstype;
 			xx.brange = this.brange;
