@@ -18,7 +18,7 @@ namespace valroVex
 			for(;;){
 				int end=dat.IndexOf(')');
 				if(end>-1){
-					int st=dat.LastIndexOf('(');
+					int st=dat.LastIndexOf('(',end);
 
 					string tmpst=dat.Substring(st+1,end-st-1);
 
@@ -60,6 +60,13 @@ namespace valroVex
 
 								int ind=car.Add(keika);
 								arr[j]=ind.ToString();
+							}else{
+								GXdb.CalcResult keika=(GXdb.CalcResult)car[Convert.ToInt32(arr[j])];
+								if(map==null){
+									map=bf.bm_copy(keika.map);
+								}else{
+									bf.bm_and(map,keika.map,0);
+								}
 							}
 						}
 
@@ -85,7 +92,7 @@ namespace valroVex
 			for(;;){
 				int end=dat.IndexOf(')');
 				if(end>-1){
-				int st=dat.LastIndexOf('(');
+				int st=dat.LastIndexOf('(',end);
 
 					string tmpst=dat.Substring(st+1,end-st-1);
 
@@ -389,8 +396,8 @@ namespace valroVex
 		{
 			int[] r=(int[])obj1;
 			int[] d=(int[])obj2;
-			if(r[0]==0 && d[0]==0){
-				r[0]=0;
+			if(r[0]==0 && d[0]!=0){
+				r[0]=d[0];
 			}
 		}
 
@@ -416,6 +423,7 @@ namespace valroVex
 			MemLock(0);
 
 			byte[] map=new byte[(MemBaseCount(0)-1)/8+1];
+			try{
 
 			Regcmp reg=new Regcmp();
 			MemInfo mi;
@@ -578,7 +586,9 @@ namespace valroVex
 					}
 				}
 			}
-			MemUnLock(0);
+			}finally{
+				MemUnLock(0);
+			}
 			return map;
 		}
 
