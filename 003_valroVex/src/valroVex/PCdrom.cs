@@ -1171,6 +1171,7 @@ namespace valroVex
 			fs.Write(buf, 0, 70+bcnt*13);
 		    } else {
 			ByteFunc.SetString("00\r\n", buf, 66, 17);
+			ByteFunc.SetString("083", buf, 0, 3);
 			fs.Write(buf, 0, 83);
 		    }
 		}
