@@ -396,7 +396,7 @@ namespace valroVex
 
         public void InsertBefore(int no, object obj)
 		{
-			MyRec  bRec=GetRec(no-1, m_topRec);
+			MyRec  bRec=GetRec(no, m_topRec);
             if (bRec == null)
             {
                 Add(obj);
