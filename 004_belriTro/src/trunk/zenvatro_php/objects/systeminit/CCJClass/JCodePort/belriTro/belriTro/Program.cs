@@ -103,7 +103,7 @@ namespace belriTro
                     {
                         System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider ser = 
                             new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
-                        ser.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                        ser.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
                         System.Collections.Hashtable prop = new System.Collections.Hashtable();
                         prop.Add("port", port);
