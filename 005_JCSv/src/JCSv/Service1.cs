@@ -191,8 +191,20 @@ namespace solviVex
             for (int ii = 0; ii < ar.Count; ii++)
             {
                 PortInfo pi=(PortInfo)ar[ii];
-                LockServer(hostadr, pi.port);
-                pi.myProcess.Kill();
+                try
+                {
+                    LockServer(hostadr, pi.port);
+                }
+                catch
+                {
+                }
+                try
+                {
+                    pi.myProcess.Kill();
+                }
+                catch
+                {
+                }
             }
         }
 
