@@ -57,7 +57,7 @@ namespace velviLix
 
         private void combobox_LostFocus(object sender, EventArgs e)
         {
-            Finish(this.Text);
+            Finish(this.SelectedItem != null ? this.SelectedItem.ToString() : this.Text);
         }
     }
 }
