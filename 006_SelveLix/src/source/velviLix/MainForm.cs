@@ -183,7 +183,7 @@ namespace velviLix
             Lay3Form.TagDataInfo tdi = (Lay3Form.TagDataInfo)listView1.Items[e.Item].Tag;
             if (e.Label == tdi.m_name) return;
             string fname = GetLayoutFileName(e.Label);
-            if (FindLay3Form(tdi) != null || File.Exists(fname)) {
+            if (FindLay3Form(tdi) != null || File.Exists(fname) || e.Label.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || e.Label.IndexOf('\\') >= 0) {
                 MessageBox.Show("名前を変更できません。", "確認");
                 e.CancelEdit = true;
                 return;
