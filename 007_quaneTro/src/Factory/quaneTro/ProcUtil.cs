@@ -113,19 +113,28 @@ namespace quaneTro
                 }
                 if ((mode & CSOUT) == CSOUT)
                 {
+                    proc.UseShellExecute = false;
                     proc.RedirectStandardOutput = true;
+                    proc.RedirectStandardError = true;
                 }
                 
                 Process rp = Process.Start(proc);
-                if ((mode & PWAIT) == PWAIT)
+                if ((mode & PWAIT) == PWAIT && !proc.RedirectStandardOutput)
                 {
                     rp.WaitForExit();
                 }
                 if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
                 {
 
+                    string eout = "";
+                    System.Threading.Thread et = new System.Threading.Thread(() => { eout = rp.StandardError.ReadToEnd(); });
+                    et.Start();
                     m_stdout = rp.StandardOutput.ReadToEnd();
-                    string eout = rp.StandardError.ReadToEnd();
+                    et.Join();
+                    if ((mode & PWAIT) == PWAIT)
+                    {
+                        rp.WaitForExit();
+                    }
                     if (eout != "")
                     {
                         m_stdout = m_stdout +
@@ -185,19 +194,28 @@ namespace quaneTro
                 }
                 if ((mode & CSOUT) == CSOUT)
                 {
+                    proc.UseShellExecute = false;
                     proc.RedirectStandardOutput = true;
+                    proc.RedirectStandardError = true;
                 }
 
                 Process rp = Process.Start(proc);
-                if ((mode & PWAIT) == PWAIT)
+                if ((mode & PWAIT) == PWAIT && !proc.RedirectStandardOutput)
                 {
                     rp.WaitForExit();
                 }
                 if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
                 {
 
+                    string eout = "";
+                    System.Threading.Thread et = new System.Threading.Thread(() => { eout = rp.StandardError.ReadToEnd(); });
+                    et.Start();
                     m_stdout = rp.StandardOutput.ReadToEnd();
-                    string eout = rp.StandardError.ReadToEnd();
+                    et.Join();
+                    if ((mode & PWAIT) == PWAIT)
+                    {
+                        rp.WaitForExit();
+                    }
                     if (eout != "")
                     {
                         m_stdout = m_stdout +
