@@ -53,6 +53,8 @@ namespace quaneTro
             ht.etc = this.etc;
             ht.type = this.type;
             ht.kname = this.kname;
+            ht.addtype = this.addtype;
+            ht.m_enc = this.m_enc;
 
             for (int i = 0; i < this.hsidx.Count; i++)
             {
