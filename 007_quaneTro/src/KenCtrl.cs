@@ -31,7 +31,7 @@ namespace quaneTro
             for (int i = kitems.Count - 1; i > -1; i--)
             {
                 KenItem item = (KenItem)kitems[i];
-                if (item.m_nao == 0 || item.m_nao == 4 )
+                if (item.m_nao == 0 || item.m_nao == 3 )
                 {
                     return item;
                 }
@@ -374,7 +374,10 @@ namespace quaneTro
 
             }
             // ここからが集計
-            ret = bf.bm_count(m_tken.m_map, 0);
+            if (m_tken != null)
+            {
+                ret = bf.bm_count(m_tken.m_map, 0);
+            }
 
             return ret;
         }
