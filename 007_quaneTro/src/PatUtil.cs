@@ -265,19 +265,22 @@ namespace quaneTro {
                 w.wr = 1;
             } else if (snen == 1912) {
                 switch(ks.ToLower()) {
-                case "a": if (number < 100) { w.wr = 1;} else { w.wr = 2;} break;
+                case "a":
+                default: if (number < 100) { w.wr = 1;} else { w.wr = 2;} break;
                 }
             } else if (snen < 1926) {
                 w.wr = 2;
             }else if (snen == 1926) {
                 switch(ks.ToLower()) {
-                case "a": if (number < 100) { w.wr = 2;} else { w.wr = 3;} break;
+                case "a":
+                default: if (number < 100) { w.wr = 2;} else { w.wr = 3;} break;
                 }
             }else if (snen < 1989) {
                 w.wr = 3;
             }else if (snen == 1989) {
                 switch(ks.ToLower()) {
-                case "a": if (number < 100) { w.wr = 3;} else { w.wr = 4;} break;
+                case "a":
+                default: if (number < 100) { w.wr = 3;} else { w.wr = 4;} break;
                 }
             }else {
                 w.wr = 4;
