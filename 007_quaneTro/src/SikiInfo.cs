@@ -430,7 +430,7 @@ namespace quaneTro
                     ktmp = ronri.Substring(sidx + 1, eidx - sidx - 1);
                     pp[np] = CalcKenItem(ktmp, pp, np);
 
-                    ronri = ronri.Replace("(" + ktmp + ")", np.ToString());
+                    ronri = ronri.Replace("(" + ktmp + ")", (np + 1).ToString());
                     np++;
                 }
                 else
@@ -450,7 +450,7 @@ namespace quaneTro
                     {
                         kret = ronri.Substring(ptr, sidx - ptr);
                         pp[np] = CalcKenItem(kret, pp, np);
-                        ktmp += np.ToString();
+                        ktmp += (np + 1).ToString();
                         ktmp += ronri.Substring(sidx, 1);
                         np++;
                     }
@@ -463,7 +463,7 @@ namespace quaneTro
                         kret = ronri.Substring(ptr);
                         pp[np] = CalcKenItemSub(kret, pp, np, 0);
 
-                        ktmp += np.ToString();
+                        ktmp += (np + 1).ToString();
                         np++;
                     }
                     ptr = -1;
