@@ -63,7 +63,7 @@ namespace quaneTro{
 					int ver = ByteFunc.SubShort(buf,0);
 					stream.Seek(4+m_headlen,SeekOrigin.Begin);
 					stream.Read(buf,0,4);				//offset + 4  therot;
-					therot = ByteFunc.SubInt(buf,0);
+					therot = ByteFunc.imgSubInt(buf,0,oldp);
 					if(m_njp==0){
 						i=0;
 						while(i==0){	//goto next dir
