@@ -4298,10 +4298,10 @@ namespace quaneTro
 					DivItem di = (DivItem)pr.par[i];
 					if (di.fpos <= sp && sp < di.fpos + di.m_recs.Count)
 					{
-						i = sp - di.fpos;
-						for (; i < (sp - di.fpos) + len && i < di.m_recs.Count; i++)
+						int k = sp - di.fpos;
+						for (; k < (sp - di.fpos) + len && k < di.m_recs.Count; k++)
 						{
-							DivRec dr = (DivRec)di.m_recs[i];
+							DivRec dr = (DivRec)di.m_recs[k];
 							dr.m_colorname = colorname;
 						}
 					}
@@ -4674,7 +4674,8 @@ namespace quaneTro
 								}
 								else
 								{
-									ss = ExTag(ss).Substring(0, maxlen);
+									ss = ExTag(ss);
+									ss = ss.Substring(0, Math.Min(maxlen, ss.Length));
 								}
 							}
 							return ss;
