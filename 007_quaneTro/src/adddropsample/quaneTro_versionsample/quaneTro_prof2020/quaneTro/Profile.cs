@@ -63,7 +63,10 @@ namespace quaneTro
                     m_doc.Load(m_fname);
                 }
             }
-            catch { }
+            catch
+            {
+                m_doc.LoadXml("<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><top><Profile></Profile></top>");
+            }
             // Mutexの排他を解除する
             mu.ReleaseMutex();
             string wfname = dn + "\\" + wname + ".xml";
@@ -406,10 +409,10 @@ namespace quaneTro
             }
             if (m_pNode != null)
             {
-                XmlNode node = m_pNode.SelectSingleNode("Window[Name='" + form.Name + "']/Title");
+                XmlNode node = m_pNode.SelectSingleNode("Window[Name='" + form.Name + "']");
                 if (node != null)
                 {
-                    form.Text = node.InnerText;
+                    form.Text = XmlUtil.GetInnerText(node, "Title", form.Text);
                     form.MaximizeBox = XmlUtil.GetInnerBool(node, "MaximizeBox", false);
                     form.MinimizeBox = XmlUtil.GetInnerBool(node, "MinimizeBox", false);
                 }
