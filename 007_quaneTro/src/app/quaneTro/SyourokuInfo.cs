@@ -385,7 +385,7 @@ namespace quaneTro
                             }
 
                             int slen = -1;
-                            if (!IsEndLayData(str, starts[type - 1], seg[type - 1], ref slen))
+                            if (type == 0 || !IsEndLayData(str, starts[type - 1], seg[type - 1], ref slen))
                             {
                                 if (strs.Length > 1)
                                 {
@@ -1167,7 +1167,11 @@ namespace quaneTro
                     }
                     else
                     {
-                        if (gaijiMode == 0)
+                        if (gaijiMode == 0 && gaijiFlg == 1)
+                        {
+                            gaijiNam = gaijiNam + "" + cDoc[i];
+                        }
+                        else if (gaijiMode == 0)
                         {
                             if (cDoc[i] < 128)
                             {
