@@ -61,7 +61,7 @@ namespace quaneTro
 			gifs = new byte[w * h / 4 + 100];
 			int i;
 			i = 0;
-			while (i < isize + 100)
+			while (i < gifs.Length)
 			{
 				gifs[i] = 0; i++;
 			}
