@@ -330,7 +330,7 @@ public class ByteFunc {
     byte[] bc;
     Encoding enc = System.Text.Encoding.GetEncoding(932);
     bc = enc.GetBytes(b);
-     lp=SubString(bc,pos,len);
+     lp=SubString(bc,pos,len,enc);
     return (lp);
   }
 
@@ -1420,7 +1420,7 @@ public class ByteFunc {
       GZipStream gout = new GZipStream(out0, CompressionMode.Compress, true);
       gout.Write(rb, 0, rb.Length);
       gout.Close();
-      rg = out0.GetBuffer();
+      rg = out0.ToArray();
     } catch {
       rg = null;
     }
@@ -1735,7 +1735,7 @@ public class ByteFunc {
       byte[] b=new byte[1];
       map.Seek(cnt1,SeekOrigin.Begin);
       map.Read(b,0,1);
-      b[0] = (byte)(b[0] ^ (bc[cnt2]));
+      b[0] = (byte)(b[0] & ~(bc[cnt2]));
       map.Seek(cnt1,SeekOrigin.Begin);
       map.Write(b,0,1);
     }catch{
@@ -1753,7 +1753,7 @@ public class ByteFunc {
     try{
       int cnt1 = cnt / 8;
       int cnt2 = cnt % 8;
-      b[cnt1+bpos] = (byte)(b[cnt1+bpos] ^ (bc[cnt2]));
+      b[cnt1+bpos] = (byte)(b[cnt1+bpos] & ~(bc[cnt2]));
     }catch{
     }
     return 0;
