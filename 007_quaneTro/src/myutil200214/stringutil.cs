@@ -1909,7 +1909,7 @@ namespace quaneTro
 			int ptr = line.IndexOf(tag + "=");
 			if(ptr > -1){
 				int ptr1 = line.IndexOf("\"",ptr);
-				if(ptr1 == -1){
+				if(ptr1 != ptr + tag.Length + 1){
 					ptr1 = ptr + tag.Length + 1;
 					int ptr2 = line.IndexOf(" ",ptr);
 					if(ptr2 == -1){
@@ -1921,6 +1921,7 @@ namespace quaneTro
 				}
 				else{
 					int ptr2 = line.IndexOf("\"",ptr1+1);
+					if(ptr2 == -1) ptr2 = line.Length;
 					rval = line.Substring(ptr1+1,ptr2 - ptr1 - 1);
 				}
 			}
@@ -2275,7 +2276,7 @@ namespace quaneTro
 										}
 										txt = SetString(txt,rdat,begin,end-begin);
 									}
-									pos = 0;
+									pos = (btxt != null) ? 0 : end;
 								}catch{
 									pos = -1;
 								}
@@ -2330,7 +2331,7 @@ namespace quaneTro
 									}
 									txt = SetString(txt,rdat,pos,end-pos+2);
 								}
-								pos = 0;
+								pos = (btxt != null) ? 0 : end;
 							}catch{
 								pos = end;
 							}
@@ -2750,7 +2751,7 @@ namespace quaneTro
   		{
   			byte [] inn = System.Text.Encoding.GetEncoding(932).GetBytes(is_Renamed);
   			byte [] rval = inConvJa(inn,flg);
-  			string s = encoding.GetString(rval);
+  			string s = (rval != null) ? encoding.GetString(rval) : "";
 
 			return s;
   		}
@@ -2779,7 +2780,7 @@ namespace quaneTro
 
 		public byte [] inConvJa(byte [] inn,int flg)
 		{
-			byte [] ttt = new byte[inn.Length + 100];
+			byte [] ttt = new byte[inn.Length * 2 + 100];
 			byte [] cc,rval;
 			int i,j,cnst,need_final;
 
@@ -3947,7 +3948,7 @@ namespace quaneTro
 									}
 								}
 								else{
-									string bv = GetBijValTitle(lines,cols[0],cols[2],cols[3]);
+									string bv = GetBijValTitle(lines,cols[0],cols[2],(cols.Length > 3) ? cols[3] : "");
 									if(bv != null){
 										rval[j] = bv;
 										if(rval[j] != ""){
