@@ -291,6 +291,16 @@ namespace quaneTro {
                 for (int i = 0; i < mobj.xy.Length; i++)
                     xy[i] = mobj.xy[i];
             }
+            if (mobj.pos != null) {
+                pos = new double[mobj.pos.Length][];
+                for (int i = 0; i < mobj.pos.Length; i++)
+                    pos[i] = mobj.pos[i] == null ? null : (double[])mobj.pos[i].Clone();
+            }
+            if (mobj.rgb != null) {
+                rgb = new PdfRGB[mobj.rgb.Length];
+                for (int i = 0; i < mobj.rgb.Length; i++)
+                    rgb[i] = mobj.rgb[i] == null ? null : new PdfRGB(mobj.rgb[i].r, mobj.rgb[i].g, mobj.rgb[i].b);
+            }
             s1 = new string(mobj.s1.ToCharArray());
             s2 = new string(mobj.s2.ToCharArray());
             s3 = new string(mobj.s3.ToCharArray());
