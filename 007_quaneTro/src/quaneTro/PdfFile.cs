@@ -2114,6 +2114,7 @@ namespace quaneTro
 			kids = new string("".ToCharArray());
 
 			newByte(ret,"%PDF-1.3\n");
+			int fontno=-1;
 			if(m_obj!=null){
 				foreach(PdfObj obj2 in m_obj){
 					if(obj2!=null){
@@ -2157,11 +2158,13 @@ namespace quaneTro
 								ss = "/F" + obj2.p5 + " " + this.FloatString(obj2.p6 * A4w, m_npw,".000") + " Tf\n";
 								txt = ByteFunc.newByte(ss);
 								fono = obj2.p6;
+								fontno = obj2.p5;
 							}else{
-								if(fono != obj2.p6){
+								if(fono != obj2.p6 || fontno != obj2.p5){
 									ss = "/F" + obj2.p5 + " " + this.FloatString(obj2.p6 * A4w, m_npw,".000") + " Tf\n";
 									txt = ByteFunc.addByte(txt, ss);
 									fono = obj2.p6;
+									fontno = obj2.p5;
 								}
 							}
 							ss = obj2.s1 + this.FloatString(obj2.p1 * A4w, m_npw,".000") + " " + this.FloatString((int)(hh - obj2.p2 - obj2.p6) * A4w, m_npw,".000") + " Tm\n";
@@ -2172,19 +2175,21 @@ namespace quaneTro
 							txt = ByteFunc.addByte(txt, "(");
 							txt = ByteFunc.addByte(txt, obj2.dat);
 							txt = ByteFunc.addByte(txt, ")Tj\n");
-							if(tres.Equals("")){
-								tres = this.FindFontResouce(obj2.p5);
+							if(tres.IndexOf(this.FindFontResouce(obj2.p5)) < 0){
+								tres += this.FindFontResouce(obj2.p5);
 							}
 						}else if(obj2.type== PN_Box){
 							if(txt==null){
 								ss = "/F" + obj2.p5 + " " + this.FloatString(obj2.p6 * A4w, m_npw,".000") + " Tf\n";
 								txt = ByteFunc.newByte(ss);
 								fono = obj2.p6;
+								fontno = obj2.p5;
 							}else{
-								if(fono != obj2.p6){
+								if(fono != obj2.p6 || fontno != obj2.p5){
 									ss = "/F" + obj2.p5 + " " + this.FloatString(obj2.p6 * A4w, m_npw,".000") + " Tf\n";
 									txt = ByteFunc.addByte(txt, ss);
 									fono = obj2.p6;
+									fontno = obj2.p5;
 								}
 							}
 							ss = "1 0 0 1 " + this.FloatString(obj2.p1 * A4w, m_npw,".000") + " " + this.FloatString((int)(hh - obj2.p2 - obj2.p6) * A4w, m_npw,".000") + " Tm\n";
@@ -2192,8 +2197,8 @@ namespace quaneTro
 							txt = ByteFunc.addByte(txt, "(");
 							txt = ByteFunc.addByte(txt, obj2.dat);
 							txt = ByteFunc.addByte(txt, ")Tj\n");
-							if(tres.Equals("")){
-								tres = this.FindFontResouce(obj2.p5);
+							if(tres.IndexOf(this.FindFontResouce(obj2.p5)) < 0){
+								tres += this.FindFontResouce(obj2.p5);
 							}
 						}else if(obj2.type== PN_IMG){
 							ss = "/I" + obj2.p4 +" " + objno + " 0 R\n";
