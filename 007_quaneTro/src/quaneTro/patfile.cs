@@ -101,7 +101,6 @@ namespace quaneTro
         public bool Open(PatReki pr, string fname, int doctype, string stype)
         {
             bool bl = false;
-            SetTDir(pr, fname);
 
             if (doctype == -1)
             {
@@ -128,6 +127,7 @@ namespace quaneTro
                 }
             }
 
+            SetTDir(pr, fname);
             m_doctype = doctype;
             if (doctype == 0)
             {
@@ -181,7 +181,7 @@ namespace quaneTro
                 }
                 bl = true;
             }
-            if (stype != "")
+            if (bl && stype != "")
             {
                 GetMemoryStream(stype);
             }
