@@ -1576,7 +1576,7 @@ namespace quaneTro
 				} else if ( rKsInfo.doctype == 1 ) {
 				} else if ( rKsInfo.doctype == 2 ) {
 					string[] nums = dnum.Split("-".ToCharArray());
-					int ibango = Convert.ToInt32( nums[1] );
+					int ibango = Convert.ToInt32( nums[nums.Length - 1] );
 					retnum = rKsInfo.sname + ibango.ToString("00000000");
 				}
 			} else if ( flg == 1 ) {
