@@ -174,7 +174,7 @@ namespace quaneTro
 								{
 									if (items.Length > 1)
 									{
-										tenc = items[1];
+										tenc = items[1].ToLower();
 									}
 									ss = buf;
 								}
@@ -495,7 +495,7 @@ namespace quaneTro
 					GetBoundarys(su, blines, bm, blines.Count, bboundary, bcharset);
 				}
 				// テキスト
-				else if (items[1].IndexOf("plain") == 0)
+				else if (items.Length < 2 || items[1].IndexOf("plain") == 0)
 				{
 					body = GetPlain(su, blines, bm, tenc, bcharset, 0);
 				}
@@ -506,9 +506,9 @@ namespace quaneTro
 					typehtml = true;
 				}
 				// 添付ファイル
-				else if (name != "")
+				else if (name != "" || filename != "")
 				{
-					MailFile.TempFileRec tfr = GetAttachment(su, blines, bm, name, tenc);
+					MailFile.TempFileRec tfr = GetAttachment(su, blines, bm, name != "" ? name : filename, tenc);
 					tar.Add(tfr);
 				}
 			}
@@ -980,6 +980,8 @@ namespace quaneTro
 				do
 				{
 					received = stream.Read(rbuffer, 0, rbuffer.Length);  // 受信
+					if (received == 0)
+						throw new IOException("Connection closed");
 					ms.Write(rbuffer, 0, received);
 					rmsg = enc.GetString(ms.ToArray());
 
@@ -1246,6 +1248,8 @@ namespace quaneTro
 					}
 					catch
 					{
+						client.Close();
+						return -1001; // disconnect error
 					}
 				}
 			}
@@ -1434,7 +1438,7 @@ namespace quaneTro
 		{
 			bool bret = true;
 			byte[] rbuf = new byte[1000];
-			int read = stream.Read(rbuf, 0, 1000); // データ読み込み
+			int read = (m_ssl == 0) ? stream.Read(rbuf, 0, 1000) : sslstream.Read(rbuf, 0, 1000); // データ読み込み
 			m_ms.Seek(0, SeekOrigin.End);
 			m_ms.Write(rbuf, 0, read);
 			if (m_ms.Length > 5)
@@ -1695,7 +1699,7 @@ namespace quaneTro
 				{
 					for (int i = 0; i < ss.Length; i++)
 					{
-						ws.Write(ss[i] + "\r\n");
+						ws.Write((ss[i].StartsWith(".") ? "." : "") + ss[i] + "\r\n");
 					}
 				}
 			}
