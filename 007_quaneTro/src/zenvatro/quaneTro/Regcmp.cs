@@ -41,7 +41,7 @@ namespace quaneTro
 				{
 					if(j == l)
 					{
-						string rt=encoding.GetString(ba,pos[0],j-pos[0]);
+						string rt=Encoding.GetEncoding(932).GetString(ba,pos[0],j-pos[0]);
 						pos[0] = (-1);
 						if(wr != null)wr[0] = (-1);
 						return(rt);
@@ -59,7 +59,7 @@ namespace quaneTro
 						{
 							if(ba[j] == bb[k])
 							{
-								string rt=encoding.GetString(ba,pos[0],j-pos[0]);
+								string rt=Encoding.GetEncoding(932).GetString(ba,pos[0],j-pos[0]);
 								pos[0] = j+1;
 								if(wr != null)wr[0] = k;
 								return(rt);
@@ -73,7 +73,7 @@ namespace quaneTro
 				}
 				if(j == l)
 				{
-					string rt=encoding.GetString(ba,pos[0],j-pos[0]);
+					string rt=Encoding.GetEncoding(932).GetString(ba,pos[0],j-pos[0]);
 					pos[0] = (-1);
 					return(rt);
 				}
@@ -362,6 +362,10 @@ namespace quaneTro
 					if(rw.word != "")
 					{
 						pw=ds.LastIndexOf(rw.word);
+						if(pw < lw)
+						{
+							return(-1);
+						}
 						if(backf == 1)
 						{
 							if(lw != pw)
@@ -384,7 +388,7 @@ namespace quaneTro
 						if(backf == 0)
 						{ // 前が[***]のとき
 							pw=ds.LastIndexOf(rw.word);
-							if(pw != -1)
+							if(pw >= lw)
 							{
 								pw += rw.word.Length;
 							}
