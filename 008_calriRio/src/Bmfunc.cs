@@ -77,7 +77,8 @@ namespace calriRio
             bc[5] = 0x20;
             bc[6] = 0x40;
             bc[7] = 0x80;
-            ms = new MemoryStream(mbuf);
+            ms = new MemoryStream();
+            ms.Write(mbuf, 0, mbuf.Length);
             
         }
         ~BmFunc()
