@@ -202,11 +202,20 @@ namespace calriRio
             hdat.etc = etc;
             hdat.type = type;
             hdat.kname = kname;
+            hdat.addtype = addtype;
+            hdat.m_enc = m_enc;
 
             for (int i = 0; i < hsidx.Count; i++)
             {
-                obj = (HTableObj)hsidx[i];
-                hdat.hsidx.Add(obj.Clone());
+                obj = hsidx[i] as HTableObj;
+                if (obj != null)
+                    hdat.hsidx.Add(obj.Clone());
+                else if (hsidx[i] is HTableDat)
+                    hdat.hsidx.Add(((HTableDat)hsidx[i]).Clone());
+                else if (hsidx[i] is HTableByte)
+                    hdat.hsidx.Add(((HTableByte)hsidx[i]).Clone());
+                else
+                    hdat.hsidx.Add(hsidx[i]);
             }
 
             return hdat;
