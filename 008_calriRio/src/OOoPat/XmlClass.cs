@@ -170,7 +170,8 @@ namespace calriRio
 				{
 					TableInfo ti = (TableInfo) coinfo.m_tables[j];
 
-					return ti.m_ht;
+					if(coinfo.Name == co && ti.Name == table)
+						return ti.m_ht;
 
 				}
 
