@@ -896,7 +896,12 @@ namespace calriRio
 				else{
 					data=(string)ats[i];
 					string[] scp=data.Split('\t');
-					rslt=rslt + " " + scp[0] + "=\"" + scp[1] + "\"";
+					if(scp.Length > 1){
+						rslt=rslt + " " + scp[0] + "=\"" + scp[1] + "\"";
+					}
+					else if(scp[0] != ""){
+						rslt=rslt + " " + scp[0] + "=\"\"";
+					}
 				}
 			}
 			return rslt;
