@@ -43,18 +43,27 @@ namespace calriRio
                 }
                 if ((mode & CSOUT) == CSOUT)
                 {
+                    p.UseShellExecute = false;
                     p.RedirectStandardOutput = true;
+                    p.RedirectStandardError = true;
                 }
 
                 Process proc = Process.Start(p);
+                System.Threading.Tasks.Task<string> outTask = null;
+                System.Threading.Tasks.Task<string> errTask = null;
+                if (((mode & PSOUT) == PSOUT) || ((mode & CSOUT) == CSOUT))
+                {
+                    outTask = proc.StandardOutput.ReadToEndAsync();
+                    errTask = proc.StandardError.ReadToEndAsync();
+                }
                 if ((mode & PWAIT) == PWAIT)
                 {
                     proc.WaitForExit();
                 }
                 if (((mode & PSOUT) == PSOUT) || ((mode & CSOUT) == CSOUT))
                 {
-                    m_stdout = proc.StandardOutput.ReadToEnd();
-                    string err = proc.StandardError.ReadToEnd();
+                    m_stdout = outTask.Result;
+                    string err = errTask.Result;
                     if (err != "")
                     {
                         m_stdout += "------------\r\n" + err;
