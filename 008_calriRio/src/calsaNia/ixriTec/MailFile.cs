@@ -64,6 +64,8 @@ namespace calriRio
 			if (m_ssl == 0) {
 				do {
 					bytesRead = stream.Read(buffer, 0, buffer.Length);
+					if (bytesRead == 0)
+						throw new IOException("Connection closed");
 
 					ms.Write(buffer, 0, bytesRead);
 					strResult = enc.GetString(ms.ToArray());
@@ -80,6 +82,8 @@ namespace calriRio
 			else {
 				do {
 					bytesRead = sslstream.Read(buffer, 0, buffer.Length);
+					if (bytesRead == 0)
+						throw new IOException("Connection closed");
 
 					ms.Write(buffer, 0, bytesRead);
 					strResult = enc.GetString(ms.ToArray());
@@ -323,6 +327,8 @@ namespace calriRio
 					}
 				}
 				catch {
+					client.Close();
+					return	-1001;
 				}
 			}
 			}
@@ -488,7 +494,13 @@ namespace calriRio
 			bool	rc = true;
 
 			byte[]	ary = new byte[1000];
-			int	n = stream.Read(ary, 0, 1000);
+			int	n;
+			if (m_ssl == 0) {
+				n = stream.Read(ary, 0, 1000);
+			}
+			else {
+				n = sslstream.Read(ary, 0, 1000);
+			}
 			m_ms.Seek(0, SeekOrigin.End);
 			m_ms.Write(ary, 0, n);
 			if (m_ms.Length > 5) {
@@ -729,7 +741,7 @@ namespace calriRio
 				string[]	mss = su.GetDivLines(body,95);
 				if (mss != null) {
 					for (int i = 0; i < mss.Length; i++) {
-						ws.Write(mss[i] + "\r\n");
+						ws.Write((mss[i].StartsWith(".") ? "." : "") + mss[i] + "\r\n");
 					}
 				}
 			}
@@ -1324,7 +1336,7 @@ namespace calriRio
 				if (cs[0].IndexOf("multipart") == 0) {
 					GetBoundarys(su, blines, bm, blines.Count, bboundary, bcharset);
 				}
-				else if (cs[1].IndexOf("plain") == 0) {
+				else if (cs.Length < 2 || cs[1].IndexOf("plain") == 0) {
 					body = GetPlain(su, blines, bm, tenc, bcharset, 0);
 				}
 				else if (cs[1].IndexOf("html") == 0) {
