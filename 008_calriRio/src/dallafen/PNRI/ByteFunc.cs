@@ -369,16 +369,16 @@ namespace calriRio
 		{
 			int c;
 			try {
-				if( b[pos+1]<0 ) {
+				if( b[pos]<0 ) {
 					c = 256 + (int)b[pos];
 				} else {
-					c = (int)b[pos+1];
+					c = (int)b[pos];
 				}
 				c <<= 8 ;
-				if( b[pos]<0 ) {
+				if( b[pos+1]<0 ) {
 					c += 256 + (int)b[pos+1];
 				} else {
-					c += (int)b[pos];
+					c += (int)b[pos+1];
 				}
 			} catch( System.IndexOutOfRangeException ) {
 				return -2;
@@ -453,7 +453,7 @@ namespace calriRio
 		public static String SubString( String	b, int pos, int len )
 		{
 			byte[]		c = System.Text.Encoding.GetEncoding(932).GetBytes( b );
-			String		d = SubString( c, pos, len ) ;
+			String		d = SubString( c, pos, len, System.Text.Encoding.GetEncoding(932) ) ;
 			return d;
 		}
 		/// <summary>
@@ -1830,7 +1830,7 @@ namespace calriRio
 			(ms,CompressionMode.Compress, true );
 			sw.Write( rb, 0, rb.Length );
 			sw.Close() ;
-			rb3 = ms.GetBuffer() ;
+			rb3 = ms.ToArray() ;
 			} catch {
 				rb3 = null ;
 			}
@@ -2196,7 +2196,7 @@ namespace calriRio
 
 			cpos = cnt / 8;
 			mpos = cnt % 8;
-			b[cpos] ^= hensu[mpos];
+			b[cpos] &= (byte)~hensu[mpos];
 			return(0);
 		}
 		/// <summary>
@@ -2265,7 +2265,7 @@ namespace calriRio
 			mpos = cnt % 8;
 			map.Seek( cpos, System.IO.SeekOrigin.Begin );
 			map.Read( cs, 0, 1 );
-			cs[0] ^= bc[mpos];
+			cs[0] &= (byte)~bc[mpos];
 			map.Seek( cpos, System.IO.SeekOrigin.Begin );
 			map.Write( cs, 0, 1 );
 			} catch {
@@ -2282,7 +2282,7 @@ namespace calriRio
 			try {
 			cpos = cnt / 8;
 			mpos = cnt % 8;
-			b[cpos] ^= bc[mpos];
+			b[cpos] &= (byte)~bc[mpos];
 			} catch {
 			}
 			return(0);
