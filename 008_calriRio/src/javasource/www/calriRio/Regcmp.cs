@@ -27,7 +27,7 @@ namespace calriRio
                 {
                     if (i == vlen)
                     {
-                        string str = encoding.GetString(bval, pos[0], i - pos[0]);
+                        string str = System.Text.Encoding.GetEncoding(932).GetString(bval, pos[0], i - pos[0]);
                         pos[0] = -1;
                         if (wr != null)
                         {
@@ -43,7 +43,7 @@ namespace calriRio
                         for (int j = 0; j < swlen; j++)
                         {
                             if (bval[i] == bsw[j]) {
-                                string str = encoding.GetString(bval, pos[0], i - pos[0]);
+                                string str = System.Text.Encoding.GetEncoding(932).GetString(bval, pos[0], i - pos[0]);
                                 pos[0] = i + 1;
                                 if (wr != null)
                                 {
@@ -59,7 +59,7 @@ namespace calriRio
                 }
                 if (i == vlen)
                 {
-                    string str = encoding.GetString(bval, pos[0], i - pos[0]);
+                    string str = System.Text.Encoding.GetEncoding(932).GetString(bval, pos[0], i - pos[0]);
                     pos[0] = -1;
                     return str;
                 }
@@ -187,7 +187,7 @@ namespace calriRio
             int mslen = mc.Length, fslen = f.Length;
 
             if (fs == "") return pos;
-            if (mslen == pos) return pos;
+            if (mslen == pos) return -1;
             for (int ms1 = pos; ms1 < (mslen - fslen + 1); ms1 ++) {
                 int fs1,kr = 1;
                 for (fs1 = 0; fs1 < fslen; fs1++) {
@@ -338,7 +338,7 @@ namespace calriRio
                 else if(rc.wtype == 2) {
                     if (rc.word != ""){
                         p = ds.LastIndexOf(rc.word);
-                        if (p == -1) return -1;
+                        if (p == -1 || p < r) return -1;
                         if (f == 1 && r != p) return -1;
                         p += rc.word.Length;
                     }
@@ -350,7 +350,7 @@ namespace calriRio
                         if (f == 0)
                         {
                             p = ds.LastIndexOf(rc.word);
-                            if (p != -1) p += rc.word.Length;
+                            if (p != -1 && p >= r) p += rc.word.Length; else p = -1;
                         }
                         else {
                             int p1 = ds.LastIndexOf(rc.word);
