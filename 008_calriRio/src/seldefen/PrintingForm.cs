@@ -545,6 +545,7 @@ namespace calriRio
 				if(dsr.Sdo == "BIJ"){
 					ArrayList bijar = new ArrayList();
 					for(int j = 0;j < dsr.Items.Count;j++){
+						bijar.Clear();
 						quaneTro.ixriTecDoc.DocSdoItem dsi1 = (quaneTro.ixriTecDoc.DocSdoItem)dsr.Items[j];
 						StringReader sr = new StringReader(dsi1.Text);
 						string key = "";
@@ -733,6 +734,7 @@ namespace calriRio
 										now_h += lineh;
 									}
 									now_x = leftmargin;
+									now_w = 0;
 								}else if(tagbuf.ToLower() == "sb"){
 									pastag = 1;
 								}else if(tagbuf.ToLower() == "/sb"){
@@ -851,7 +853,7 @@ namespace calriRio
 					float w = dsp.Recs[i].m_fs*m_ppi.lw/2100;
 					float h = dsp.Recs[i].m_color*m_ppi.lw/2100;
 					g.DrawImage((Image)dsp.Recs[i].m_ss,new Rectangle((int)x,(int)y,(int)w,(int)h));
-				}else if(dsp.Recs[i].m_stat == 0){
+				}else if(dsp.Recs[i].m_stat < 16){
 					if(dsp.Recs[i].m_ss != null){
 						s = "" + (char)dsp.Recs[i].m_ss;
 					}
@@ -903,7 +905,12 @@ namespace calriRio
 					e.HasMorePages = true;
 				}
 			}else{
-				e.HasMorePages = true;
+				e.HasMorePages = false;
+				m_ppi.CurPage = 0;
+				m_ppi.CurDoc++;
+				if(m_ppi.CurDoc >= m_ppi.m_mis.Count){
+					m_ppi.Stopped = true;
+				}
 			}
 			fnt.Dispose();
 
