@@ -137,7 +137,10 @@ namespace calriRio
 
         private void コピーCToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Clipboard.SetDataObject(pictureBox1.Image);
+            if (pictureBox1.Image != null)
+            {
+                Clipboard.SetDataObject(pictureBox1.Image);
+            }
         }
 
         private void 右に回転RToolStripMenuItem_Click(object sender, EventArgs e)
