@@ -386,7 +386,7 @@ namespace calriRio
                         int yy = Convert.ToInt32(dno[0]);
                         if (yy  < 100)
                         {
-                            yy += 1900;
+                            yy += (yy < 50) ? 2000 : 1900;
                         }
                         int no = Convert.ToInt32(dno[1]);
                         ret[2] = yy.ToString("0000") + no.ToString("000000");
@@ -1015,7 +1015,7 @@ namespace calriRio
                 {
                     ret = "米抄" + docno;
                 }
-                else if (ks == "EP")
+                else if (ks == "EU")
                 {
                     ret = "欧抄" + docno;
                 }
