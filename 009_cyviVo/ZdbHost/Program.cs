@@ -56,7 +56,7 @@ namespace ZdbHost
 				{
 					System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider ser =
 						new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
-					ser.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+					ser.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
 					System.Collections.Hashtable prop = new System.Collections.Hashtable();
 					prop.Add("port", port);
