@@ -1374,6 +1374,7 @@ namespace cyviVo
 												WriteTohError(toks[2]);
 											}
 										}
+										docs.Close();
 									}
 									TohCount++;
 									tohflow++;
