@@ -201,7 +201,7 @@ namespace cyviVo
 			}else{
 				int wflg = GetFirstKey(pfs,fss,reg,moji,ref key,ref no,ref fsno,ref ppos);
 				if(no > -1){
-					string k2 = key.Substring(0,moji.Length);
+					string k2 = key.Length < moji.Length ? key : key.Substring(0,moji.Length);
 					wflg = StringUtil.pnetStrcmp(k2,moji);
 					if(wflg == 0){
 						int pend = 0;
@@ -214,7 +214,7 @@ namespace cyviVo
 							}
 							if(no+1<nmax){
 								key = GetKeyValue(pfs,fss,++no,ref fsno,ref ppos);
-								k2 = key.Substring(0,moji.Length);
+								k2 = key.Length < moji.Length ? key : key.Substring(0,moji.Length);
 								wflg = StringUtil.pnetStrcmp(k2,moji);
 								if(wflg != 0){
 									pend = 1;
@@ -929,8 +929,8 @@ namespace cyviVo
 						}
 					}
 				}
-				CloseFiles(fss);
-				CloseFiles(fsps);
+				if(fss != null)CloseFiles(fss);
+				if(fsps != null)CloseFiles(fsps);
 				pfs.Close();
 			}
 			return ret;
@@ -1680,6 +1680,14 @@ namespace cyviVo
 				}else{
 					tag += sc[i];
 				}
+			}
+			kzmi.SetChar('\0');
+			byte[] emb = kzmi.GetMoji();
+			while(emb != null){
+				ar.Add(new KZMojiPos(emb,mcnt));
+				mcnt++;
+				kzmi.SetChar('\0');
+				emb = kzmi.GetMoji();
 			}
 			ByteFunc.SetInt(mcnt,sb,8);
 			sdoms.Write(sb,0,12);
