@@ -58,8 +58,17 @@ namespace quaneTro
 
             for (int i = 0; i < this.hsidx.Count; i++)
             {
-                HTableObj o = (HTableObj)this.hsidx[i];
-                ht.hsidx.Add(o.Clone());
+                HTableObj o = this.hsidx[i] as HTableObj;
+                if (o != null)
+                    ht.hsidx.Add(o.Clone());
+                else if (this.hsidx[i] is HTableDat)
+                    ht.hsidx.Add(((HTableDat)this.hsidx[i]).Clone());
+                else if (this.hsidx[i] is HTableByte)
+                    ht.hsidx.Add(((HTableByte)this.hsidx[i]).Clone());
+                else if (this.hsidx[i] is HTableByteObj)
+                    ht.hsidx.Add(((HTableByteObj)this.hsidx[i]).Clone());
+                else
+                    ht.hsidx.Add(this.hsidx[i]);
             }
 
             return ht;
