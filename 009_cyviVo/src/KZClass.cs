@@ -1006,8 +1006,8 @@ namespace cyviVo
 				int nmax = (int)pfs.Length/12;
 				FileStream[] fss = OpenKeyFiles(m_dn);
 				FileStream[] fsps = OpenPosFiles(m_dn);
-				CloseFiles(fss);
-				CloseFiles(fsps);
+				if(fss != null)CloseFiles(fss);
+				if(fsps != null)CloseFiles(fsps);
 				pfs.Close();
 			}
 			return ar;
