@@ -59,6 +59,9 @@ namespace valroVex
 			xx.ksno = this.ksno;
 			xx.kstype = this.kstype;
 			xx.brange = this.brange;
+			xx.Count = this.Count;
+			xx.fpn = this.fpn;
+			xx.epn = this.epn;
 			xx.buflen = this.buflen;
 			xx.b1 = this.b1;
 			xx.b2 = this.b2;
