@@ -101,6 +101,10 @@ namespace quaneTro
             for (ptr = 0; ptr != -1; )
             {
                 idx = siki.IndexOfAny("+-".ToCharArray(), ptr);
+                while (idx > 0 && "*/%".IndexOf(siki[idx - 1]) > -1)
+                {
+                    idx = siki.IndexOfAny("+-".ToCharArray(), idx + 1);
+                }
                 if (idx > -1)
                 {
                     ktmp = siki.Substring(ptr, idx - ptr);
