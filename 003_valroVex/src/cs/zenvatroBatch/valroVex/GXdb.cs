@@ -907,7 +907,7 @@ namespace valroVex
 			while(count==0) {
 				int fin	= dat.IndexOf(')');
 				if(fin>-1) {
-					int str	= dat.LastIndexOf('(');
+					int str	= dat.LastIndexOf('(',fin);
 					string	ssss	= dat.Substring(str+1,fin-str-1);
 					CalcResult	cx	= CalcLineHTable(car,reg,hts,ssss);
 					int	aad			= car.Add(cx);
