@@ -280,15 +280,15 @@ public class ByteFunc {
   public static int SubShortn(byte[] b, int pos) {
     int s;
     try {
-      if (b[pos + 1] < 0) {
+      if (b[pos] < 0) {
         s = 256 + b[pos];
       } else
-        s = (b[pos + 1]);
+        s = (b[pos]);
       s <<= 8;
-      if (b[pos] < 0) {
+      if (b[pos + 1] < 0) {
         s += (256 + b[pos + 1]);
       } else
-        s += (b[pos]);
+        s += (b[pos + 1]);
     } catch (System.IndexOutOfRangeException) {
       return -2;
     };
@@ -1654,7 +1654,7 @@ public class ByteFunc {
   public int bmh_unset(byte[] b, int cnt) {
     int cnt1 = cnt / 8;
     int cnt2 = cnt % 8;
-    b[cnt1] = (byte)(b[cnt1] ^ (hensu[cnt2]));
+    b[cnt1] = (byte)(b[cnt1] & ~(hensu[cnt2]));
     return (0);
   }
 
