@@ -167,7 +167,10 @@ namespace calriRio
                     m_doc.Load(m_fname);
                 }
             }
-            catch { }
+            catch
+            {
+                m_doc.LoadXml("<?xml version=\"1.0\" encoding=\"Shift_JIS\"?><top><Profile></Profile></top>");
+            }
             mu.ReleaseMutex();
 
             string wdoc = dn + "\\WindowInfo.xml";
