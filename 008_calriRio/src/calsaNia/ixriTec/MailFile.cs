@@ -133,6 +133,8 @@ namespace calriRio
 			if (m_ssl == 0) {
 				do {
 					bytesRead = stream.Read(buffer, 0, buffer.Length);
+					if (bytesRead == 0)
+						throw new IOException("Connection closed");
 
 					ms.Write(buffer, 0, bytesRead);
 					strResult = enc.GetString(ms.ToArray());
@@ -146,6 +148,8 @@ namespace calriRio
 			else {
 				do {
 					bytesRead = sslstream.Read(buffer, 0, buffer.Length);
+					if (bytesRead == 0)
+						throw new IOException("Connection closed");
 
 					ms.Write(buffer, 0, bytesRead);
 					strResult = enc.GetString(ms.ToArray());
@@ -1103,7 +1107,7 @@ namespace calriRio
 								}
 								else if (ss[0] == "content-transfer-encoding:") {
 									if (ss.Length > 1) {
-										tenc = ss[1];
+										tenc = ss[1].ToLower();
 									}
 									rets = line;
 								}
@@ -1343,8 +1347,8 @@ namespace calriRio
 					html = GetPlain(su, blines, bm, tenc, bcharset, 1);
 					typehtml = true;
 				}
-				else if (name != "") {
-					TempFileRec	tfr = GetAttachment(su, blines, bm, name, tenc);
+				else if (name != "" || filename != "") {
+					TempFileRec	tfr = GetAttachment(su, blines, bm, name != "" ? name : filename, tenc);
 					tar.Add(tfr);
 				}
 			}
