@@ -173,7 +173,7 @@ namespace quaneTro
 			int fs_l = fs_a.Length;
 
 			if(fs == "") return(pos);
-			if(ms_l == pos) return(pos);
+			if(ms_l == pos) return(-1);
 			for(int i = pos; i < ms_l - fs_l + 1;i++)
 			{
 				int j;
