@@ -2995,11 +2995,13 @@ namespace quaneTro
 						mpi.cmsg = "/F" + obj.p5 + " " + this.FloatString(obj.p6 * A4w, m_npw,".000") + " Tf\n";
 						mpi.txt = ByteFunc.newByte(mpi.cmsg);
 						mpi.ofs = obj.p6;
+						mpi.ofno = obj.p5;
 					}else{
-						if(mpi.ofs != obj.p6){
+						if(mpi.ofs != obj.p6 || mpi.ofno != obj.p5){
 							mpi.cmsg = "/F" + obj.p5 + " " + this.FloatString(obj.p6 * A4w, m_npw,".000") + " Tf\n";
 							mpi.txt = ByteFunc.addByte(mpi.txt, mpi.cmsg);
 							mpi.ofs = obj.p6;
+							mpi.ofno = obj.p5;
 						}
 					}
 					mpi.cmsg = obj.s1 + this.FloatString(obj.p1 * A4w, m_npw,".000") + " " + this.FloatString((int)(mpi.hh - obj.p2 - obj.p6) * A4w, m_npw,".000") + " Tm\n";
@@ -3010,19 +3012,21 @@ namespace quaneTro
 					mpi.txt = ByteFunc.addByte(mpi.txt, "(");
 					mpi.txt = ByteFunc.addByte(mpi.txt, obj.dat);
 					mpi.txt = ByteFunc.addByte(mpi.txt, ")Tj\n");
-					if(mpi.tres.Equals("")){
-						mpi.tres = this.FindFontResouce(obj.p5);
+					if(mpi.tres.IndexOf(this.FindFontResouce(obj.p5)) < 0){
+						mpi.tres += this.FindFontResouce(obj.p5);
 					}
 				}else if(obj.type== PN_Box){
 					if(mpi.txt==null){
 						mpi.cmsg = "/F" + obj.p5 + " " + this.FloatString(obj.p6 * A4w, m_npw,".000") + " Tf\n";
 						mpi.txt = ByteFunc.newByte(mpi.cmsg);
 						mpi.ofs = obj.p6;
+						mpi.ofno = obj.p5;
 					}else{
-						if(mpi.ofs != obj.p6){
+						if(mpi.ofs != obj.p6 || mpi.ofno != obj.p5){
 							mpi.cmsg = "/F" + obj.p5 + " " + this.FloatString(obj.p6 * A4w, m_npw,".000") + " Tf\n";
 							mpi.txt = ByteFunc.addByte(mpi.txt, mpi.cmsg);
 							mpi.ofs = obj.p6;
+							mpi.ofno = obj.p5;
 						}
 					}
 					mpi.cmsg = "1 0 0 1 " + this.FloatString(obj.p1 * A4w, m_npw,".000") + " " + this.FloatString((int)(mpi.hh - obj.p2 - obj.p6) * A4w, m_npw,".000") + " Tm\n";
@@ -3030,8 +3034,8 @@ namespace quaneTro
 					mpi.txt = ByteFunc.addByte(mpi.txt, "(");
 					mpi.txt = ByteFunc.addByte(mpi.txt, obj.dat);
 					mpi.txt = ByteFunc.addByte(mpi.txt, ")Tj\n");
-					if(mpi.tres.Equals("")){
-						mpi.tres = this.FindFontResouce(obj.p5);
+					if(mpi.tres.IndexOf(this.FindFontResouce(obj.p5)) < 0){
+						mpi.tres += this.FindFontResouce(obj.p5);
 					}
 				}else if(obj.type== PN_IMG){
 					mpi.cmsg = "/I" + obj.p4 +" " + mpi.objno + " 0 R\n";
@@ -3859,6 +3863,7 @@ namespace quaneTro
 			public int[] objpos = new int[30000];
 			public int[] contents = new int[30000];
 			public int ofs = 0;
+			public int ofno = -1;
 			public ByteFunc bf = new ByteFunc();
 		}
 
