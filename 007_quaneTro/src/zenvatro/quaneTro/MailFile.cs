@@ -996,6 +996,8 @@ namespace quaneTro
 				do
 				{
 					received = sslstream.Read(rbuffer, 0, rbuffer.Length);  // 受信
+					if (received == 0)
+						throw new IOException("Connection closed");
 					ms.Write(rbuffer, 0, received);
 					rmsg = enc.GetString(ms.ToArray());
 
@@ -1038,6 +1040,8 @@ namespace quaneTro
 				do
 				{
 					received = stream.Read(rbuffer, 0, rbuffer.Length);  // 受信
+					if (received == 0)
+						throw new IOException("Connection closed");
 					ms.Write(rbuffer, 0, received);
 					rmsg = enc.GetString(ms.ToArray());
 					// 最後のCRLFまで受信するまで繰り返し受信
@@ -1050,6 +1054,8 @@ namespace quaneTro
 				do
 				{
 					received = sslstream.Read(rbuffer, 0, rbuffer.Length);  // 受信
+					if (received == 0)
+						throw new IOException("Connection closed");
 					ms.Write(rbuffer, 0, received);
 					rmsg = enc.GetString(ms.ToArray());
 					// 最後のCRLFまで受信するまで繰り返し受信
