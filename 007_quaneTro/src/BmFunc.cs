@@ -29,7 +29,8 @@ namespace quaneTro
 		{
 			bc[0] = 0x1;bc[1] = 0x2;bc[2] = 0x4;bc[3] = 0x8;
 			bc[4] = 0x10;bc[5] = 0x20;bc[6] = 0x40;bc[7] = 0x80;
-			ms = new MemoryStream(mbuf);
+			ms = new MemoryStream();
+			ms.Write(mbuf,0,mbuf.Length);
 		}
 
 		~BmFunc()
