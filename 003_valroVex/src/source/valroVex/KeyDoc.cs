@@ -1291,6 +1291,7 @@ find_old_cnt++;
 				lock(t_kd) {
 					t_db = (DocBlock)t_kd.m_bar[no];
 				}
+				lock(t_kd) {
 				if (t_db.no != t_kd.m_lastbno) {
 					t_kd.m_lastbno = t_db.no;
 					t_kd.m_lastbd = t_db.ReadKeyBlockData(t_kd.m_dn , t_kd.m_skey , t_enc);
@@ -1298,12 +1299,14 @@ find_old_cnt++;
 				if (t_kd.m_lastbd != null ) {
 					t_kd.m_lastbd.ReadMapByOwnData(t_bf ,t_ht , t_flg , t_dats , t_len , t_kcnt , t_enc , t_reg);
 				}
+				}
 			}
 		} else if (func == "GetTreeDatasByDatas") {
 			int lastno =-1;
 			for (int i = 0 ; i < p_gtdbd.bhno.Length ; i++) {
 				if (p_gtdbd.bhno[i][0] == m_hno) {
 					t_db = (DocBlock)t_kd.m_bar[p_gtdbd.bhno[i][1]];
+					lock(t_kd) {
 					if (t_db.no != t_kd.m_lastbno) {
 						t_kd.m_lastbno = t_db.no;
 						t_kd.m_lastbd = t_db.ReadKeyBlockData(t_kd.m_dn , t_kd.m_skey , t_enc);
@@ -1312,6 +1315,7 @@ find_old_cnt++;
 						t_kd.m_lastbd.ReadKeyData(
 							t_gdb ,
 							t_bf , t_flg , p_gtdbd.dat[i],t_enc,t_reg,ref lastno , p_gtdbd.cid);
+					}
 					}
 				}//for
 			}//for
