@@ -36,12 +36,12 @@ namespace valroVex
 		public PpCode(byte[] rb)
 		{
 			incode = rb;
-			pos = 0;
+			pos = (rb != null && rb.Length == 0) ? -1 : 0;
 		}
 		public PpCode(string msg)
 		{
 			incode = enc.GetBytes(msg);
-			pos = 0;
+			pos = (incode.Length == 0) ? -1 : 0;
 		}
 
 		// プロパティを設定
