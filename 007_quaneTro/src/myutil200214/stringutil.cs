@@ -1934,7 +1934,7 @@ namespace quaneTro
 			int ptr = line.IndexOf(tag + "=");
 			if(ptr > -1){
 				int ptr1 = line.IndexOf("\"",ptr);
-				if(ptr1 == -1){
+				if(ptr1 != ptr + tag.Length + 1){
 					ptr1 = ptr + tag.Length + 1;
 					int ptr2 = line.IndexOf(" ",ptr);
 					if(ptr2 == -1){
@@ -1946,6 +1946,7 @@ namespace quaneTro
 				}
 				else{
 					int ptr2 = line.IndexOf("\"",ptr1+1);
+					if(ptr2 == -1) ptr2 = line.Length;
 					rval = line.Substring(ptr1+1,ptr2 - ptr1 - 1);
 				}
 			}
@@ -1987,7 +1988,7 @@ namespace quaneTro
 			int ptr = line.IndexOf(tag + "=",0,StringComparison.OrdinalIgnoreCase);
 			if(ptr > -1){
 				int ptr1 = line.IndexOf("\"",ptr);
-				if(ptr1 == -1){
+				if(ptr1 != ptr + tag.Length + 1){
 					ptr1 = ptr + tag.Length + 1;
 					int ptr2 = line.IndexOf(" ",ptr);
 					if(ptr2 == -1){
@@ -1999,6 +2000,7 @@ namespace quaneTro
 				}
 				else{
 					int ptr2 = line.IndexOf("\"",ptr1+1);
+					if(ptr2 == -1) ptr2 = line.Length;
 					rval = line.Substring(ptr1+1,ptr2 - ptr1 - 1);
 				}
 			}
@@ -2759,7 +2761,7 @@ namespace quaneTro
 		public string ConvJa(byte [] inn,int flg)
 		{
   			byte [] rval = inConvJa(inn,flg);
-  			string s = encoding.GetString(rval);
+  			string s = (rval != null) ? encoding.GetString(rval) : "";
 
 			return s;
 		}

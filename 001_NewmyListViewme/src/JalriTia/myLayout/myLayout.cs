@@ -975,7 +975,7 @@ namespace SyriRel {
             int p1 = line.IndexOf(tag + "=");
             if (p1 > -1) {
                 int p2 = line.IndexOf("\"", p1);
-                if (p2 == -1) {
+                if (p2 != p1 + tag.Length + 1) {
                     p2 = p1 + tag.Length + 1;
                     int p3 = line.IndexOf(" ", p1);
                     if (p3 == -1) {
@@ -987,6 +987,7 @@ namespace SyriRel {
                 }
                 else {
                     int p3 = line.IndexOf("\"", p2 + 1);
+                    if (p3 == -1) p3 = line.Length;
                     retval = line.Substring(p2 + 1, p3 - p2 - 1);
                 }
             }
