@@ -1051,6 +1051,9 @@ namespace calriRio
 
 		private void backgroundWorker1_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
+			if(e.Error != null){
+				MessageBox.Show(this, e.Error.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 			DialogResult = DialogResult.OK;
 		}
 	}
