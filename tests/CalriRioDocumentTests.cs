@@ -88,12 +88,13 @@ namespace Tests
 			Assert.NotNull(saihyo);
 			Assert.Equal("再表2004/012345", saihyo.Text);
 			Assert.Equal("液体噴射ヘッド", saihyo.SubItems[1].Text);
+			Assert.Equal("2001012345", XmlUtil.GetDocKey(null, "再表01/012345")[2]);
 		}
 
 		[Fact]
 		public void DDTextShowsTheTextWithTheChosenBibliographicLines()
 		{
-			Init();
+			string dn = Init();
 			lantevioUtil u = (lantevioUtil)GetProgram("m_util");
 			u.WriteProfileString("Text", "DispBIJ", "(54)");
 			DDText dt = new DDText();
@@ -105,6 +106,15 @@ namespace Tests
 			Assert.Contains("【課題】輪郭を抽出する。", text);
 			Assert.Contains("【図000002】", text);
 			Assert.DoesNotContain("<", text);
+
+			// a figure inside the bibliographic lines
+			Write(dn + "/dl/SaveDData/特開2005-000001/document.xml", "<SDO id=\"BIJ\">(11)【公開番号】特開2005-000001<BR/>(54)【発明の名称】接続装置<BR/>"
+				+ "<IMG src=\"/i/1.gif\" alt=\"【図１】 ID=000001\" width=\"40\" height=\"30\"/>(71)【出願人】東西電機株式会社<BR/></SDO>");
+			u.WriteProfileString("Text", "DispBIJ", "(54),(71)");
+			dt.SetLayout("特開2005-000001");
+			text = dt.richTextBox1.Text;
+			Assert.Contains("(71)【出願人】東西電機株式会社", text);
+			Assert.Equal(text.IndexOf("(54)【発明の名称】接続装置"), text.LastIndexOf("(54)【発明の名称】接続装置"));
 
 			dt.SetLayout("特開2099-999999");
 			Assert.Equal("", dt.richTextBox1.Text);

@@ -206,6 +206,7 @@ namespace Tests
 			IPDLClass ic = new IPDLClass();
 			Assert.Equal("000002", ic.GetIdBySrc("http://127.0.0.1/img/JPA/000002.gif"));
 			Assert.Equal("000003", ic.GetIdBySrc("http://127.0.0.1/drw?id=JPA&amp;N0553=000003.gif"));
+			Assert.Equal("IMG src=\"/i/1.gif\" alt=\"\"", ic.RevisionTag("IMG src=/i/1.gif alt"));
 		}
 
 		static void CloseServer()

@@ -133,6 +133,10 @@ namespace Tests
 			Assert.Equal("00", Hits(jro, "洗濯機", 0));
 			Assert.Equal("11", Hits(jro, "紙送り\t洗う", 0));
 			Assert.Equal("00", Hits(jro, "紙送り\t洗う", 1));
+			foreach (System.Collections.ArrayList a in new ZRtObject().GetPCodeLevel("", 18))
+			{
+				Assert.Empty(a);
+			}
 			byte[] map = jro.GetMap("PAT", "zindex", "zkey", "衣類", 0, "");
 			Assert.Equal("04123457", jro.GetDatasByMap("PAT", "main", map, 10, "").Single()[2]);
 		}

@@ -14,8 +14,10 @@ namespace Tests
 		{
 			quaneTro.MakePdf mp = new quaneTro.MakePdf();
 			Assert.True(mp.Open("ＭＳ ゴシック"));
+			int f2 = mp.pdf.CreatePdfFont("Ryumin-Light", 0, "EUC-H");
 			mp.StartPage();
 			mp.pdf.ShowPdfDrawText("ABC123", 100, 100, 1, mp.font, 12);
+			mp.pdf.ShowPdfDrawText("DEF456", 100, 200, 1, f2, 12);
 			mp.pdf.ShowPdfDrawBox(50, 50, 300, 200, 2);
 			// 抄録レイアウト (calriRio OutPdfForm と同じく SetPdfLayout): 文字と MMR の代表図
 			quaneTro.SyourokuInfo si = new quaneTro.SyourokuInfo("<top><Header><Div>1</Div><DrawBox>true</DrawBox><LayHeight>1000</LayHeight></Header><Docs/><Items/></top>");
@@ -31,6 +33,7 @@ namespace Tests
 			Assert.StartsWith("%PDF", pdf);
 			Assert.Contains("GothicBBB-Medium", pdf);
 			Assert.Contains("ABC123", pdf);
+			Assert.Matches(@"/F" + f2 + @" [\d.]+ Tf", pdf);
 			Assert.Contains("XYZ789", pdf);
 			Assert.Contains("/Filter[/CCITTFaxDecode]", pdf);
 			Assert.Contains("/Columns 64/Rows 16/K -1", pdf);
@@ -77,6 +80,7 @@ namespace Tests
 				Application.DoEvents();
 				Assert.Equal(3, lv.Items.Count);
 				Assert.Single(lv.SelectedItems);
+				Assert.Equal(1, Assert.Single(lv.SelectedIndices));
 				Assert.Equal("特開2004-000001", lv.SelectedItems[0].SubItems[0].Text);
 			}
 		}

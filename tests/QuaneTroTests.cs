@@ -111,6 +111,7 @@ namespace Tests
 				Assert.Equal(0, b.GetPixel(10, 5).R);
 				Assert.Equal(255, b.GetPixel(40, 5).R);
 			}
+			Assert.Equal("GIF8", Encoding.ASCII.GetString(iu.ConvImage(MakeBmp(8, 10), iu.BM, iu.GIF, new int[2], 1), 0, 4));
 		}
 
 		// 公報 1 件を DVD の形 (DOCUMENT\A\04123456.doc: ヘッダ 12 バイト + TXT + IMG + POS) で作る
@@ -193,6 +194,9 @@ namespace Tests
 			ArrayList lay = si.GetLayoutData(docs, si.GetKsItems("A"), bij[0], "", "", "", "", 0, 0);
 			Assert.Equal("特開2004-123456", ((SyourokuInfo.SyourokuItem)lay[0]).Text);
 			Assert.Equal(64, ((SyourokuInfo.SyourokuItem)lay[1]).Pw);
+			SyourokuInfo.SyourokuItem ab = new SyourokuInfo.SyourokuItem();
+			ab.title = "課題";
+			Assert.Equal("【課題】紙送り\r\n速くする。", si.GetBijData("【課題】紙送り\r\n速くする。", ab, 1));
 			docs.Close();
 
 			// 旧い読み手 PatDoc (valroVex の PosInfo/PCdrom が使う)
@@ -237,12 +241,17 @@ namespace Tests
 			Assert.Single(pos);
 			Assert.Equal(new int[] { 3, 5 }, (int[])pos[0]);
 			Assert.Equal("特許", ht.GetKeyValue(HTable.MAX));
+			Assert.Equal(3, new ByteFunc().bm_count(ht.Clone().Kensaku("特許", 16), 0));
+			HTable hd = new HTable();
+			hd.HTableAdd("特許", "1");
+			Assert.Equal("1", hd.Clone().GetHsKeyData("特許"));
 
 			// ワイルドカード
 			Regcmp reg = new Regcmp();
 			Assert.Equal(0, reg.miRegcmp("特?", "特開"));
 			Assert.NotEqual(0, reg.miRegcmp("特?", "実用"));
 			Assert.Equal(0, reg.miRegcmp("*用", "実用"));
+			Assert.NotEqual(0, reg.miRegcmp("特許*許公報", "特許公報"));
 			Assert.Equal(new ArrayList { 3, 4, 5, 9 }, Bits(ht.Kensaku("特*", 16)));
 			Assert.Equal(new ArrayList { 2, 9 }, Bits(ht.Kensaku("実用", 16)));
 
@@ -265,6 +274,12 @@ namespace Tests
 			b1.And(b2);
 			Assert.Equal(new ArrayList { 10, 17 }, b1.GetIntArray());
 			Assert.Equal(2, b1.Count());
+			BmFunc b3 = new BmFunc(new byte[] { 0x02 });
+			b3.Set(20);
+			Assert.Equal(new ArrayList { 1, 20 }, b3.GetIntArray());
+			calriRio.BmFunc c3 = new calriRio.BmFunc(new byte[] { 0x02 });
+			c3.Set(20);
+			Assert.Equal(new ArrayList { 1, 20 }, c3.GetIntArray());
 		}
 
 		[Fact]
@@ -490,6 +505,8 @@ namespace Tests
 			// 標準エラーは区切り線の後に
 			Assert.Equal(0, pu.ExeProcess("/bin/ls", dn + "/none", "", pu.PWAIT | pu.PSOUT));
 			Assert.Contains("------------\r\n", pu.m_stdout);
+			Assert.Equal(0, pu.ExeProcess("/bin/echo", "JP", pu.PWAIT | pu.CSOUT));
+			Assert.Equal("JP\n", pu.m_stdout);
 			Assert.Equal(-1, pu.ExeProcess(dn + "/none.exe", pu.PWAIT));
 		}
 
@@ -509,6 +526,10 @@ namespace Tests
 			ByteFunc bf = new ByteFunc();
 			byte[] org = sjis.GetBytes("公開特許公報公開特許公報公開特許公報");
 			Assert.Equal(org, bf.DeCompress(bf.Compress(org), org.Length));
+			byte[] bits = new byte[2];
+			bf.bm_unset(bits, 3);
+			Assert.Equal(new byte[2], bits);
+			Assert.Equal(0x0102, ByteFunc.imgSubShort(new byte[] { 1, 2 }, 0, 1));	// "MM" TIFF
 
 			// SJIS <-> EUC
 			StringUtil su = new StringUtil();
@@ -519,6 +540,8 @@ namespace Tests
 			Assert.Equal("１６", su.ToBaikaku("16", 0));
 			Assert.Equal("2004", su.GetTagValue("<DOC no=\"2004\" ks=A>", "no"));
 			Assert.Equal("A>", su.GetTagValue("<DOC no=\"2004\" ks=A>", "ks"));
+			Assert.Equal("A", su.GetTagValue("<DOC ks=A no=\"2004\">", "ks"));
+			Assert.Equal("", su.ConvJa("", su.CJ_SJIS_EUC));
 			string mime = su.ToMimeString("特許の通知", "iso-2022-jp");
 			Assert.StartsWith("=?iso-2022-jp?b?", mime.ToLower());
 			Assert.Equal("特許の通知", su.FromMimeString(mime, ""));
@@ -552,6 +575,8 @@ namespace Tests
 			Assert.Null(new ByteFile().ReadFile(dn + "\\none.dat"));
 			Assert.Equal("14", new CalcUtil().mCalc("2+3*4"));
 			Assert.Equal("7", new CalcUtil().mCalc("(20-5)%2"));
+			Assert.Equal("-6", new CalcUtil().mCalc("2*(1-4)"));
+			Assert.Equal("-6", new valroVex.CalcUtil().mCalc("2*(1-4)"));
 		}
 
 		[Fact]
@@ -585,6 +610,7 @@ namespace Tests
 			// PatUtil: 文書名から公報番号
 			Assert.Equal("特開2004-123456", PatUtil.GetDocumentTitle(pr, "a", "04123456"));
 			Assert.Equal("特許3123456号", PatUtil.GetDocumentTitle(pr, "b9", "03123456"));
+			Assert.EndsWith("昭64-50", PatUtil.GetDocumentTitle(pr, "u", "89000050"));
 		}
 	}
 }

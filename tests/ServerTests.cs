@@ -290,6 +290,7 @@ namespace Tests
 				Assert.Equal(2, Count(jro.GetMap("SE", "user", "login", "D001\tE003", 0, "")));
 				Assert.Equal(1, Count(jro.GetMap("SE", "user", "grp", "G1\tG3", 1, "")));
 				Assert.Equal(2, Count(jro.GetMap("SE", "user", "login", "D000\tD999", 2, "")));
+				Assert.Equal(2, Count(jro.GetMap("SE", "user", "login", "D001\tD002", 2, "")));
 				Assert.Equal(1, Count(jro.GetMap("SE", "user", "login", "E000", 3, "")));
 				Assert.Equal(2, Count(jro.GetMap("SE", "user", "login", "D999", 4, "")));
 				byte[] map = jro.GetMap("SE", "user", "login", "D00*", 0, "");

@@ -84,6 +84,8 @@ namespace Tests
 			Assert.Equal(new string[] { "", "", "3", "高橋", "004" }, odi2.m_xdb.GetDataByNo(paths, 3));
 			byte[] map = odi2.m_xdb.GetMap(paths[3], "山田 or 佐藤 or 高橋", sht, null);
 			Assert.Equal(3, odi2.m_xdb.GetDatasByMap(paths, map, -1, 0).Length);
+			byte[] m2 = odi2.m_xdb.GetMap(new string[] { "", null }, "(k1=山田) or (k1=佐藤)", sht, null);
+			Assert.Equal(2, odi2.m_xdb.GetDatasByMap(paths, m2, -1, 0).Length);
 		}
 
 		[Fact]
@@ -476,6 +478,7 @@ namespace Tests
 			valroVex.gMail.RecMail rm = new valroVex.gMail.RecMail(gm.ConvertMailMessage(Encoding.ASCII.GetBytes(received)));
 			Assert.Equal("特許の件", rm.subject);
 			Assert.Equal("from@example.com", rm.from);
+			Assert.Equal(0, gm.ByCheck(rm, "from@", null, null));
 			Assert.Equal("valroVex", rm.mailer);
 			Assert.StartsWith("本文です。", rm.body);
 			Assert.Single(rm.tar);
