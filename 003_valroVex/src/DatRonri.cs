@@ -29,7 +29,7 @@ namespace valroVex
                 ronri += ")";
         }
 
-        public String RemoteDubleBrank(string dat)
+        public String RemoveDoubleBlank(string dat)
         {
             int eflg = 0;
             while (eflg == 0)
@@ -48,7 +48,7 @@ namespace valroVex
 
 		public DatRonri( string dat)
 		{
-            dat = RemoteDubleBrank(dat);
+            dat = RemoveDoubleBlank(dat);
             if(dat.IndexOf(" and ") > -1 || dat.IndexOf(" or ") > -1)
             {
                 dat = dat.Replace(" and ", "\n");

@@ -4656,7 +4656,7 @@ namespace quaneTro
 		}
 		
 		//２重スペースの削除
-		public string RemoteDubleBrank(string dat)
+		public string RemoveDoubleBlank(string dat)
 		{
 			int flg = 0;
 			while(flg == 0){
@@ -4746,7 +4746,7 @@ namespace quaneTro
 
 		public string MakeKenLine(PatReki pr,string dat,int ktype,int kpori)
 		{
-			dat = RemoteDubleBrank(dat);
+			dat = RemoveDoubleBlank(dat);
 			dat = dat.Replace("　"," ");
 			dat = dat.Replace("＋","+");
 			dat = dat.Replace("＆","&");
