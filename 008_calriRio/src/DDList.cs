@@ -24,7 +24,7 @@ namespace calriRio
             int nFontSize = Program.m_util.GetProfileInt("DownLoad", "FontSize", 9);
             listView1.Font = new System.Drawing.Font(listView1.Font.FontFamily, (float)nFontSize);
 
-            comboBox1.SelectedIndex = Program.m_util.GetProfileInt("DownLoad", "DispType", (int)0);
+            comboBox1.SelectedIndex = Program.m_util.GetProfileInt("DownLoad", "DispType", 0);
 
             SetList();
         }
