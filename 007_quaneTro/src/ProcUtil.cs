@@ -119,22 +119,22 @@ namespace quaneTro
                 }
                 
                 Process rp = Process.Start(proc);
-                if ((mode & PWAIT) == PWAIT && !proc.RedirectStandardOutput)
+                System.Threading.Tasks.Task<string> otask = null;
+                System.Threading.Tasks.Task<string> etask = null;
+                if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
+                {
+                    otask = rp.StandardOutput.ReadToEndAsync();
+                    etask = rp.StandardError.ReadToEndAsync();
+                }
+                if ((mode & PWAIT) == PWAIT)
                 {
                     rp.WaitForExit();
                 }
                 if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
                 {
 
-                    string eout = "";
-                    System.Threading.Thread et = new System.Threading.Thread(() => { eout = rp.StandardError.ReadToEnd(); });
-                    et.Start();
-                    m_stdout = rp.StandardOutput.ReadToEnd();
-                    et.Join();
-                    if ((mode & PWAIT) == PWAIT)
-                    {
-                        rp.WaitForExit();
-                    }
+                    m_stdout = otask.Result;
+                    string eout = etask.Result;
                     if (eout != "")
                     {
                         m_stdout = m_stdout +
@@ -200,22 +200,22 @@ namespace quaneTro
                 }
 
                 Process rp = Process.Start(proc);
-                if ((mode & PWAIT) == PWAIT && !proc.RedirectStandardOutput)
+                System.Threading.Tasks.Task<string> otask = null;
+                System.Threading.Tasks.Task<string> etask = null;
+                if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
+                {
+                    otask = rp.StandardOutput.ReadToEndAsync();
+                    etask = rp.StandardError.ReadToEndAsync();
+                }
+                if ((mode & PWAIT) == PWAIT)
                 {
                     rp.WaitForExit();
                 }
                 if ((mode & PSOUT) == PSOUT || (mode & CSOUT) == CSOUT)
                 {
 
-                    string eout = "";
-                    System.Threading.Thread et = new System.Threading.Thread(() => { eout = rp.StandardError.ReadToEnd(); });
-                    et.Start();
-                    m_stdout = rp.StandardOutput.ReadToEnd();
-                    et.Join();
-                    if ((mode & PWAIT) == PWAIT)
-                    {
-                        rp.WaitForExit();
-                    }
+                    m_stdout = otask.Result;
+                    string eout = etask.Result;
                     if (eout != "")
                     {
                         m_stdout = m_stdout +
