@@ -2175,7 +2175,7 @@ namespace quaneTro
 							txt = ByteFunc.addByte(txt, "(");
 							txt = ByteFunc.addByte(txt, obj2.dat);
 							txt = ByteFunc.addByte(txt, ")Tj\n");
-							if(tres.IndexOf(this.FindFontResouce(obj2.p5)) < 0){
+							if(tres.IndexOf("/F" + obj2.p5 + " ") < 0){
 								tres += this.FindFontResouce(obj2.p5);
 							}
 						}else if(obj2.type== PN_Box){
@@ -2197,7 +2197,7 @@ namespace quaneTro
 							txt = ByteFunc.addByte(txt, "(");
 							txt = ByteFunc.addByte(txt, obj2.dat);
 							txt = ByteFunc.addByte(txt, ")Tj\n");
-							if(tres.IndexOf(this.FindFontResouce(obj2.p5)) < 0){
+							if(tres.IndexOf("/F" + obj2.p5 + " ") < 0){
 								tres += this.FindFontResouce(obj2.p5);
 							}
 						}else if(obj2.type== PN_IMG){
@@ -3012,7 +3012,7 @@ namespace quaneTro
 					mpi.txt = ByteFunc.addByte(mpi.txt, "(");
 					mpi.txt = ByteFunc.addByte(mpi.txt, obj.dat);
 					mpi.txt = ByteFunc.addByte(mpi.txt, ")Tj\n");
-					if(mpi.tres.IndexOf(this.FindFontResouce(obj.p5)) < 0){
+					if(mpi.tres.IndexOf("/F" + obj.p5 + " ") < 0){
 						mpi.tres += this.FindFontResouce(obj.p5);
 					}
 				}else if(obj.type== PN_Box){
@@ -3034,7 +3034,7 @@ namespace quaneTro
 					mpi.txt = ByteFunc.addByte(mpi.txt, "(");
 					mpi.txt = ByteFunc.addByte(mpi.txt, obj.dat);
 					mpi.txt = ByteFunc.addByte(mpi.txt, ")Tj\n");
-					if(mpi.tres.IndexOf(this.FindFontResouce(obj.p5)) < 0){
+					if(mpi.tres.IndexOf("/F" + obj.p5 + " ") < 0){
 						mpi.tres += this.FindFontResouce(obj.p5);
 					}
 				}else if(obj.type== PN_IMG){
