@@ -4603,14 +4603,25 @@ namespace valroVex {
 			return users;
 		}
 
+		//利用者名がUsersの中の一つのフォルダを指すか
+		private static bool IsUserName(string login) {
+			return login.IndexOfAny(new char[] {'\\','/',':'}) == -1 && login != "." && login != "..";
+		}
+
 		public int GetUserProfileInt(string login,string sec,string param,int def) {
 			int ret = def;
+			if (IsUserName(login) == false) {
+				return ret;
+			}
 			Profile pf = new Profile(m_dir + "\\Users\\" + login,"UserProfile");
 			ret = pf.GetProfileInt(sec,param,def);
 			return ret;
 		}
 
 		public void WriteUserProfileInt(string login,string sec,string param,int val) {
+			if (IsUserName(login) == false) {
+				return;
+			}
 			Directory.CreateDirectory(m_dir + "\\Users\\" + login);
 			Profile pf = new Profile(m_dir + "\\Users\\" + login,"UserProfile");
 			pf.WriteProfileInt(sec,param,val);
@@ -4618,6 +4629,9 @@ namespace valroVex {
 		}
 
 		public void SaveRecMailLogByUser(string login,string subject,string body,string to,string from,string cc,string tfname,string docs) {
+			if (IsUserName(login) == false) {
+				return;
+			}
 			if (Directory.Exists(m_dir + "\\Users") == false) {
 				Directory.CreateDirectory(m_dir + "\\Users");
 			}
@@ -4717,7 +4731,7 @@ namespace valroVex {
 			RecMailLogMutec.WaitOne();
 			try {
 				string fn = m_dir + "\\Users\\" + login + "\\RecMailLog.xml";
-				if (File.Exists(fn) == true) {
+				if (IsUserName(login) && File.Exists(fn) == true) {
 					XmlDocument xdoc = new XmlDocument();
 					xdoc.XmlResolver = null;
 					xdoc.Load(fn);
@@ -4740,7 +4754,7 @@ namespace valroVex {
 			RecMailLogMutec.WaitOne();
 			string[] keys = key.Split('.');
 			string fn = m_dir + "\\Users\\" + login + "\\RecMailLog\\" + keys[0] + ".txt";
-			if (File.Exists(fn) == true) {
+			if (IsUserName(login) && File.Exists(fn) == true) {
 				Encoding enc = Encoding.GetEncoding("SHIFT-JIS");
 				StreamReader sr = new StreamReader(fn,enc);
 				body = sr.ReadToEnd();
@@ -4752,7 +4766,7 @@ namespace valroVex {
 
 		public void DeleteRecMailLog(string login,string keys) {
 			RecMailLogMutec.WaitOne();
-			if (keys != "") {
+			if (keys != "" && IsUserName(login)) {
 				string fn = m_dir + "\\Users\\" + login + "\\RecMailLog.xml";
 				if (File.Exists(fn) == true) {
 					XmlDocument xdoc = new XmlDocument();
