@@ -129,6 +129,66 @@ namespace Tests
 			Assert.Null(again.GetData(paths, "k1", "佐藤", sht));
 		}
 
+		static valroVex.KeyIndexBlock KiBlock(valroVex.KeyIndex ki, params string[] keys)
+		{
+			valroVex.KeyIndexBlock kib = new valroVex.KeyIndexBlock();
+			kib.m_rec = new valroVex.MyArray();
+			for (int i = 0; i < keys.Length; i++)
+			{
+				valroVex.KeyIndexRec kir = new valroVex.KeyIndexRec();
+				kir.m_dat = ki.GetBytes(keys[i]);
+				kir.m_poss.Add(new valroVex.KeyIndexPos(keys[i][0] - 'A'));
+				kib.m_rec.Add(kir);
+				kib.m_dat = kir.m_dat;
+			}
+			return kib;
+		}
+
+		[Fact]
+		public void KeyIndexFindsListsAndDeletesKeysOfItsBlocks()
+		{
+			valroVex.KeyIndex ki = new valroVex.KeyIndex();
+			ki.m_type = 0;
+			valroVex.KeyIndexBlock kib = KiBlock(ki, "B", "C", "D");
+
+			// lookups that first test the block's top: a key past the top is looked for, one before it goes in at 0
+			foreach (int ffind in new int[] { 3, 13, 23 })
+			{
+				ki.m_ffind = ffind;
+				int ino = -1;
+				Assert.NotNull(ki.GetKeyIndexRec(null, kib, ki.GetBytes("C"), ref ino));
+				Assert.Equal(1, ino);
+				ino = -1;
+				Assert.Null(ki.GetKeyIndexRec(null, kib, ki.GetBytes("A"), ref ino));
+				Assert.Equal(0, ino);
+			}
+			ki.m_ffind = -1;
+
+			// the keys of a block whose records lie in a map
+			quaneTro.HTable kht = new quaneTro.HTable();
+			byte[] map = new byte[1];
+			new quaneTro.ByteFunc().bm_set(map, 2);
+			ki.GetKeyAllListRec(null, kht, kib, 0, map);
+			Assert.Single(kht.hsidx);
+			Assert.Equal("C", ((quaneTro.HTable.HTableDat)kht.hsidx[0]).key);
+
+			// a key deleted from the first of two saved blocks: both blocks stay in the index
+			string dn = NewDir("ki");
+			ki.m_dn = dn;
+			ki.m_skey = "k1";
+			Directory.CreateDirectory(dn + "/kik1");
+			valroVex.MyArray lblock = new valroVex.MyArray();
+			lblock.Add(KiBlock(ki, "B", "C"));
+			lblock.Add(KiBlock(ki, "E", "F"));
+			ki.SaveKeyBlocks(lblock);
+			valroVex.MyArray dblock = new valroVex.MyArray();
+			dblock.Add(KiBlock(ki, "B"));
+			ki.DeleteKeyBlocks(dblock);
+			Assert.Equal(new string[] { "0\tC", "1\tF" }, File.ReadAllLines(dn + "/kik1/ctr.dat"));
+			Assert.Equal(new string[] { "C\t2" }, File.ReadAllLines(dn + "/kik1/dat-0.dat"));
+			Assert.Equal(2, File.ReadAllLines(dn + "/kik1/dat-1.dat").Length);
+		}
+
 		static valroVex.MainInfo CdDoc(string pn, string an, string title, string pa)
 		{
 			valroVex.MainInfo mi = new valroVex.MainInfo();
@@ -495,6 +555,7 @@ namespace Tests
 			Assert.Equal(-1004, gm.SendMail("127.0.0.1", 29672, "", "", "to@example.com", "from@example.com", sdata));
 			norcpt.Stop();
 			Assert.DoesNotContain("DATA", norcpt.dialog.ToString());
+
 
 			// a Shift_JIS mail in 8 bit
 			byte[] sjis = Encoding.GetEncoding("shift_jis").GetBytes("Subject: plain\r\nContent-Type: text/plain; charset=Shift_JIS\r\nContent-Transfer-Encoding: 8bit\r\n\r\n明細書の本文\r\n.\r\n");

@@ -585,7 +585,8 @@ namespace valroVex
 					ByteFunc bf = new ByteFunc();
 					for(int i=0;i<mpos.Count;i++)
 						{
-							int[] ma = (int[])mpos[i];
+							//KeyIndexRecの位置はKeyIndexPosで持つ
+							int[] ma = mpos[i] is KeyIndexPos ? new int[] {((KeyIndexPos)mpos[i]).m_bpos,((KeyIndexPos)mpos[i]).m_epos} : (int[])mpos[i];
 							if(ma[1] == -1)
 								{
 									if(bf.bm_qus(map,ma[0]) == 1)
@@ -1373,8 +1374,11 @@ namespace valroVex
 						{
 							kir = (KeyIndexRec)kib.m_rec.GetTop();
 							cp = Compare(datdat,kir.m_dat);
-							if(cp > 0)
-								return null;
+							if(cp < 0)
+								{
+									ino = 0;
+									return null;
+								}
 							if(cp == 0)
 								{
 									ino = kib.m_rec.GetLastAccessNo();
@@ -1417,8 +1421,11 @@ namespace valroVex
 								}
 							kir = (KeyIndexRec)kib.m_rec.GetTop();
 							cp = Compare(datdat,kir.m_dat);
-							if(cp > 0)
-								return null;
+							if(cp < 0)
+								{
+									ino = 0;
+									return null;
+								}
 							if(cp == 0)
 								{
 									ino = kib.m_rec.GetLastAccessNo();
@@ -1441,8 +1448,11 @@ namespace valroVex
 
 							kir = (KeyIndexRec)kib.m_rec.GetTop();
 							cp = Compare(datdat,kir.m_dat);
-							if(cp > 0)
-								return null;
+							if(cp < 0)
+								{
+									ino = 0;
+									return null;
+								}
 							if(cp == 0)
 								{
 									ino = kib.m_rec.GetLastAccessNo();
@@ -1955,9 +1965,13 @@ namespace valroVex
 								kir = (KeyIndexRec)bkib.m_rec.GetNext();
 							}
 					}
-					kib = (KeyIndexBlock)m_block.GetLast();
-					WriteBlockHead(sw,kib.m_dat,bno);
-					SaveBlock(kib,bno);
+					bno = 0;
+					for(kib = (KeyIndexBlock)m_block.GetFirst();kib != null;kib = (KeyIndexBlock)m_block.GetNext())
+						{
+							WriteBlockHead(sw,kib.m_dat,bno);
+							SaveBlock(kib,bno);
+							bno++;
+						}
 				}
 			sw.Close();
 		}
