@@ -127,6 +127,28 @@ namespace Tests
 			Assert.Equal(0, again.Open_new("C1", "t2"));
 			Assert.Equal("002", again.GetData(paths, "k1", "鈴木", sht)[4]);
 			Assert.Null(again.GetData(paths, "k1", "佐藤", sht));
+
+			// a key's buffer of positions: one position deleted from a single one, a list and a packed list
+			valroVex.KeyDoc kd = again.GetKeyDoc("k1");
+			byte[] dat = Encoding.GetEncoding("SHIFT-JIS").GetBytes("佐藤");
+			byte[] buf = kd.MakeBuf(null, dat, 5, 0);
+			Assert.Null(kd.DeleteBuf(buf, dat, 5, 0));
+			buf = kd.MakeBuf(buf, dat, 9, 0);
+			Assert.Equal(new object[] { 9 }, KeyDocPositions(kd.DeleteBuf(buf, dat, 5, 0)).ToArray());
+			for (int i = 10; i < 110; i++)
+			{
+				buf = kd.MakeBuf(buf, dat, i, 0);
+			}
+			ArrayList rest = KeyDocPositions(kd.DeleteBuf(buf, dat, 50, 0));
+			Assert.Equal(101, rest.Count);
+			Assert.DoesNotContain(50, rest.ToArray());
+		}
+
+		static ArrayList KeyDocPositions(byte[] buf)
+		{
+			quaneTro.BmFunc bmf = new quaneTro.BmFunc();
+			new valroVex.KeyDoc.ReadBufData(buf, 0).SetBm(bmf, 0);
+			return bmf.GetIntArray();
 		}
 
 		static valroVex.KeyIndexBlock KiBlock(valroVex.KeyIndex ki, params string[] keys)

@@ -92,50 +92,35 @@ public class KeyDoc {
 		}
 		//(4)
 		public byte[] Delete(byte[] buf,byte[] datdat,int mpos,int minpos) {
-			//(4)
+			//(4) 位置を除き、位置が残らなければnull
 			byte[] rbuf = null;
 			int _pos = 0;
-			if (type == -1) {
-				rbuf = new byte[3+datdat.Length+4];//(1)
-				ByteFunc.SetByte((byte)0,rbuf,_pos);_pos++;
-				ByteFunc.SetShort(datdat.Length,rbuf,_pos);_pos+=2;
-				ByteFunc.SetByte(datdat , rbuf,_pos,datdat.Length);_pos+=datdat.Length;
-				ByteFunc.SetInt(mpos,rbuf,_pos);//(2)
-			} else if (type == 0) {
-				rbuf = new byte[3+len+4+4+4];//(4)
-				ByteFunc.SetByte((byte)1 , rbuf,_pos);_pos++;
-				ByteFunc.SetByte(buf , 1,rbuf,_pos,2+len);_pos+=2+len;//(4-1)
-				ByteFunc.SetInt(2 , rbuf,_pos);_pos+=4;//(4-2)
-				ByteFunc.SetInt(rpos , rbuf,_pos);_pos+=4;//(4-3)
-				ByteFunc.SetInt(mpos , rbuf,_pos);//(4-4)
+			if (type == 0) {
+				if (rpos != mpos) {
+					rbuf = buf;
+				}
 			} else if (type ==1) {
-				if (cnt > 100 ) {
-					byte[] ibuf = ByteFunc.MakeIntByte(rb,mpos , minpos);
+				MemoryStream ms = new MemoryStream();
+				for (int i = 0;i < rb.Length;i += 4) {
+					if (ByteFunc.SubInt(rb,i) != mpos) {
+						ms.Write(rb,i,4);
+					}
+				}
+				if (ms.Length > 0) {
+					rbuf = new byte[3+len+4+ms.Length];
+					ByteFunc.SetByte(buf ,rbuf , _pos,3+len);_pos+=3+len;//(0-1)
+					ByteFunc.SetInt((int)ms.Length/4,rbuf,_pos);_pos+=4;//(0-2)
+					ByteFunc.SetByte(ms.ToArray() , rbuf,_pos,(int)ms.Length);//(0-3)
+				}
+			} else if (type ==2 || type ==3) {
+				ArrayList dar = ByteFunc.GetIntArrayEx(rb,(type == 2) ? minpos : 0,mpos);
+				if (dar.Count > 0) {
+					byte[] ibuf = ByteFunc.GetIntByte(dar,(type == 2) ? minpos : 0);
 					rbuf = new byte[3+len+4+ibuf.Length];
-					ByteFunc.SetByte((byte)2 , rbuf,_pos);_pos++;
-					ByteFunc.SetByte(buf , 1,rbuf,_pos,2+len);_pos+=2+len;//(0-1)
+					ByteFunc.SetByte(buf ,rbuf , _pos,3+len);_pos+=3+len;//(0-1)
 					ByteFunc.SetInt(ibuf.Length,rbuf,_pos);_pos+=4;//(0-2)
 					ByteFunc.SetByte(ibuf , rbuf,_pos,ibuf.Length);//(0-3)
-				} else {
-					rbuf = new byte[3+len+4+(cnt+1)*4];
-					ByteFunc.SetByte((byte)type , rbuf,_pos);_pos++;
-					ByteFunc.SetByte(buf , 1,rbuf,_pos,2+len);_pos+=2+len;//(0-1)
-					ByteFunc.SetInt(cnt+1,rbuf,_pos);_pos+=4;//(0-2)
-					ByteFunc.SetByte(rb , rbuf,_pos,rb.Length);_pos+=rb.Length;//(0-3)
-					ByteFunc.SetInt(mpos,rbuf,_pos);
 				}
-			} else if (type ==2) {
-				byte[] ibuf = ByteFunc.AddIntByte(rb,mpos , minpos);
-				rbuf = new byte[3+len+4+ibuf.Length];
-				ByteFunc.SetByte(buf ,rbuf , _pos,3+len);_pos+=3+len;//(0-1)
-				ByteFunc.SetInt(ibuf.Length,rbuf,_pos);_pos+=4;//(0-2)
-				ByteFunc.SetByte(ibuf , rbuf,_pos,ibuf.Length);//(0-3)
-			} else if (type ==3) {
-				byte[] ibuf = ByteFunc.AddIntByte(rb,mpos );
-				rbuf = new byte[3+len+4+ibuf.Length];
-				ByteFunc.SetByte(buf ,rbuf , _pos,3+len);_pos+=3+len;//(0-1)
-				ByteFunc.SetInt(ibuf.Length,rbuf,_pos);_pos+=4;//(0-2)
-				ByteFunc.SetByte(ibuf , rbuf,_pos,ibuf.Length);//(0-3)
 			}
 			return rbuf;
 		}
