@@ -578,6 +578,11 @@ namespace Tests
 			norcpt.Stop();
 			Assert.DoesNotContain("DATA", norcpt.dialog.ToString());
 
+			// SendMailFunc_tmp with a login sends nothing to a peer without TLS
+			SmtpPeer plain = new SmtpPeer(29673, null);
+			Assert.Null(gm.SendMailFunc_tmp("127.0.0.1", 29673, "to@example.com", "from@example.com", "件名", "本文", null, "user", "pw", "SN1", "valroVex"));
+			plain.Stop();
+			Assert.DoesNotContain("MAIL FROM", plain.dialog.ToString());
 
 			// a Shift_JIS mail in 8 bit
 			byte[] sjis = Encoding.GetEncoding("shift_jis").GetBytes("Subject: plain\r\nContent-Type: text/plain; charset=Shift_JIS\r\nContent-Transfer-Encoding: 8bit\r\n\r\n明細書の本文\r\n.\r\n");

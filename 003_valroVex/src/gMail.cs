@@ -1291,7 +1291,7 @@ namespace valroVex
 			sc.Port = port; 
 			if(login != null){
 				sc.Credentials = new System.Net.NetworkCredential(login , passwd) ;
-				sc.EnableSsl = false;
+				sc.EnableSsl = true;
 			}
 
 			string rtn = null;
