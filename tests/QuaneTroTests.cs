@@ -213,6 +213,17 @@ namespace Tests
 			Assert.Throws<InvalidDataException>(() => new PatDoc().Open(pr, dn + "\\DOCUMENT\\A\\04123457"));
 			File.WriteAllText(dn + "/DOCUMENT/A/04123458.txt", "<XML>");
 			Assert.False(new ixriTecDoc().Open(pr, dn + "\\DOCUMENT\\A\\04123458"));
+
+			// the same document as .txt and .POS files: its chosen figure is looked up from the text and positions
+			int tlen = ByteFunc.SubInt(doc, 0);
+			File.WriteAllBytes(dn + "/DOCUMENT/A/04123459.txt", ByteFunc.SubByte(doc, 12, tlen));
+			File.WriteAllBytes(dn + "/DOCUMENT/A/04123459.POS", ByteFunc.SubByte(doc, 12 + tlen + ByteFunc.SubInt(doc, 4), ByteFunc.SubInt(doc, 8)));
+			ixriTecDoc sep = new ixriTecDoc();
+			Assert.True(sep.Open(pr, dn + "\\DOCUMENT\\A\\04123459"));
+			Assert.True(sep.GetPosInfo());
+			sep.GetSgmlMem(new string[] { "ABJ" }, -1, -1, 0, ref err, 999999);
+			Assert.Single(sep.m_choosen);
+			sep.Close();
 		}
 
 		static ArrayList Bits(byte[] map)

@@ -2801,6 +2801,12 @@ namespace quaneTro
 				{
 					if (m_txtfs != null)
 					{
+						m_txtfs.Seek(0, SeekOrigin.Begin);
+						m_sgmlbuf = new byte[1][];
+						m_sgmlbuf[0] = new byte[m_txtfs.Length];
+						m_txtfs.Read(m_sgmlbuf[0], 0, (int)m_txtfs.Length);
+						m_posbuf = new byte[1][];
+						m_posbuf[0] = GetPosMem(sdo, car, flg, ref err).ToArray();
 						int cgn = GetChoosenImageNo();
 						m_choosen.Add(m_ks.ToUpper() + "," + m_ftitle + "," + cgn.ToString());
 					}
