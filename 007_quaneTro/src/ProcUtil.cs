@@ -294,7 +294,7 @@ namespace quaneTro
                 {
                     serv.Start();
                 }
-                serv.WaitForStatus(ServiceControllerStatus.Running);
+                serv.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
             }
             catch
             {
@@ -318,7 +318,7 @@ namespace quaneTro
                 {
                     serv.Stop();
                 }
-                serv.WaitForStatus(ServiceControllerStatus.Stopped);
+                serv.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
             }
             catch
             {
